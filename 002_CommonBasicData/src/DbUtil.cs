@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.Odbc;
 using System.Data.SqlClient;
+using System.Data.Common;
 using CommonBasic.File;
 using CommonBasic.Common;
 using CommonBasic.Xml;
@@ -119,10 +120,10 @@ namespace CommonBasic.Data
 			} 
 			else 
 			{
-                SystemConfig.GetDefaultConnectionString();
+                strConnectionInfoLocal=SystemConfig.GetDefaultConnectionString();
 			}
 
-			SqlConnection sqlConnectionRead=(SqlConnection)GetConnection(strConnectionInfoLocal);
+			IDbConnection sqlConnectionRead=GetConnection(strConnectionInfoLocal);
 
 
 			if (ValidateUtil.isBlank(tableName))
@@ -132,7 +133,7 @@ namespace CommonBasic.Data
 			try 
 			{
 				//定义数据集，赋值后返回
-				SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(sqlString, sqlConnectionRead);
+				DbDataAdapter sqlDataAdapter = (DbDataAdapter)GetDataAdapter(GetCommand(sqlString, sqlConnectionRead));
 				//选择根据赋值执行分页的SQL方法
 				if (startRecord>=0 && maxRecords>0)
 				{
@@ -144,7 +145,7 @@ namespace CommonBasic.Data
 				}
 				sqlDataAdapter=null;
 			}
-			catch (SqlException e)
+			catch (DbException e)
 			{
 				//选择错误信息写入Log，暂时将错误写入本地
 				FileLog.WriteLog("CommonBasic.Data.DbUtil.GetSqlDataSet",sqlString+":"+e.Message);

@@ -2,8 +2,6 @@ using System;
 using System.Web;
 using System.Web.Mvc;
 using CommonBasic.Data;
-using BusinessPerson.Entities;
-using BusinessPerson.Action;
 using AlleVio.Models;
 
 namespace AlleVio.Controllers

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="AlleVio.MvcApplication" Language="C#" %>
