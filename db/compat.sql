@@ -12,7 +12,7 @@ END $$;
 CREATE OR REPLACE FUNCTION len(text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT length(rtrim($1, '' ''))';
 CREATE OR REPLACE FUNCTION charindex(text, text) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT strpos(lower($2), lower($1))';
 CREATE OR REPLACE FUNCTION year(timestamp) RETURNS int LANGUAGE sql IMMUTABLE AS 'SELECT extract(year FROM $1)::int';
-CREATE OR REPLACE FUNCTION dateadd(part text, n numeric, d timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS $$
+CREATE OR REPLACE FUNCTION dateadd(part text, n float8, d timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS $$
   SELECT d + n * CASE lower(part)
     WHEN 'yy' THEN interval '1 year' WHEN 'yyyy' THEN interval '1 year' WHEN 'year' THEN interval '1 year'
     WHEN 'mm' THEN interval '1 month' WHEN 'm' THEN interval '1 month' WHEN 'month' THEN interval '1 month'

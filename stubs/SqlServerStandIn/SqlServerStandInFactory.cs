@@ -1,6 +1,8 @@
 // Stand-in for SQL Server, which can't be had on this machine: an ADO.NET provider whose commands
 // rewrite the T-SQL they are given into PostgreSQL (TSqlRewriter) and hand it on to Npgsql.
 // Connections and parameters are Npgsql's own; the database gets db/compat.sql for the T-SQL built-ins.
+using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Npgsql;
@@ -49,21 +51,63 @@ namespace SqlServerStandIn
         public override void Prepare() { }
         protected override DbParameter CreateDbParameter() { return new NpgsqlParameter(); }
 
-        private NpgsqlCommand Rewritten()
+        /// <summary>The command's text rewritten for PostgreSQL; null where the batch runs statement by statement.</summary>
+        private TSqlRewriter.Batch Prepared()
         {
-            inner.CommandText = CommandType == CommandType.StoredProcedure
-                ? TSqlRewriter.RewriteProcedureCall(CommandText, inner.Parameters)
-                : TSqlRewriter.Rewrite(CommandText);
-            return inner;
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                inner.CommandText = TSqlRewriter.RewriteProcedureCall(CommandText, inner.Parameters);
+                return null;
+            }
+            ICollection<string> numeric = NumericColumns(inner.Connection);
+            TSqlRewriter.Batch batch = TSqlRewriter.Parse(CommandText, numeric);
+            if (batch.Procedural && inner.Parameters.Count == 0) return batch;
+            inner.CommandText = TSqlRewriter.Rewrite(CommandText, numeric);
+            return null;
+        }
+
+        private static readonly Dictionary<string, HashSet<string>> numericColumns = new Dictionary<string, HashSet<string>>();
+
+        /// <summary>The names of the database's number columns (no text column has the same name), read once.</summary>
+        private static HashSet<string> NumericColumns(NpgsqlConnection connection)
+        {
+            lock (numericColumns)
+            {
+                HashSet<string> names;
+                if (numericColumns.TryGetValue(connection.ConnectionString, out names)) return names;
+                names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                using (NpgsqlCommand cmd = new NpgsqlCommand("select column_name from information_schema.columns where table_schema in ('public', 'faxinfo') "
+                    + "group by column_name having bool_and(data_type in ('integer', 'bigint', 'smallint', 'numeric', 'double precision', 'real'))", connection))
+                using (NpgsqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read()) names.Add(r.GetString(0));
+                numericColumns[connection.ConnectionString] = names;
+                return names;
+            }
         }
 
         // Npgsql fills Output and InputOutput parameters from the first row, by name
-        public override int ExecuteNonQuery() { return Rewritten().ExecuteNonQuery(); }
-        public override object ExecuteScalar() { return Rewritten().ExecuteScalar(); }
+        public override int ExecuteNonQuery()
+        {
+            TSqlRewriter.Batch batch = Prepared();
+            if (batch == null) return inner.ExecuteNonQuery();
+            int affected;
+            TSqlBatch.Run(inner, batch, CommandBehavior.Default, true, out affected);
+            return affected;
+        }
+
+        public override object ExecuteScalar()
+        {
+            TSqlRewriter.Batch batch = Prepared();
+            if (batch == null) return inner.ExecuteScalar();
+            using (DbDataReader r = ExecuteDbDataReader(CommandBehavior.Default))
+                return r.Read() && r.FieldCount > 0 ? r.GetValue(0) : null;
+        }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return Rewritten().ExecuteReader(behavior);
+            TSqlRewriter.Batch batch = Prepared();
+            int affected;
+            return batch == null ? inner.ExecuteReader(behavior) : TSqlBatch.Run(inner, batch, behavior, false, out affected);
         }
 
         protected override void Dispose(bool disposing)

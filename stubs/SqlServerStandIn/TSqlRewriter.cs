@@ -1,5 +1,6 @@
 // Stand-in for SQL Server: rewrites the T-SQL forms that the project sends into PostgreSQL text.
-// It only rewrites; PostgreSQL (with db/compat.sql) does the work.
+// It only rewrites; PostgreSQL (with db/compat.sql and db/procedures.sql) does the work.
+// A batch with variables, IF blocks or EXEC runs statement by statement (TSqlBatch).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,14 +11,35 @@ namespace SqlServerStandIn
 {
     public static class TSqlRewriter
     {
-        enum K { Space, Word, Str, Num, Var, Sym }
+        internal enum K { Space, Word, Str, Num, Var, Sym }
 
-        sealed class Tok
+        internal sealed class Tok
         {
-            public K Kind; public string Text; public int Depth;
+            public K Kind; public string Text; public int Depth, Pos;
             public Tok(K kind, string text) { Kind = kind; Text = text; }
             public bool Is(string word) { return Kind == K.Word && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase); }
             public bool IsSym(string sym) { return Kind == K.Sym && Text == sym; }
+        }
+
+        /// <summary>One piece of a batch: a statement, or IF (with its condition), BEGIN, END, ELSE.</summary>
+        internal sealed class Part
+        {
+            public string Kind; public int From, To;
+            public Part(string kind, int from, int to) { Kind = kind; From = from; To = to; }
+        }
+
+        /// <summary>A batch: its tokens with and without white space, and its pieces.</summary>
+        internal sealed class Batch
+        {
+            public List<Tok> All, T; public List<Part> Parts = new List<Part>();
+            public bool Procedural;
+            public string Text(int from, int to)
+            {
+                if (from >= to) return "";
+                StringBuilder sb = new StringBuilder();
+                for (int i = T[from].Pos; i <= T[to - 1].Pos; i++) sb.Append(All[i].Text);
+                return sb.ToString();
+            }
         }
 
         static readonly Dictionary<string, string> TypeMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -27,32 +49,18 @@ namespace SqlServerStandIn
         };
 
         static readonly HashSet<string> StatementWords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        { "insert", "update", "delete", "declare", "exec", "execute", "if", "truncate", "create", "drop", "alter" };
+        { "insert", "update", "delete", "declare", "exec", "execute", "truncate", "create", "drop", "alter" };
 
         static readonly HashSet<string> SelectListEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         { "from", "into", "where", "group", "order", "union", "except", "intersect", "having" };
 
-        /// <summary>Rewrites one T-SQL command text into PostgreSQL.</summary>
-        public static string Rewrite(string sql)
+        /// <summary>Rewrites one T-SQL command text into PostgreSQL (statements joined by semicolons).</summary>
+        public static string Rewrite(string sql, ICollection<string> numericColumns = null)
         {
-            List<Tok> all = Tokenize(sql);
-            List<Tok> t = all.FindAll(x => x.Kind != K.Space);
-            SetDepths(t);
-            RewriteWords(t);
-            List<int> starts = StatementStarts(t);
-            for (int s = 0; s < starts.Count; s++)
-            {
-                int end = s + 1 < starts.Count ? starts[s + 1] : t.Count;
-                for (int i = starts[s]; i < end; i++)
-                {
-                    if (t[i].Is("select")) RewriteSelect(t, i, end);
-                    else if (t[i].Is("convert") && Next(t, i, "(")) RewriteConvert(t, i);
-                    else if (t[i].Is("cast") && Next(t, i, "(")) RewriteCast(t, i);
-                }
-                if (s > 0) t[starts[s]].Text = ";" + t[starts[s]].Text;
-            }
+            Batch b = Parse(sql, numericColumns);
             StringBuilder sb = new StringBuilder();
-            foreach (Tok x in all) sb.Append(x.Text);
+            foreach (Part p in b.Parts)
+                if (p.Kind == "stmt") sb.Append(sb.Length > 0 ? ";" : "").Append(b.Text(p.From, p.To));
             return sb.ToString();
         }
 
@@ -64,6 +72,34 @@ namespace SqlServerStandIn
                 if (p.Direction == ParameterDirection.Input || p.Direction == ParameterDirection.InputOutput)
                     args.Add("@" + p.ParameterName.TrimStart('@'));
             return Rewrite("select * from " + name + "(" + string.Join(", ", args) + ")");
+        }
+
+        /// <summary>Tokenizes, splits and rewrites a batch.</summary>
+        internal static Batch Parse(string sql, ICollection<string> numericColumns = null)
+        {
+            Batch b = new Batch();
+            b.All = Tokenize(sql);
+            b.T = new List<Tok>();
+            for (int i = 0; i < b.All.Count; i++)
+                if (b.All[i].Kind != K.Space) { b.All[i].Pos = i; b.T.Add(b.All[i]); }
+            List<Tok> t = b.T;
+            SetDepths(t);
+            RewriteWords(t);
+            if (numericColumns != null) RewriteEmptyNumbers(t, numericColumns);
+            Split(b);
+            foreach (Part p in b.Parts)
+            {
+                if (p.Kind != "stmt") continue;
+                if (t[p.From].Is("update")) RewriteUpdateFrom(t, p.From, p.To);
+                if (t[p.From].Is("insert") && !t[p.From + 1].Is("into")) t[p.From].Text += " into";
+                for (int i = p.From; i < p.To; i++)
+                {
+                    if (t[i].Is("select")) RewriteSelect(t, i, p.To);
+                    else if (t[i].Is("convert") && Next(t, i, "(")) RewriteConvert(t, i);
+                    else if (t[i].Is("cast") && Next(t, i, "(")) RewriteCast(t, i);
+                }
+            }
+            return b;
         }
 
         static List<Tok> Tokenize(string s)
@@ -90,7 +126,7 @@ namespace SqlServerStandIn
                     j = e < 0 ? s.Length : e + 2;
                     list.Add(new Tok(K.Space, " "));
                 }
-                else if (c == '\'' || (c == 'N' || c == 'n') && j < s.Length && s[j] == '\'')
+                else if (c == '\'' || (c == 'N' || c == 'n') && j < s.Length && s[j] == '\'' && (i == 0 || !char.IsLetterOrDigit(s[i - 1])))
                 {
                     int b = c == '\'' ? i : j;
                     j = b + 1;
@@ -147,7 +183,7 @@ namespace SqlServerStandIn
         static bool Next(List<Tok> t, int i, string sym) { return i + 1 < t.Count && t[i + 1].IsSym(sym); }
 
         /// <summary>The index of the parenthesis that closes the one at open.</summary>
-        static int Close(List<Tok> t, int open)
+        internal static int Close(List<Tok> t, int open)
         {
             for (int i = open + 1; i < t.Count; i++)
                 if (t[i].IsSym(")") && t[i].Depth == t[open].Depth) return i;
@@ -160,52 +196,83 @@ namespace SqlServerStandIn
             {
                 Tok x = t[i];
                 if (x.Is("dbo") && Next(t, i, ".")) { x.Text = ""; t[i + 1].Text = ""; }
-                else if (x.Kind == K.Var && x.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) x.Text = "lastval()";
+                else if (x.Kind == K.Var && x.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) { x.Kind = K.Word; x.Text = "lastval()"; }
                 else if (x.Is("rand") && Next(t, i, "(")) x.Text = "random";
                 else if ((x.Is("dateadd") || x.Is("datediff")) && Next(t, i, "(") && i + 2 < t.Count && t[i + 2].Kind == K.Word)
                     t[i + 2].Text = "'" + t[i + 2].Text + "'";
                 else if (x.Kind == K.Str && i > 0 && t[i - 1].Is("as"))
                     x.Text = "\"" + x.Text.Substring(1, x.Text.Length - 2).Replace("\"", "") + "\"";
-                else if (x.Is("declare") && i + 2 < t.Count && t[i + 1].Kind == K.Var) MapType(t[i + 2]);
             }
         }
 
-        static void MapType(Tok x)
+        static readonly HashSet<string> Comparisons = new HashSet<string> { "=", "!=", "<>", "<", ">", "<=", ">=" };
+
+        /// <summary>'' compared with (or ISNULL'd onto) a number column is 0, as SQL Server converts it.</summary>
+        static void RewriteEmptyNumbers(List<Tok> t, ICollection<string> numeric)
         {
-            string pg;
-            if (x.Kind == K.Word && TypeMap.TryGetValue(x.Text, out pg)) x.Text = pg;
+            HashSet<Tok> numberIsnulls = new HashSet<Tok>();   // the ")" of ISNULL(number column, '')
+            for (int i = 2; i < t.Count; i++)
+            {
+                if (t[i].Kind != K.Str || t[i].Text != "''") continue;
+                Tok before = t[i - 1], column = t[i - 2];
+                bool compared = before.Kind == K.Sym && Comparisons.Contains(before.Text);
+                int open = i >= 4 && t[i - 3].IsSym("(") ? i - 3 : i >= 6 && t[i - 3].IsSym(".") && t[i - 5].IsSym("(") ? i - 5 : -1;
+                bool isnull = before.IsSym(",") && column.Kind == K.Word && numeric.Contains(column.Text) && open > 0 && t[open - 1].Is("isnull");
+                if (isnull) numberIsnulls.Add(t[Close(t, open)]);
+                if (isnull || compared && (column.Kind == K.Word && numeric.Contains(column.Text) || numberIsnulls.Contains(column))
+                    || i + 2 < t.Count && t[i + 1].Kind == K.Sym && Comparisons.Contains(t[i + 1].Text) && t[i + 2].Kind == K.Word
+                       && numeric.Contains(t[i + 2].Text) && !(i + 3 < t.Count && t[i + 3].IsSym(".")))
+                    t[i].Text = "0";
+            }
         }
 
-        /// <summary>Where each statement of a batch starts (T-SQL needs no semicolons between them).</summary>
-        static List<int> StatementStarts(List<Tok> t)
+        internal static string MapType(string type)
         {
-            List<int> starts = new List<int>();
+            string pg;
+            return TypeMap.TryGetValue(type, out pg) ? pg : type;
+        }
+
+        /// <summary>Splits a batch into statements and IF/BEGIN/END/ELSE (T-SQL needs no semicolons between them).</summary>
+        static void Split(Batch b)
+        {
+            List<Tok> t = b.T;
             string kind = null;
             bool insertHasSource = false;
-            int caseDepth = 0;
+            int caseDepth = 0, start = -1;
+            Action<int> close = end => { if (start >= 0 && end > start) b.Parts.Add(new Part(kind == "if" ? "if" : "stmt", start, end)); start = -1; };
             for (int i = 0; i < t.Count; i++)
             {
                 Tok x = t[i];
-                if (x.IsSym(";")) { x.Text = ""; kind = null; continue; }
+                if (x.IsSym(";")) { x.Text = ""; close(i); kind = null; continue; }
+                if (x.Kind == K.Var && x.Text[1] != '@') b.Procedural = true;
                 if (x.Depth != 0 || x.Kind != K.Word) continue;
-                if (x.Is("case")) caseDepth++;
-                else if (x.Is("end") && caseDepth > 0) { caseDepth--; continue; }
+                if (x.Is("case")) { caseDepth++; continue; }
+                if (x.Is("end") && caseDepth > 0) { caseDepth--; continue; }
+                if (x.Is("begin") && !(i + 1 < t.Count && (t[i + 1].Is("tran") || t[i + 1].Is("transaction"))) || x.Is("end") || x.Is("else"))
+                {
+                    close(i);
+                    b.Parts.Add(new Part(x.Text.ToLowerInvariant(), i, i + 1));
+                    b.Procedural = true;
+                    kind = null;
+                    continue;
+                }
                 Tok prev = i > 0 ? t[i - 1] : null;
-                bool begins = kind == null
+                bool begins = kind == null || x.Is("if")
                     || StatementWords.Contains(x.Text) && !(x.Is("delete") && prev != null && prev.Is("on"))
                     || x.Is("set") && i + 1 < t.Count && t[i + 1].Kind == K.Var
                     || x.Is("select") && !(prev != null && (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect"))
                         || kind == "insert" && !insertHasSource);
                 if (begins)
                 {
-                    starts.Add(i);
+                    close(i);
+                    start = x.Is("if") ? i + 1 : i;
                     kind = x.Text.ToLowerInvariant();
+                    if (kind == "if" || kind == "exec" || kind == "execute" || kind == "declare") b.Procedural = true;
                     insertHasSource = false;
                 }
                 else if (kind == "insert" && (x.Is("values") || x.Is("select"))) insertHasSource = true;
             }
-            if (starts.Count == 0) starts.Add(0);
-            return starts;
+            close(t.Count);
         }
 
         /// <summary>TOP n becomes LIMIT n; alias = expr items become expr AS alias.</summary>
@@ -214,7 +281,7 @@ namespace SqlServerStandIn
             int d = t[sel].Depth;
             int i = sel + 1;
             if (i < stmtEnd && (t[i].Is("distinct") || t[i].Is("all"))) i++;
-            if (i < stmtEnd && t[i].Is("top"))
+            if (i + 1 < stmtEnd && t[i].Is("top"))
             {
                 string limit;
                 int top = i;
@@ -251,6 +318,46 @@ namespace SqlServerStandIn
             }
         }
 
+        /// <summary>
+        /// UPDATE t SET ... FROM t a, b WHERE ... becomes UPDATE t AS a SET ... FROM b WHERE ...;
+        /// with FROM t a LEFT JOIN b ON c, each SET value is read from (SELECT value FROM LEFT JOIN b ON c).
+        /// </summary>
+        static void RewriteUpdateFrom(List<Tok> t, int upd, int end)
+        {
+            int set = -1, from = -1, where = end;
+            for (int k = upd + 1; k < end; k++)
+            {
+                if (t[k].Depth != t[upd].Depth) continue;
+                if (set < 0 && t[k].Is("set")) set = k;
+                else if (set > 0 && from < 0 && t[k].Is("from")) from = k;
+                else if (from > 0 && t[k].Is("where")) { where = k; break; }
+            }
+            if (set < 0 || from < 0 || !t[from + 1].Is(t[upd + 1].Text) || t[from + 2].Kind != K.Word) return;
+            int a = from + 2;
+            string alias = t[a].Is("as") ? t[++a].Text : t[a].Text;
+            t[upd + 1].Text += " AS " + alias;
+            for (int k = set + 1; k < from; k++)      // SET targets take no alias in PostgreSQL
+                if ((k == set + 1 || t[k - 1].IsSym(",") && t[k - 1].Depth == t[set].Depth) && Next(t, k, ".")) { t[k].Text = ""; t[k + 1].Text = ""; }
+            if (t[a + 1].IsSym(","))
+            {
+                for (int k = from + 1; k <= a + 1; k++) t[k].Text = "";
+                return;
+            }
+            if (!(t[a + 1].Is("left") || t[a + 1].Is("join") || t[a + 1].Is("inner"))) return;
+            string joins = Join(t, a + 1, where);
+            for (int k = from; k < where; k++) t[k].Text = "";
+            int item = set + 1;
+            for (int k = set + 1; k <= from; k++)
+            {
+                if (k < from && !(t[k].IsSym(",") && t[k].Depth == t[set].Depth)) continue;
+                int eq = item;
+                while (!t[eq].IsSym("=")) eq++;
+                t[eq + 1].Text = "(SELECT " + t[eq + 1].Text;
+                t[k - 1].Text += " FROM (SELECT 1) AS stand_in_one " + joins + " LIMIT 1)";
+                item = k + 1;
+            }
+        }
+
         /// <summary>CONVERT(type, x[, style]) as a CAST, or as tsql_style() where a style formats a date.</summary>
         static void RewriteConvert(List<Tok> t, int conv)
         {
@@ -259,14 +366,14 @@ namespace SqlServerStandIn
             for (int k = open + 1; k < close; k++)
                 if (t[k].Depth == d && t[k].IsSym(",")) { if (comma1 < 0) comma1 = k; else if (comma2 < 0) comma2 = k; }
             if (comma1 < 0) return;
-            MapType(t[open + 1]);
+            t[open + 1].Text = MapType(t[open + 1].Text);
             string type = Join(t, open + 1, comma1);
             string baseType = t[open + 1].Text.ToLowerInvariant();
             bool chars = baseType == "varchar" || baseType == "char" || baseType == "text";
+            string len = comma1 > open + 2 && t[open + 2].IsSym("(") ? t[open + 3].Text : null;
             for (int k = open + 1; k <= comma1; k++) t[k].Text = "";
             if (comma2 > 0 && chars)
             {
-                string len = comma1 > open + 2 && t[open + 2].IsSym("(") ? t[open + 3].Text : null;
                 t[conv].Text = len != null ? "left(tsql_style" : "tsql_style";
                 if (len != null) t[close].Text = "), " + len + ")";
                 return;
@@ -280,10 +387,10 @@ namespace SqlServerStandIn
         {
             int close = Close(t, cast + 1);
             for (int k = cast + 2; k < close; k++)
-                if (t[k].Is("as") && t[k].Depth == t[cast + 1].Depth + 1) { MapType(t[k + 1]); return; }
+                if (t[k].Is("as") && t[k].Depth == t[cast + 1].Depth + 1) { t[k + 1].Text = MapType(t[k + 1].Text); return; }
         }
 
-        static string Join(List<Tok> t, int from, int to)
+        internal static string Join(List<Tok> t, int from, int to)
         {
             StringBuilder sb = new StringBuilder();
             for (int k = from; k < to; k++) sb.Append(k > from ? " " : "").Append(t[k].Text);
