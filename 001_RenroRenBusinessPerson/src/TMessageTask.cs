@@ -1,6 +1,5 @@
 using System;
 using CommonBasic.Common;
-using CommonBasic.Platform;
 using CommonBasic.Data;
 using System.Data;
 using System.Web.UI.WebControls;

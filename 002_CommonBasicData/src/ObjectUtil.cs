@@ -41,12 +41,12 @@ namespace CommonBasic.Data
             TableName = "Table";
             sb.Append("<"+TableName);
 			FieldMapDbCol fldTmp = null;
-			for(int ix=0;ix<oArrList.Count-1;ix++)
+			for(int ix=0;ix<oArrList.Count;ix++)
 			{
 				//获得其中一个配置属性
 				fldTmp=(FieldMapDbCol)oArrList[ix];
 				//获得这一属性对应的配置性的获得的值
-				string fldValue=oType.GetField(fldTmp.FieldName).GetValue(ObjInput).ToString();
+				string fldValue=Convert.ToString(oType.GetField(fldTmp.FieldName).GetValue(ObjInput));
 				sb.Append(" "+fldTmp.DbColName+"=\""+fldValue+"\" ");
 			}
             sb.Append("/>");

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using CommonBasic.Common;
+using CommonBasic.File;
+
+namespace CommonBasic.Data
+{
+	/// <summary>
+	/// 实体的自动存取：执行Entity生成的带参数SQL
+	/// </summary>
+	public class DbAutoUtil : DbBaseUtil
+	{
+		private static readonly Dictionary<string, DataColumnCollection> tableColumns = new Dictionary<string, DataColumnCollection>(StringComparer.OrdinalIgnoreCase);
+
+		/// <summary>
+		/// 按对象的标识字段修改记录（即Entity.Update）
+		/// </summary>
+		public static int UpdateFromObj(object entity)
+		{
+			return ((Entity)entity).Update();
+		}
+
+		/// <summary>
+		/// 执行带参数@p0、@p1…的SQL
+		/// </summary>
+		/// <returns>scalar时为第一行第一列，否则为影响行数；出错时为null</returns>
+		internal static object ExecuteSQL(string sql, IList<object> values, bool scalar)
+		{
+			if (DbBaseUtil.IsDevelopModal == "1")
+				FileLog.WriteLog("开发调试SQL：", sql);
+			try
+			{
+				using (IDbConnection cnn = GetConnection(""))
+				using (IDbCommand cmd = GetCommand(sql, cnn))
+				{
+					for (int i = 0; i < values.Count; i++)
+					{
+						IDbDataParameter p = cmd.CreateParameter();
+						p.ParameterName = "@p" + i;
+						p.Value = values[i];
+						cmd.Parameters.Add(p);
+					}
+					cnn.Open();
+					return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
+				}
+			}
+			catch (Exception e)
+			{
+				FileLog.WriteLog("数据库操作错误", sql, e.Message);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// 表中某列的类型（读取一次表结构）
+		/// </summary>
+		internal static Type ColumnType(string table, string column)
+		{
+			DataColumnCollection columns;
+			lock (tableColumns)
+			{
+				if (!tableColumns.TryGetValue(table, out columns))
+				{
+					DataSet ds = DbUniversalUtil.ExecuteDataSet("select * from " + table + " where 1=0");
+					if (ds == null) return null;
+					columns = ds.Tables[0].Columns;
+					tableColumns[table] = columns;
+				}
+			}
+			return columns.Contains(column) ? columns[column].DataType : null;
+		}
+	}
+}
