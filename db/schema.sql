@@ -694,3 +694,15 @@ CREATE TABLE IF NOT EXISTS faxinfo.MailTask (
   SendTimes int, SenderName citext, ReceiveMail citext, MtkUsableSource citext
 );
 CREATE OR REPLACE VIEW MailTask AS SELECT * FROM faxinfo.MailTask;
+-- the fax queue of the FaxInfo database, read by the sending service outside this project
+CREATE TABLE IF NOT EXISTS faxinfo.FaxTask (
+  TaskID serial PRIMARY KEY,
+  TargetName citext, TargetFax citext, FaxFile citext, LocalCode citext, StatusFile citext, SysState citext,
+  CreatorID int, CreatorName citext, CreateTime timestamp, ContactID int, SendSource citext
+);
+-- the mailboxes the sending service sends from (TSourceEmail)
+CREATE TABLE IF NOT EXISTS SourceEmail (MailID citext PRIMARY KEY, SysState citext);
+-- the operation log (TOperationLog)
+CREATE TABLE IF NOT EXISTS OperationLog (
+  OplID serial PRIMARY KEY, OplType citext, OplDescription citext, OplSql text, OplUserID int, OplCreateTime timestamp
+);

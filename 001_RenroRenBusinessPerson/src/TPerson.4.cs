@@ -2,13 +2,9 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
-using CommonBasic.Business;
 using CommonBasic.Data;
 using CommonBasic.Common;
 using RenroRen.Business.SYS;
-using RenroRen.Business.Exhibition;
-using CommonBasic.Tools;
-using RenroRen.Business.WorkBench;
 namespace RenroRen.Business.Person
 {
     /// <summary>
@@ -16,15 +12,6 @@ namespace RenroRen.Business.Person
     /// </summary>
     public partial class TPerson : Entity
     {
-        /// <summary>
-        /// 将文本值中的单引号转义后用于SQL字符串常量
-        /// </summary>
-        /// <param name="value">文本值</param>
-        /// <returns>转义后的文本</returns>
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         /// <summary>
         /// 将文本值转为SQL字符串常量
         /// </summary>

@@ -26,20 +26,20 @@ namespace RenroRen.Business.Person
                 {
                     if (FieldName == "PsnComTradeKey1")
                     {
-                        sbWhere.Append(" PsnComTradeKey1 ='" + ToSqlText(keys[i]) + "' or " + "PsnComTradeKey2='" + ToSqlText(keys[i]) + "' ");
+                        sbWhere.Append(" PsnComTradeKey1 ='" + EscapeSqlText(keys[i]) + "' or " + "PsnComTradeKey2='" + EscapeSqlText(keys[i]) + "' ");
                     }
                     else
-                        sbWhere.Append(FieldName + "='" + ToSqlText(keys[i]) + "' ");
+                        sbWhere.Append(FieldName + "='" + EscapeSqlText(keys[i]) + "' ");
                 }
                 else
                 {
                     //判断是否选了客户类型，客户类型要特殊处理
                     if (FieldName == "PsnComTradeKey1")
                     {
-                        sbWhere.Append(" PsnComTradeKey1 like '%" + ToSqlText(keys[i]) + "%' or " + "PsnComTradeKey2 like '%" + ToSqlText(keys[i]) + "%' ");
+                        sbWhere.Append(" PsnComTradeKey1 like '%" + EscapeSqlText(keys[i]) + "%' or " + "PsnComTradeKey2 like '%" + EscapeSqlText(keys[i]) + "%' ");
                     }
                     else
-                        sbWhere.Append(" PsnComName like '%" + ToSqlText(keys[i]) + "%' ");
+                        sbWhere.Append(" PsnComName like '%" + EscapeSqlText(keys[i]) + "%' ");
                 }
             }
             sbWhere.Append(")");
@@ -110,7 +110,7 @@ namespace RenroRen.Business.Person
                 strSQL.Append(" and PlkOwnerID=" + StfID);
 
             if (!String.IsNullOrEmpty(LinkLabel))
-                strSQL.Append(" and ';'+PlkLabel+';' like '%;" + ToSqlText(LinkLabel) + ";%'");
+                strSQL.Append(" and ';'+PlkLabel+';' like '%;" + EscapeSqlText(LinkLabel) + ";%'");
 
             SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + UserType + "'");
             SqlHelper.ExecuteSQL(strSQL.ToString());
@@ -366,9 +366,9 @@ namespace RenroRen.Business.Person
             }
             StringBuilder strSQL = new StringBuilder();
             strSQL.Append("select * from person d where 1=1");
-            strSQL.Append(" and PsnEmail='" + ToSqlText(PsnEmail) + "' and PsnLoginPwd='" + ToSqlText(PsnLoginPwd) + "'");
+            strSQL.Append(" and PsnEmail='" + EscapeSqlText(PsnEmail) + "' and PsnLoginPwd='" + EscapeSqlText(PsnLoginPwd) + "'");
             strSQL.Append(" and exists(select * from personjoin a,company b,actor c where c.Atrcode=a.actorcode");
-            strSQL.Append(" and b.comid=c.comID and  a.comid=b.comid and a.psnid=d.psnid and c.Exhicode='" + ToSqlText(StrExhiCode) + "')");
+            strSQL.Append(" and b.comid=c.comID and  a.comid=b.comid and a.psnid=d.psnid and c.Exhicode='" + EscapeSqlText(StrExhiCode) + "')");
             DataSet ds = SqlHelper.ExecuteDataset(strSQL.ToString());
             if (ds.Tables[0].Rows.Count == 1)
             {
@@ -462,13 +462,6 @@ namespace RenroRen.Business.Person
             strSQL.Append(" update Person set PsnExhIDs=@ExhiCode where PsnID=" + strPsnID);
             SqlHelper.ExecuteSQL(strSQL.ToString());
             return true;
-        }
-        ///<summary>
-        ///转义SQL字符串中的单引号
-        ///</summary>
-        private static string ToSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
         #endregion
     }

@@ -10,7 +10,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text.RegularExpressions;
-using CommonBasic.Platform;
 using CommonBasic.Common;
 using CommonBasic.Data;
 using RenroRen.Business.Common;

@@ -6,7 +6,7 @@ namespace RenroRen.Business.Person
     /// <summary>
     /// 人员信息类
     /// </summary>
-    public class TPerson : CommonBasic.Common.Entity
+    public partial class TPerson : CommonBasic.Common.Entity
     {
         public string PsnID;
         public string PsnName;

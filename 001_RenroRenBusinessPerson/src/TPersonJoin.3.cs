@@ -11,61 +11,8 @@ namespace RenroRen.Business.Person
 	/// <summary>
 	/// TPersonJoin 的摘要说明。
 	/// </summary>
-	public class TPersonJoin:Entity
+	public partial class TPersonJoin:Entity
 	{
-		public string PsjID;          //参观商档案ID
-		public string PsnID;          //对应参观商个人档案ID
-		public string PsjName;        //姓名
-		public string PsjFirstEName;  //英文名
-		public string PsjLastEName;   //英文姓
-		public string PsjComName;     //公司名称
-		public string PsjComEName;    //公司英文名称
-		public string PsjTrade;       //行业类别
-		public string PsjLevel;       //级别
-		public string PsjType;        //联系人类型
-		public string PsjContinent;   //洲
-		public string PsjCountry;     //国籍
-		public string PsjArea;        //地区
-		public string PsjProvince;    //省份(州)
-		public string PsjCity;        //城市
-		public string PsjEmail;       //EMail
-		public string PsjEmail1;      //E-mail1
-		public string PsjAddress;     //地址
-		public string PsjEAddress;    //英文地址
-		public string PsjMobile;      //手机
-		public string PsjMobile1;     //手机1
-		public string PsjTel;         //电话
-		public string PsjTel1;        //电话1
-		public string PsjTel2;        //电话2
-		public string PsjFax;         //传真
-		public string PsjFax1;        //传真1
-		public string PsjFax2;        //传真2
-		public string PsjJoinType;    //参观类别:现场观众,会场买家,预登记
-		public string PsjZipCode;     //邮编
-		public string PsjRank;        //职务
-		public string PsjERank;       //英文职务
-		public string PsjDept;        //所在部门
-		public string PsjEDept;       //英文部门
-		public string PsjUnifyRank;   //统计职务
-		public string PsjUnifyDept;   //统计部门
-		public string PsjRemark;      //备注
-		public string PsjExtField1;   //扩展字段1   多选
-		public string PsjExtField2;   //扩展字段2   单选
-		public string PsjQuality;     //信息质量：不详，低，中，高，非常高
-		public string PsjSource;      //信息来源
-		public string PsjPreExhID;    //所属展会
-		public string PsjVisibility;  //可见性限制
-		public string PsjVisitorCard; //预登记编码
-		public string PsjSysState;    //系统状态：正常，删除，纠错
-		public string PsjCreateTime;  //建档时间
-		public string ComID;          //对应公司档案ID
-		public string PsjQQ;          //QQ
-		public string PsjMsn;         //MSN
-		public string PsjOtherLinkInfo;//其他联系方式
-		public string IsAutoFax;          //自动传真
-		public string PsjEAddress2;      //联系人其他地址
-        public string PsjEAddress3;      //联系人其他地址
-        public string PsjEAddress4;      //联系人其他地址
 
 		/// <summary>
 		/// 查询参观商
@@ -93,7 +40,7 @@ namespace RenroRen.Business.Person
 					if (objPsnJoin.PsjVisibility == "0")
 						s.Append(" and isnull(PsjVisibility,'') = '' ");
 					else
-						s.Append(" and isnull(PsjVisibility,'') like '%;"+EscapeSql(objPsnJoin.PsjVisibility)+";%' ");
+						s.Append(" and isnull(PsjVisibility,'') like '%;"+EscapeSqlValue(objPsnJoin.PsjVisibility)+";%' ");
 				}
 			}
 			// For most text criteria, "空白" selects rows where the combined fields are empty after
@@ -111,9 +58,9 @@ namespace RenroRen.Business.Person
 						break;
 					default:
 						if (Exact == "1")
-							s.Append(" and (PsjName='"+EscapeSql(objPsnJoin.PsjName)+"' or upper(replace(isnull(PsjFirstEName,''),' ',' ')) + upper(replace(isnull(PsjLastEName,''),' ',''))  ='"+EscapeSql(objPsnJoin.PsjName.Replace(" ","").ToUpper())+"')");
+							s.Append(" and (PsjName='"+EscapeSqlValue(objPsnJoin.PsjName)+"' or upper(replace(isnull(PsjFirstEName,''),' ',' ')) + upper(replace(isnull(PsjLastEName,''),' ',''))  ='"+EscapeSqlValue(objPsnJoin.PsjName.Replace(" ","").ToUpper())+"')");
 						else
-							s.Append(" and (PsjName like '%"+EscapeSql(objPsnJoin.PsjName)+"%' or upper(replace(isnull(PsjFirstEName,''),' ',' ')) + upper(replace(isnull(PsjLastEName,''),' ',''))  like '%"+EscapeSql(objPsnJoin.PsjName.Replace(" ","").ToUpper())+"%')");
+							s.Append(" and (PsjName like '%"+EscapeSqlValue(objPsnJoin.PsjName)+"%' or upper(replace(isnull(PsjFirstEName,''),' ',' ')) + upper(replace(isnull(PsjLastEName,''),' ',''))  like '%"+EscapeSqlValue(objPsnJoin.PsjName.Replace(" ","").ToUpper())+"%')");
 						break;
 				}
 			}
@@ -148,15 +95,15 @@ namespace RenroRen.Business.Person
 					string sStart=objPsnJoin.PsjVisitorCard.Substring(3, loc-3);
 					string sEnd =objPsnJoin.PsjVisitorCard.Substring(loc+4);
 					string sL3=objPsnJoin.PsjVisitorCard.Substring(0, 3);
-					s.Append(" and left(isnull(PsjVisitorCard,''),3) = '" +EscapeSql(sL3) + "' ");
+					s.Append(" and left(isnull(PsjVisitorCard,''),3) = '" +EscapeSqlValue(sL3) + "' ");
 					// Stored cards shorter than three characters compare as 0. The numeric tail is
 					// converted to int on the server, so a non-numeric tail fails the whole
 					// insert.
-					s.Append(" and Convert(int,(case when len(isnull(PsjVisitorCard,''))<3 then '0' else Right(PsjVisitorCard,len(isnull(PsjVisitorCard,''))-3) end))>='" + EscapeSql(sStart) + "'");
-					s.Append(" and Convert(int,(case when len(isnull(PsjVisitorCard,''))<3 then '0' else Right(PsjVisitorCard,len(isnull(PsjVisitorCard,''))-3) end))<='" + EscapeSql(sEnd) + "'");
+					s.Append(" and Convert(int,(case when len(isnull(PsjVisitorCard,''))<3 then '0' else Right(PsjVisitorCard,len(isnull(PsjVisitorCard,''))-3) end))>='" + EscapeSqlValue(sStart) + "'");
+					s.Append(" and Convert(int,(case when len(isnull(PsjVisitorCard,''))<3 then '0' else Right(PsjVisitorCard,len(isnull(PsjVisitorCard,''))-3) end))<='" + EscapeSqlValue(sEnd) + "'");
 				}
 				else
-					s.Append(" and isnull(PsjVisitorCard,'') like '%"+EscapeSql(objPsnJoin.PsjVisitorCard)+"%' ");
+					s.Append(" and isnull(PsjVisitorCard,'') like '%"+EscapeSqlValue(objPsnJoin.PsjVisitorCard)+"%' ");
 			}
 			if (objPsnJoin.PsjDept != "")
 			{
@@ -193,14 +140,14 @@ namespace RenroRen.Business.Person
 				if (objPsnJoin.PsjUnifyRank == "空白")
 					s.Append(" and isnull(PsjUnifyRank,'')='' ");
 				else
-					s.Append(" and PsjUnifyRank='"+EscapeSql(objPsnJoin.PsjUnifyRank)+"'");
+					s.Append(" and PsjUnifyRank='"+EscapeSqlValue(objPsnJoin.PsjUnifyRank)+"'");
 			}
 			if (objPsnJoin.PsjUnifyDept != "")
 			{
 				if (objPsnJoin.PsjUnifyDept == "空白")
 					s.Append(" and isnull(PsjUnifyDept,'')='' ");
 				else
-					s.Append(" and PsjUnifyDept='"+EscapeSql(objPsnJoin.PsjUnifyDept)+"' ");
+					s.Append(" and PsjUnifyDept='"+EscapeSqlValue(objPsnJoin.PsjUnifyDept)+"' ");
 			}
 			if (objPsnJoin.PsjTel != "")
 			{
@@ -339,7 +286,7 @@ namespace RenroRen.Business.Person
             }
 			if (objPsnJoin.PsjJoinType != "")
 			{
-				s.Append(" and PsjJoinType='"+EscapeSql(objPsnJoin.PsjJoinType)+"'");
+				s.Append(" and PsjJoinType='"+EscapeSqlValue(objPsnJoin.PsjJoinType)+"'");
 			}
 			if (objPsnJoin.PsjArea != "")
 			{
@@ -385,9 +332,9 @@ namespace RenroRen.Business.Person
 				else
 				{
 					if (Exact == "1")
-						s.Append(" and PsjType='"+EscapeSql(objPsnJoin.PsjType)+"' ");
+						s.Append(" and PsjType='"+EscapeSqlValue(objPsnJoin.PsjType)+"' ");
 					else
-						s.Append(" and PsjType='"+EscapeSql(objPsnJoin.PsjType)+"' ");
+						s.Append(" and PsjType='"+EscapeSqlValue(objPsnJoin.PsjType)+"' ");
 				} 
 			}
 			if (objPsnJoin.PsjTrade != "")
@@ -400,9 +347,9 @@ namespace RenroRen.Business.Person
 			if (objPsnJoin.PsjLevel != "")
 			{
 				if (Exact == "1")
-					s.Append(" and PsjLevel='"+EscapeSql(objPsnJoin.PsjLevel)+"' ");
+					s.Append(" and PsjLevel='"+EscapeSqlValue(objPsnJoin.PsjLevel)+"' ");
 				else
-					s.Append(" and PsjLevel='"+EscapeSql(objPsnJoin.PsjLevel)+"'");
+					s.Append(" and PsjLevel='"+EscapeSqlValue(objPsnJoin.PsjLevel)+"'");
 			}
 			if (objPsnJoin.PsjExtField2 != "")
 			{
@@ -447,9 +394,9 @@ namespace RenroRen.Business.Person
 				else
 				{
 					if (Exact == "1")
-						s.Append(" and PsjSource='"+EscapeSql(objPsnJoin.PsjSource)+"' ");
+						s.Append(" and PsjSource='"+EscapeSqlValue(objPsnJoin.PsjSource)+"' ");
 					else
-						s.Append(" and (PsjSource='"+EscapeSql(objPsnJoin.PsjSource)+"') ");
+						s.Append(" and (PsjSource='"+EscapeSqlValue(objPsnJoin.PsjSource)+"') ");
 				}
 			}
 			if (objPsnJoin.PsjQuality != "")
@@ -457,7 +404,7 @@ namespace RenroRen.Business.Person
 				if (objPsnJoin.PsjQuality == "空白")
 					s.Append(" and isnull(PsjQuality,'')='' ");
 				else
-					s.Append(" and PsjQuality='"+EscapeSql(objPsnJoin.PsjQuality)+"'");					
+					s.Append(" and PsjQuality='"+EscapeSqlValue(objPsnJoin.PsjQuality)+"'");					
 			}
 			if (oExhi != "")
 			{
@@ -491,8 +438,8 @@ namespace RenroRen.Business.Person
 			{
 				string ExhiIDSearchString = ExhiParser(CurrentExhiID);
 					query.Append(" select distinct 'v','")
-						.Append(EscapeSql(UserType)).Append("','")
-						.Append(EscapeSql(UserID))
+						.Append(EscapeSqlValue(UserType)).Append("','")
+						.Append(EscapeSqlValue(UserID))
 						.Append("',PsnID")
 						.Append(" from PersonJoin where PsjSysState!='删除'")
 						.Append(s.ToString());
@@ -510,8 +457,8 @@ namespace RenroRen.Business.Person
 			else
 			{
 				query.Append(" select distinct 'v','")
-					.Append(EscapeSql(UserType)).Append("','")
-					.Append(EscapeSql(UserID))
+					.Append(EscapeSqlValue(UserType)).Append("','")
+					.Append(EscapeSqlValue(UserID))
 					.Append("',PsnID");
 				// This branch always limits to on-site visitors. When DataType is also set, the
 				// pre-registered condition below conflicts with it and no rows can match.
@@ -528,7 +475,7 @@ namespace RenroRen.Business.Person
 			// The user's previous visitor results are cleared first so the insert below replaces
 			// them rather than adding to them. The company list is then rebuilt from the new
 			// visitor rows.
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID='"+EscapeSql(UserID)+"' and SrtUserType='"+EscapeSql(UserType)+"'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='"+EscapeSqlValue(UserType)+"'");
 
 			SqlHelper.ExecuteSQL(query.ToString());
 
@@ -554,20 +501,20 @@ namespace RenroRen.Business.Person
 		/// </summary>
 		public static void AddPersonComToSearchTable(string UserType,string UserID)
 		{
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='c' and SrtUserID='"+EscapeSql(UserID)+"' and SrtUserType='u'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='c' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='u'");
 			//检索公司档案
 			StringBuilder query = new StringBuilder();
 			query.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-			query.Append(" select distinct 'c','u','"+EscapeSql(UserID)+"',ComID ");
+			query.Append(" select distinct 'c','u','"+EscapeSqlValue(UserID)+"',ComID ");
 			query.Append(" from PersonJoin where PsnID in ( ");
-			query.Append(" select SrtSourceID from SearchTable where SrtUserID='"+EscapeSql(UserID)+"'");
-			query.Append(" and SrtSource='v' and SrtUserType='"+EscapeSql(UserType)+"')");
+			query.Append(" select SrtSourceID from SearchTable where SrtUserID='"+EscapeSqlValue(UserID)+"'");
+			query.Append(" and SrtSource='v' and SrtUserType='"+EscapeSqlValue(UserType)+"')");
 			SqlHelper.ExecuteSQL(query.ToString());
 
 			// The insert above can add companies of any state, so this prune keeps only companies
 			// whose ComSysState is normal.
 			query = new StringBuilder();
-			query.Append("delete from SearchTable where SrtSource='c' and SrtUserID='"+EscapeSql(UserID)+"' and SrtUserType='"+EscapeSql(UserType)+"'");
+			query.Append("delete from SearchTable where SrtSource='c' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='"+EscapeSqlValue(UserType)+"'");
 			query.Append(" and not exists(select ComID from Company c where c.ComID= SearchTable.SrtSourceID and c.ComSysState='正常')");
 			SqlHelper.ExecuteSQL(query.ToString());
 
@@ -577,7 +524,7 @@ namespace RenroRen.Business.Person
 		public static DataSet GetSearchDataSet(string UserID,string UserType,string CurrentExhiID,string Currview)
 		{
 			StringBuilder s = new StringBuilder();
-			s.Append("delete from SearchTable where SrtSource='v' and SrtUserID='"+EscapeSql(UserID)+"' and SrtUserType='"+EscapeSql(UserType)+"'");
+			s.Append("delete from SearchTable where SrtSource='v' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='"+EscapeSqlValue(UserType)+"'");
 			s.Append(" and not exists(select PsnID from PersonJoin p where p.PsnID= SearchTable.SrtSourceID and p.PsjSysState!='删除')");
 			SqlHelper.ExecuteSQL(s.ToString());
 
@@ -703,19 +650,12 @@ namespace RenroRen.Business.Person
 		{
 			string sSql = "";
 			if (Exact=="1")
-				sSql = Field + " ='"+EscapeSql(FieldValue)+"'";
+				sSql = Field + " ='"+EscapeSqlValue(FieldValue)+"'";
 			else
-				sSql = Field + " like '%"+EscapeSql(FieldValue)+"%'";
+				sSql = Field + " like '%"+EscapeSqlValue(FieldValue)+"%'";
 			return sSql;
 		}
 
-		/// <summary>
-		/// Doubles single quotes for use inside SQL string literals. Null passes through unchanged.
-		/// </summary>
-		private static string EscapeSql(string value)
-		{
-			return value == null ? null : value.Replace("'", "''");
-		}
 
 		/// <summary>
 		/// Turns "a,'b',c" into "'a','b','c'". Items that already carry surrounding quotes are
@@ -729,7 +669,7 @@ namespace RenroRen.Business.Person
 				string item = items[i].Trim();
 				if (item.Length >= 2 && item.StartsWith("'") && item.EndsWith("'"))
 					item = item.Substring(1, item.Length - 2).Replace("''", "'");
-				items[i] = "'" + EscapeSql(item) + "'";
+				items[i] = "'" + EscapeSqlValue(item) + "'";
 			}
 			return string.Join(",", items);
 		}

@@ -8,82 +8,8 @@ using CommonBasic.Common;
 
 namespace RenroRen.Business.Person
 {
-    public class TPersonJoin : Entity
+    public partial class TPersonJoin : Entity
     {
-        public string PsjID;//            varchar(50)  NOT NULL 入场观众ID（主键）
-        public string PsnID;//            varchar(50)  NOT NULL 观众ID（外键）
-        public string PsjName;//          varchar(20)  NOT NULL 姓名（冗余，默认同CRMPerson.Cpsn_Name）
-        public string PsjFirstEName;//    varchar(50)      NULL 英文名
-        public string PsjLastEName;//     varchar(50)      NULL 英文姓
-        public string PsjGender;//        varchar(6)       NULL 性别
-        public string PsjComName;//       varchar(50)      NULL 公司中文名
-        public string PsjComEName;//      varchar(200)     NULL 公司英文名
-        public string PsjTrade;//         varchar(50)      NULL 行业
-        public string PsjLevel;//         varchar(50)      NULL 观众级别
-        public string PsjType;//          varchar(2)       NULL 观众类型（外贸企业/生产企业/生产企业自营出口企业/个体户）
-        public string PsjCountryCode;//   varchar(2)       NULL 国籍（区域码）
-        public string PsjCityCode;//      varchar(6)       NULL 城市（区域码）
-        public string PsjContinent;//     varchar(50)      NULL 洲别
-        public string PsjCountry;//       varchar(50)      NULL 国家
-        public string PsjArea;//          varchar(50)      NULL 地区 
-        public string PsjProvince;//      varchar(50)      NULL  省份
-        public string PsjCity;//          varchar(50)      NULL 城市
-        public string PsjDistrict;//      varchar(50)      NULL 区县 
-        public string PsjWebUrl;//        varchar(50)      NULL 站点
-        public string PsjEmail;//         varchar(80)      NULL 电邮1
-        public string PsjEmail1;//        varchar(80)      NULL 电邮2
-        public string PsjAddress;//       varchar(250)     NULL 地址（必填项，用于“办理入场证”页面验证）
-        public string PsjEAddress;//      varchar(200)     NULL 地址(英文)
-        public string PsjMobile;//        varchar(50)      NULL 手机1
-        public string PsjMobile1;//       varchar(50)      NULL 手机2
-        public string PsjTel;//           varchar(50)      NULL 电话1
-        public string PsjTel1;//          varchar(50)      NULL 电话2
-        public string PsjTel2;//          varchar(50)      NULL 电话3
-        public string PsjFax;//           varchar(50)      NULL 传真1
-        public string PsjFax1;//          varchar(50)      NULL 传真2
-        public string PsjFax2;//          varchar(50)      NULL 传真3
-        public string PsjJoinType;//      varchar(2)       NULL 入场类型
-        public string PsjZipCode;//       varchar(50)      NULL 邮编
-        public string PsjRank;
-        public string PsjERank;
-        public string PsjDept;
-        public string PsjEDept;
-        public string PsjUnifyRank;
-        public string PsjUnifyDept;
-        public string PsjIDCard;
-        public string PsjRemark;//        varchar(255)     NULL 备注
-        public string PsjExtField1;//     varchar(30)      NULL 其他1
-        public string PsjExtField2;//     varchar(30)      NULL 其他2
-        public string CreatorID;//        varchar(50)      NULL 
-        public string ModifierID;//       varchar(50)      NULL 
-        public string DeleterID;//        varchar(50)      NULL 
-        public string PsjGroup;//         varchar(12)      NULL 参团名称
-        public string PsjQuality;//       varchar(20)      NULL 素质
-        public string PsjSource;//        varchar(20)      NULL 来访渠道(记录观众来自哪个渠道)
-        public string PsjPreExhID;//      varchar(50)      NULL 展会ID，用于邀请函办理人场证统计
-        public string PsjRestDay;//       varchar(20)      NULL 预约开始分组
-        public string PsjRestTime;//      varchar(20)      NULL 预约分组具体时间段
-        public string PsjVisibility;//    varchar(20)      NULL 限制开放控制（用于标记个人、公司是否向第三方开放）
-        public string PsjVisitorCard;//   varchar(20)      NULL 入场证种类
-        public string PsjAnswer;//        varchar(255)     NULL 调查表情况
-        public string PsjComTradeKey1;//  varchar(500)     NULL 公司主营产品值1
-        public string PsjComTradeKey2;//  varchar(500)     NULL 公司主营产品值2
-        public string PsjComNameKey;
-        public string PsjComCityKey;
-        public string PsjComModelKey;
-        public string PsjSysState;
-        public string PsjCreateTime;//    smalldatetime       NULL 创建时间
-        public string PsjIfTreatKey;
-        public string PsjIfTreatRepeat;
-        public string PsjIfTreatCom;
-        public string ComID;//            varchar(50)      NULL 展商ID
-        public string AtrID;//            varchar(50)      NULL 观众类型ID（主键）
-        public string PsjVoucherID;//     varchar(50)      NULL 入场观众凭证ID
-        public string PsjVoucherType;//   varchar(2)       NULL 入场观众凭证类型：4-协会，6-代办机构,1-政府
-        public string PsjFlag;// varchar(10)
-        public string PsjEAddress2;
-        public string PsjEAddress3;
-        public string PsjEAddress4;
 
         private static string EscapeSql(string value)
         {

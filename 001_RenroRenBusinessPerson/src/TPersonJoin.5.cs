@@ -14,13 +14,6 @@ namespace RenroRen.Business.Person
     /// </summary>
     public partial class TPersonJoin : Entity
     {
-        /// <summary>
-        /// 文本值中的单引号转义
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
 
         /// <summary>
         /// 校验数值或逗号分隔的数值列表
@@ -42,10 +35,10 @@ namespace RenroRen.Business.Person
 
         public DataSet GetUnTreatList(string ExhiCode, string UserID, string UserType, string BeginTime, string EndTime)
         {
-            SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + SqlNumberList(UserID) + " and SrtUserType='" + SqlText(UserType) + "'");
+            SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + SqlNumberList(UserID) + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
             StringBuilder strsql = new StringBuilder();
             strsql.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-            strsql.Append(" select distinct 'v','" + SqlText(UserType) + "'," + SqlNumberList(UserID) + ",PsnID ");
+            strsql.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + SqlNumberList(UserID) + ",PsnID ");
             strsql.Append(" from PersonJoin j ");
             strsql.Append(this.GetTreatResultSearchCondition("未处理", "0", ExhiCode, UserID, UserType, BeginTime, EndTime));
             SqlHelper.ExecuteSQL(strsql.ToString());
@@ -139,7 +132,7 @@ namespace RenroRen.Business.Person
                     strsql.Append(" (case isnull(PsjSysState,'') when '' then '0' else PsjSysState end)='0' ");
                     break;
                 default:
-                    strsql.Append(" PsjSysState='" + SqlText(DataType) + "'");
+                    strsql.Append(" PsjSysState='" + EscapeSqlValue(DataType) + "'");
                     break;
             }
             //是否只显示箱内的数据
@@ -150,11 +143,11 @@ namespace RenroRen.Business.Person
             //接收时间
             if (BeginTime != "")
             {
-                strsql.Append(" and PsjCreateTime>='" + SqlText(BeginTime) + "'");
+                strsql.Append(" and PsjCreateTime>='" + EscapeSqlValue(BeginTime) + "'");
             }
             if (EndTime != "")
             {
-                strsql.Append(" and PsjCreateTime<='" + SqlText(EndTime) + "'");
+                strsql.Append(" and PsjCreateTime<='" + EscapeSqlValue(EndTime) + "'");
             }
             if (ExhiCode != "")
             {
@@ -163,52 +156,52 @@ namespace RenroRen.Business.Person
             //姓名
             if (PsjName != "")
             {
-                strsql.Append(" and (PsjName + isnull(PsjFirstEName,'')+' '+ isnull(PsjLastEName,'')) like '%" + SqlText(PsjName) + "%'");
+                strsql.Append(" and (PsjName + isnull(PsjFirstEName,'')+' '+ isnull(PsjLastEName,'')) like '%" + EscapeSqlValue(PsjName) + "%'");
             }
             //单位
             if (PsjComName != "")
             {
-                strsql.Append(" and (PsjComName+PsjComEName) like '%" + SqlText(PsjComName) + "%'");
+                strsql.Append(" and (PsjComName+PsjComEName) like '%" + EscapeSqlValue(PsjComName) + "%'");
             }
             //电话
             if (PsjTel != "")
             {
-                strsql.Append(" and (isnull(PsjTel,'')+' '+ isnull(PsjTel1,'')+' ' + isnull(PsjTel2,'')) like '%" + SqlText(PsjTel) + "%'");
+                strsql.Append(" and (isnull(PsjTel,'')+' '+ isnull(PsjTel1,'')+' ' + isnull(PsjTel2,'')) like '%" + EscapeSqlValue(PsjTel) + "%'");
             }
             //传真
             if (PsjFax != "")
             {
-                strsql.Append(" and (isnull(PsjFax,'')+' '+ isnull(PsjFax1,'')+' ' + isnull(PsjFax2,'')) like '%" + SqlText(PsjFax) + "%'");
+                strsql.Append(" and (isnull(PsjFax,'')+' '+ isnull(PsjFax1,'')+' ' + isnull(PsjFax2,'')) like '%" + EscapeSqlValue(PsjFax) + "%'");
             }
             //手机
             if (PsjMobile != "")
             {
-                strsql.Append(" and (isnull(PsjMobile,'')+' '+ isnull(PsjMobile1,'')) like '%" + SqlText(PsjMobile) + "%'");
+                strsql.Append(" and (isnull(PsjMobile,'')+' '+ isnull(PsjMobile1,'')) like '%" + EscapeSqlValue(PsjMobile) + "%'");
             }
             //电子邮箱
             if (PsjEmail != "")
             {
-                strsql.Append(" and (isnull(PsjEmail,'')+' '+ isnull(PsjEmail1,'')) like '%" + SqlText(PsjEmail) + "%'");
+                strsql.Append(" and (isnull(PsjEmail,'')+' '+ isnull(PsjEmail1,'')) like '%" + EscapeSqlValue(PsjEmail) + "%'");
             }
             //地址
             if (PsjAddress != "")
             {
-                strsql.Append(" and (isnull(PsjAddress,'')+' '+ isnull(PsjEAddress,'')) like '%" + SqlText(PsjAddress) + "%'");
+                strsql.Append(" and (isnull(PsjAddress,'')+' '+ isnull(PsjEAddress,'')) like '%" + EscapeSqlValue(PsjAddress) + "%'");
             }
             //扩展字段1
             if (PsjExtField1 != "")
             {
-                strsql.Append(" and PsjExtField1 like '%" + SqlText(PsjExtField1) + "%'");
+                strsql.Append(" and PsjExtField1 like '%" + EscapeSqlValue(PsjExtField1) + "%'");
             }
             //扩展字段2
             if (PsjExtField2 != "")
             {
-                strsql.Append(" and PsjExtField2 like '%" + SqlText(PsjExtField2) + "%'");
+                strsql.Append(" and PsjExtField2 like '%" + EscapeSqlValue(PsjExtField2) + "%'");
             }
             //备注
             if (PsjRemark != "")
             {
-                strsql.Append(" and PsjRemark like '%" + SqlText(PsjRemark) + "%'");
+                strsql.Append(" and PsjRemark like '%" + EscapeSqlValue(PsjRemark) + "%'");
             }
             //批次
             if (PsjGroup != "")
@@ -417,18 +410,18 @@ namespace RenroRen.Business.Person
             sbSql.Append(" from PersonJoin pj");
             sbSql.Append(" where  1=1 ");
             if(PsjName != null){
-			sbSql.Append("	and PsjName = '" + SqlText(PsjName) + "'	");
+			sbSql.Append("	and PsjName = '" + EscapeSqlValue(PsjName) + "'	");
 			}
             //城市
             if(PsjCity != null){
 			sbSql.Append("	and PsjCity in(" + PsjCity + ")	");
 			}
             if(PsjPreExhID != null){
-			sbSql.Append("	and PsjPreExhID = '" + SqlText(PsjPreExhID) + "'	");
+			sbSql.Append("	and PsjPreExhID = '" + EscapeSqlValue(PsjPreExhID) + "'	");
             }
             if (PsjTrade != null)
             {
-                sbSql.Append("and ComID in (select ComID from Company where ComTrade='" + SqlText(PsjTrade) + "')");
+                sbSql.Append("and ComID in (select ComID from Company where ComTrade='" + EscapeSqlValue(PsjTrade) + "')");
             }
 
             sbSql.Append(" and isnull(AtrID,'')='' and exists (select PsnID from Person P where isnull(PsnLoginPwd,'')<>'' and pj.PsnID=P.PsnID)");
@@ -446,7 +439,7 @@ namespace RenroRen.Business.Person
             sbSql.Append(" where  1=1 ");
             if (PsjName != null)
             {
-                sbSql.Append("	and PsjName = '" + SqlText(PsjName) + "'	");
+                sbSql.Append("	and PsjName = '" + EscapeSqlValue(PsjName) + "'	");
             }
             //城市
             if (PsjCity != null)
@@ -455,11 +448,11 @@ namespace RenroRen.Business.Person
             }
             if (PsjPreExhID != null)
             {
-                sbSql.Append("	and PsjPreExhID = '" + SqlText(PsjPreExhID) + "'	");
+                sbSql.Append("	and PsjPreExhID = '" + EscapeSqlValue(PsjPreExhID) + "'	");
             }
             if (PsjTrade != null)
             {
-                sbSql.Append("and ComID in (select ComID from Company where ComTrade='" + SqlText(PsjTrade) + "')");
+                sbSql.Append("and ComID in (select ComID from Company where ComTrade='" + EscapeSqlValue(PsjTrade) + "')");
             }
 
             sbSql.Append(" and isnull(AtrID,'')='' and exists (select PsnID from Person P where isnull(PsnLoginPwd,'')<>'' and pj.PsnID=P.PsnID)");

@@ -52,7 +52,7 @@ namespace RenroRen.Business.Person
 					strGroup = strGroup.Replace("零散数据","");
 					// Quotes are doubled before commas become "','", so "A,B" becomes in ('A','B')
 					// with each item's quotes escaped.
-					sbSql.Append(" and PsjGroup in ('" + SqlText(strGroup).Replace(",","','") + "')");
+					sbSql.Append(" and PsjGroup in ('" + EscapeSqlValue(strGroup).Replace(",","','") + "')");
 				}
 			return SqlHelper.ExecuteDataset(sbSql.ToString());
 		}
@@ -112,7 +112,7 @@ namespace RenroRen.Business.Person
 			for (int i=0;i<keys.Length;i++)
 			{
 				if(WhereString != "") {WhereString += " or ";}
-				string key = SqlText(keys[i]);
+				string key = EscapeSqlValue(keys[i]);
 				if(Exact=="1")
 				{
 					if(FieldName == "PsjComTradeKey1")
@@ -137,7 +137,7 @@ namespace RenroRen.Business.Person
 			// Clears then refills this user's 'v' rows in SearchTable; the delete runs first so
 			// the insert below never mixes with rows from an earlier search.
 			sbSql.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-			sbSql.Append(" select distinct 'v','" + SqlText(UserType) + "'," + UserID + ",PsnID");
+			sbSql.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID");
 			sbSql.Append(" from PersonJoin j where PsjSysState!='删除' ");
 			sbSql.Append(" and (" + WhereString + ") ");
 			if(Currview=="0")
@@ -173,7 +173,7 @@ namespace RenroRen.Business.Person
 			
 			// Delete and insert are two separate statements with no transaction, so a failure
 			// between them leaves this user's search result empty.
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + SqlText(UserType) + "'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
 			SqlHelper.ExecuteSQL(sbSql.ToString());
 			// An empty Currview routes result building to TPerson instead of TPersonJoin, and
 			// strOrder is used only on that path.
@@ -204,9 +204,9 @@ namespace RenroRen.Business.Person
 				if(sqlstr != "") {sqlstr += " or ";}
 				// fieldlist must hold at least two names; each key is matched against both fields
 				// with "or", e.g. keys {a,b} give "f0='a' or f1='a' or f0='b' or f1='b'".
-				sqlstr = sqlstr +  SqlField(fieldlist[0]) +"='" + SqlText(keys[i]) + "' ";
+				sqlstr = sqlstr +  SqlField(fieldlist[0]) +"='" + EscapeSqlValue(keys[i]) + "' ";
 				sqlstr += " or ";
-				sqlstr = sqlstr +  SqlField(fieldlist[1]) +"='" + SqlText(keys[i]) + "' ";
+				sqlstr = sqlstr +  SqlField(fieldlist[1]) +"='" + EscapeSqlValue(keys[i]) + "' ";
 			}
 			WhereString = WhereString + " and (" + sqlstr + ")";
 			
@@ -214,7 +214,7 @@ namespace RenroRen.Business.Person
 			sbSql.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
 			if(oExhi=="and" && ExhiIDList.Split(new Char[]{','}).Length>1)
 			{
-				sbSql.Append(" select 'v','" + SqlText(UserType) + "'," + UserID + ",PsnID ");
+				sbSql.Append(" select 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID ");
 				sbSql.Append(" from PersonJoin where PsnID in (select PsnID from (");
 				sbSql.Append(" select PsnID from (select distinct PsnID,PsjPreExhID from PersonJoin where PsjSysState!='删除' ");
 				sbSql.Append(" and PsjPreExhID in (" + ExhiIDList + ")");
@@ -238,7 +238,7 @@ namespace RenroRen.Business.Person
 				{
 					WhereString = WhereString + " and PsjPreExhID in (" + ExhiIDList + ")";
 				}
-				sbSql.Append(" select distinct 'v','" + SqlText(UserType) + "'," + UserID + ",PsnID ");
+				sbSql.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID ");
 				sbSql.Append(" from PersonJoin where PsjSysState!='删除' " + WhereString);
 				if(Currview=="0")
 				{
@@ -250,7 +250,7 @@ namespace RenroRen.Business.Person
 				}
 			}
 			
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + SqlText(UserType) + "'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
 			SqlHelper.ExecuteSQL(sbSql.ToString());
 			TPersonJoin.AddPersonComToSearchTable(UserType,UserID);
 			return TPersonJoin.GetSearchDataSet(UserID, UserType, ExhiIDList,Currview);
@@ -310,30 +310,30 @@ namespace RenroRen.Business.Person
 			if(PsjID!=null) strPsnID = PsjID;
 
 			StringBuilder sbSql = new StringBuilder();
-			sbSql.Append(" Execute dbo.sp_PersonJoin_TreatOne '"+SqlText(PsjName));
-			sbSql.Append("','"+SqlText(PsjFirstEName));
-			sbSql.Append("','" + SqlText(PsjLastEName));
-			sbSql.Append("','" + SqlText(PsjComName));
+			sbSql.Append(" Execute dbo.sp_PersonJoin_TreatOne '"+EscapeSqlValue(PsjName));
+			sbSql.Append("','"+EscapeSqlValue(PsjFirstEName));
+			sbSql.Append("','" + EscapeSqlValue(PsjLastEName));
+			sbSql.Append("','" + EscapeSqlValue(PsjComName));
 			// This line escapes quotes directly, so a null PsjComEName throws a
 			// NullReferenceException instead of being passed through.
 			sbSql.Append("','" + PsjComEName.Replace("'","''") + "'");
 			// GetValue turns null into empty text so these parameters are passed as '' rather than
 			// broken by a null concatenation.
-			sbSql.Append(",'" + SqlText(GetValue(PsjComCityKey)) + "'");
-			sbSql.Append(",'" + SqlText(GetValue(PsjComNameKey)));
-			sbSql.Append("','" + SqlText(GetValue(PsjComTradeKey1)));
-			sbSql.Append("','" + SqlText(GetValue(PsjComTradeKey2)) + "'");
-			sbSql.Append(",'"+SqlText(PsjAddress));
-			sbSql.Append("','"+SqlText(PsjEAddress));
-			sbSql.Append("','"+SqlText(PsjZipCode));
-			sbSql.Append("','"+SqlText(PsjTel1));
-			sbSql.Append("','"+SqlText(PsjTel2) + "'");
-			sbSql.Append(",'"+SqlText(GetValue(PsjEmail1)));
-			sbSql.Append("','"+SqlText(PsjFax1));
-			sbSql.Append("','"+SqlText(GetValue(PsjFax2)));
-			sbSql.Append("','"+SqlText(GetValue(PsjMobile1)));
-			sbSql.Append("','" + SqlText(PsjEmail) + "'");
-			sbSql.Append(",'"+SqlText(PsjMobile));
+			sbSql.Append(",'" + EscapeSqlValue(GetValue(PsjComCityKey)) + "'");
+			sbSql.Append(",'" + EscapeSqlValue(GetValue(PsjComNameKey)));
+			sbSql.Append("','" + EscapeSqlValue(GetValue(PsjComTradeKey1)));
+			sbSql.Append("','" + EscapeSqlValue(GetValue(PsjComTradeKey2)) + "'");
+			sbSql.Append(",'"+EscapeSqlValue(PsjAddress));
+			sbSql.Append("','"+EscapeSqlValue(PsjEAddress));
+			sbSql.Append("','"+EscapeSqlValue(PsjZipCode));
+			sbSql.Append("','"+EscapeSqlValue(PsjTel1));
+			sbSql.Append("','"+EscapeSqlValue(PsjTel2) + "'");
+			sbSql.Append(",'"+EscapeSqlValue(GetValue(PsjEmail1)));
+			sbSql.Append("','"+EscapeSqlValue(PsjFax1));
+			sbSql.Append("','"+EscapeSqlValue(GetValue(PsjFax2)));
+			sbSql.Append("','"+EscapeSqlValue(GetValue(PsjMobile1)));
+			sbSql.Append("','" + EscapeSqlValue(PsjEmail) + "'");
+			sbSql.Append(",'"+EscapeSqlValue(PsjMobile));
 			sbSql.Append("'," + SqlIdList(PsjPreExhID));
 			sbSql.Append("," + SqlIdList(strPsnID));
 			sbSql.Append("," + ScoreRate);
@@ -361,17 +361,6 @@ namespace RenroRen.Business.Person
 				return "";
 			}
 			return strSource;
-		}
-		/// <summary>
-		/// Doubles single quotes for use inside a quoted SQL literal; null is returned as null.
-		/// </summary>
-		private static string SqlText(string strSource)
-		{
-			if(strSource == null)
-			{
-				return null;
-			}
-			return strSource.Replace("'","''");
 		}
 		/// <summary>
 		/// Only validates: every comma-separated item must parse as a signed 64-bit integer,
@@ -421,7 +410,7 @@ namespace RenroRen.Business.Person
 			ComIDList = SqlIdList(ComIDList);
 			StringBuilder sbSql = new StringBuilder();
 			sbSql.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-			sbSql.Append(" select distinct 'v','" + SqlText(UserType) + "'," + UserID + ",PsnID");
+			sbSql.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID");
 			sbSql.Append(" from PersonJoin v where PsjSysState!='删除' ");
 			sbSql.Append(" and  ComID in (" + ComIDList + ") ");
 			if(Box=="1")
@@ -437,7 +426,7 @@ namespace RenroRen.Business.Person
 			{
 				sbSql.Append(" and PsjJoinType='预登记'");
 			}
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + SqlText(UserType) + "'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
 			SqlHelper.ExecuteSQL(sbSql.ToString());
 			if (Currview!="")
 			{
@@ -624,7 +613,7 @@ namespace RenroRen.Business.Person
 			// The procedure returns the card through an output parameter, selected so
 			// ExecuteScalar can read it.
 			string strSql = "declare @PsjVisitorCard nvarchar(50) " 
-						+ " exec Spm_GetNextVisCard '" +  SqlText(strExhID) + "','','','',@PsjVisitorCard output select @PsjVisitorCard";
+						+ " exec Spm_GetNextVisCard '" +  EscapeSqlValue(strExhID) + "','','','',@PsjVisitorCard output select @PsjVisitorCard";
 			string strRetVal = CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
 			if(strRetVal == "")
 			{

@@ -5,10 +5,8 @@ using System.Text;
 using CommonBasic.Data;
 using CommonBasic.Common;
 using CommonBasic.File;
-using RenroRen.Business.Fee;
 using RenroRen.Business.Person;
 using RenroRen.Business.SYS;
-using RenroRen.Business.Sys.User;
 using RenroRen.Business.Common;
 
 
@@ -71,7 +69,7 @@ namespace RenroRen.Business.Person
             oStrBuilder.Append(",PsjCountry as 国家,PsjCity as 城市");
             oStrBuilder.Append(" from Person p  left join ");
             oStrBuilder.Append(" PersonJoin j on j.PsnID=p.PsnID ");
-            oStrBuilder.Append(" where PsjID=" + SqlIdList(strPsjID));
+            oStrBuilder.Append(" where PsjID=" + SqlIdListRequired(strPsjID));
             DataSet oDS = SqlHelper.ExecuteDataset(oStrBuilder.ToString());
             #endregion
 
@@ -193,7 +191,7 @@ namespace RenroRen.Business.Person
             oStrBuilder.Append(",PsjCountry as 国家,PsjCity as 城市");
             oStrBuilder.Append(" from Person p  left join LinkRecord b on b.PsnID=p.PsnID ");
             oStrBuilder.Append(" inner join PersonJoin j on j.PsnID=p.PsnID ");
-            oStrBuilder.Append(" where PsjID=" + SqlIdList(strPsjID) + " and b.TskID=" + oTask.TskID);
+            oStrBuilder.Append(" where PsjID=" + SqlIdListRequired(strPsjID) + " and b.TskID=" + oTask.TskID);
           
             DataSet oDS = SqlHelper.ExecuteDataset(oStrBuilder.ToString());
 
@@ -333,7 +331,7 @@ namespace RenroRen.Business.Person
         /// <returns></returns>
         public static DataSet GetVisitorListByExhiQa(string Answer, string QuesID, string strOrder, string UserID, string UserType, string strDataScope, string Exhid)
         {
-            UserID = SqlIdList(UserID);
+            UserID = SqlIdListRequired(UserID);
             string[] answers = Answer.TrimStart(';').TrimEnd(';').Split(';');
             string tempQuesID = "";
             StringBuilder oStrBuilder2 = new StringBuilder();
@@ -348,12 +346,12 @@ namespace RenroRen.Business.Person
                         oStrBuilder2.Append(" ))");
                     }
                     oStrBuilder2.Append(" and PsnID in ( select PsnID from PersonAnswers p left join AnswerAndQuestion a on a.PasID=p.PasID ");
-                    oStrBuilder2.Append(" where  QusID=" + SqlIdList(answeron[0]) + " and (( AnsID=" + SqlIdList(answeron[1]));
+                    oStrBuilder2.Append(" where  QusID=" + SqlIdListRequired(answeron[0]) + " and (( AnsID=" + SqlIdListRequired(answeron[1]));
                     tempQuesID = answeron[0];
                 }
                 else
                 {
-                    oStrBuilder2.Append(" or ( AnsID=" + SqlIdList(answeron[1]));
+                    oStrBuilder2.Append(" or ( AnsID=" + SqlIdListRequired(answeron[1]));
                 }
                 if (answeron[2] != "")
                 {
@@ -365,7 +363,7 @@ namespace RenroRen.Business.Person
             StringBuilder oStrBuilder3 = new StringBuilder();
             oStrBuilder3.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
             oStrBuilder3.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID");
-            oStrBuilder3.Append(" from PersonJoin where PsjSysState!='删除' and  PsjPreExhID in (" + SqlIdList(Exhid) + ")");
+            oStrBuilder3.Append(" from PersonJoin where PsjSysState!='删除' and  PsjPreExhID in (" + SqlIdListRequired(Exhid) + ")");
             oStrBuilder3.Append(oStrBuilder2.ToString());
             oStrBuilder3.Append(strDataScope);
             SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
@@ -388,7 +386,7 @@ namespace RenroRen.Business.Person
         /// <returns></returns>
         public static DataSet GetVisitorListByLinkTy(string[] Links, string strOrder, string UserID, string UserType, string strDataScope, string ExhID)
         {
-            UserID = SqlIdList(UserID);
+            UserID = SqlIdListRequired(UserID);
             StringBuilder oStrBuilder = new StringBuilder();
             string strLinkCon = "";
             for (int i = 0; i < Links.Length; i++)
@@ -398,8 +396,8 @@ namespace RenroRen.Business.Person
                     string strLinkType = Links[i].Split(':')[0];
                     string strLinkMinMax = Links[i].Split(':')[1];
                     string[] strArrLinkType = strLinkType.Split(',');
-                    string strMin = SqlIdList(strLinkMinMax.Split(',')[0]);
-                    string strMax = SqlIdList(strLinkMinMax.Split(',')[1]);
+                    string strMin = SqlIdListRequired(strLinkMinMax.Split(',')[0]);
+                    string strMax = SqlIdListRequired(strLinkMinMax.Split(',')[1]);
                     for (int j = 0; j < strArrLinkType.Length; j++)
                     {
                         strArrLinkType[j] = SqlColumnName(strArrLinkType[j]);
@@ -447,7 +445,7 @@ namespace RenroRen.Business.Person
             }
             if (ExhID != string.Empty && ExhID != ",")
             {
-                oStrBuilder.Append(" and psjpreexhid in(" + SqlIdList(ExhID) + ")");
+                oStrBuilder.Append(" and psjpreexhid in(" + SqlIdListRequired(ExhID) + ")");
             }
             StringBuilder oStrBuilder2 = new StringBuilder();
             oStrBuilder2.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
@@ -472,12 +470,12 @@ namespace RenroRen.Business.Person
         /// <returns>预登记人员</returns>
         public static DataSet GetVisitorListByGroup(string ExhID, string Groups, string UserType, string UserID, string strDataScope)
         {
-            UserID = SqlIdList(UserID);
+            UserID = SqlIdListRequired(UserID);
             StringBuilder oStrBuilder = new StringBuilder();
             oStrBuilder.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
             oStrBuilder.Append(" select distinct 'v','" + EscapeSqlValue(UserType) + "'," + UserID + ",PsnID");
             oStrBuilder.Append(" from PersonJoin where PsjSysState!='删除' and PsjJoinType='现场观众'");
-            oStrBuilder.Append(" and PsjPreExhID in (" + SqlIdList(ExhID) + ") ");
+            oStrBuilder.Append(" and PsjPreExhID in (" + SqlIdListRequired(ExhID) + ") ");
             string strCon = "";
             if (Groups.Trim() != "")
             {
@@ -521,8 +519,8 @@ namespace RenroRen.Business.Person
         /// <returns>查询结果数据集</returns>
         public static DataSet GetSearchDataSet(string UserID, string UserType, string CurrentExhiID)
         {
-            UserID = SqlIdList(UserID);
-            CurrentExhiID = SqlIdList(CurrentExhiID);
+            UserID = SqlIdListRequired(UserID);
+            CurrentExhiID = SqlIdListRequired(CurrentExhiID);
             StringBuilder oStrBuilder = new StringBuilder();
             oStrBuilder.Append("delete from SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
             oStrBuilder.Append(" and not exists(select PsnID from PersonJoin p where p.PsnID= SearchTable.SrtSourceID and p.PsjSysState!='删除')");
@@ -667,7 +665,7 @@ namespace RenroRen.Business.Person
         /// <summary>
         /// 校验以逗号分隔的数字编号列表
         /// </summary>
-        private static string SqlIdList(string value)
+        private static string SqlIdListRequired(string value)
         {
             if (value == null) throw new ArgumentNullException("value");
             foreach (string part in value.Split(','))

@@ -484,18 +484,18 @@ namespace RenroRen.Business.Person
 						theSql.Append(" where  1=1 ");
                         if (PsjID!=null)
                         {
-                        	condition += "\tand PsjID = '" + EscapeSql(PsjID) + "'\t";
+                        	condition += "\tand PsjID = '" + EscapeSqlValue(PsjID) + "'\t";
                         }
                         else if (PsnID!=null&&PsjPreExhID!=null)
                         {
-                            condition += " and PsnID='" + EscapeSql(PsnID) + "'";
-                            condition +=" and PsjPreExhID='"+EscapeSql(PsjPreExhID)+"' ";
+                            condition += " and PsnID='" + EscapeSqlValue(PsnID) + "'";
+                            condition +=" and PsjPreExhID='"+EscapeSqlValue(PsjPreExhID)+"' ";
                             condition += " and PsjSysState='正常' ";
                         }
 
                         if (PsjJoinType != null && PsjJoinType != string.Empty)
                         {
-                            condition += " and PsjJoinType='" + EscapeSql(PsjJoinType) + "' ";
+                            condition += " and PsjJoinType='" + EscapeSqlValue(PsjJoinType) + "' ";
                         }
 
                         if (condition==string.Empty)
@@ -604,15 +604,15 @@ namespace RenroRen.Business.Person
             theSql.Append(" where  1=1 ");
             if (PsjID != null)
             {
-                theSql.Append("	and PsjID = '" + EscapeSql(PsjID) + "'	");
+                theSql.Append("	and PsjID = '" + EscapeSqlValue(PsjID) + "'	");
             }
             if (AtrID!= null)
             {
-                theSql.Append(" and AtrID='"+EscapeSql(AtrID)+"'");
+                theSql.Append(" and AtrID='"+EscapeSqlValue(AtrID)+"'");
             }
             if (PsjType != null)
             {
-                theSql.Append(" and PsjType='" + EscapeSql(PsjType) + "'");
+                theSql.Append(" and PsjType='" + EscapeSqlValue(PsjType) + "'");
             }
             DataSet Ds = SqlHelper.ExecuteDataset(theSql.ToString());
             if (Ds == null || Ds.Tables[0].Rows.Count < 1) return;
@@ -636,47 +636,47 @@ namespace RenroRen.Business.Person
             {
                 if (strDept != "" || strEDept != "")
                 {
-                    theSql.Append(" UfdRank='" + EscapeSql(strRank) + "'");
+                    theSql.Append(" UfdRank='" + EscapeSqlValue(strRank) + "'");
                     if (strDept != "")
                     {
-                        theSql.Append(" and UfdDept='" + EscapeSql(strDept) + "'");
+                        theSql.Append(" and UfdDept='" + EscapeSqlValue(strDept) + "'");
                     }
                     else if (strEDept != "")
                     {
-                        theSql.Append(" and  UfdDept='" + EscapeSql(strEDept) + "'");
+                        theSql.Append(" and  UfdDept='" + EscapeSqlValue(strEDept) + "'");
                     }
                 }
                 else
                 {
-                    theSql.Append(" UfdKey='" + EscapeSql(strRank) + "' ");
+                    theSql.Append(" UfdKey='" + EscapeSqlValue(strRank) + "' ");
                 }
             }
             else if (strERank != "")
             {
                 if (strDept != "" || strEDept != "")
                 {
-                    theSql.Append(" UfdRank='" + EscapeSql(strERank) + "'");
+                    theSql.Append(" UfdRank='" + EscapeSqlValue(strERank) + "'");
                     if (strDept != "")
                     {
-                        theSql.Append(" and  UfdDept='" + EscapeSql(strDept) + "'");
+                        theSql.Append(" and  UfdDept='" + EscapeSqlValue(strDept) + "'");
                     }
                     else if (strEDept != "")
                     {
-                        theSql.Append(" and UfdDept='" + EscapeSql(strEDept) + "'");
+                        theSql.Append(" and UfdDept='" + EscapeSqlValue(strEDept) + "'");
                     }
                 }
                 else
                 {
-                     theSql.Append(" UfdKey='" + EscapeSql(strERank) + "'");
+                     theSql.Append(" UfdKey='" + EscapeSqlValue(strERank) + "'");
                 }
             }
             else if (strDept != "")
             {
-                theSql.Append(" UfdKey='" + EscapeSql(strDept) + "'");
+                theSql.Append(" UfdKey='" + EscapeSqlValue(strDept) + "'");
             }
             else if (strEDept != "")
             {
-                   theSql.Append(" UfdKey='" + EscapeSql(strEDept) + "'");
+                   theSql.Append(" UfdKey='" + EscapeSqlValue(strEDept) + "'");
             }
             else
             {
@@ -708,11 +708,11 @@ namespace RenroRen.Business.Person
             theSql.Append(" where  1=1 ");
             if (PsnID != null)
             {
-                theSql.Append("	and PsnID = '" + EscapeSql(PsnID) + "'	");
+                theSql.Append("	and PsnID = '" + EscapeSqlValue(PsnID) + "'	");
             }
             if (PsjPreExhID != null)
             {
-                theSql.Append("	and PsjPreExhID = '" + EscapeSql(PsjPreExhID) + "'	");
+                theSql.Append("	and PsjPreExhID = '" + EscapeSqlValue(PsjPreExhID) + "'	");
             }
             DataSet Ds = SqlHelper.ExecuteDataset(theSql.ToString());
             if (Ds == null || Ds.Tables[0].Rows.Count < 1) return;
@@ -740,9 +740,5 @@ namespace RenroRen.Business.Person
             return SqlHelper.ExecuteDataset(dataSql);
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

@@ -3,7 +3,6 @@ using System.Data;
 using System.Text;
 using CommonBasic.Common;
 using CommonBasic.Data;
-using RenroRen.Business.System;
 
 namespace RenroRen.Business.Person
 {

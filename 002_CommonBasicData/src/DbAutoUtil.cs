@@ -27,22 +27,46 @@ namespace CommonBasic.Data
 		/// <returns>scalar时为第一行第一列，否则为影响行数；出错时为null</returns>
 		internal static object ExecuteSQL(string sql, IList<object> values, bool scalar)
 		{
+			return Execute(sql, values, "", cmd => scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery());
+		}
+
+		/// <summary>
+		/// 在指定连接上（为空时用默认连接）执行带参数@p0、@p1…的增删改
+		/// </summary>
+		/// <returns>影响行数，出错时为-1</returns>
+		public static int ExecuteSQL(string sql, IList<object> values, string connString)
+		{
+			object rows = Execute(sql, values, connString, cmd => cmd.ExecuteNonQuery());
+			return rows == null ? -1 : (int)rows;
+		}
+
+		/// <summary>
+		/// 在指定连接上（为空时用默认连接）执行带参数@p0、@p1…的查询
+		/// </summary>
+		/// <returns>DataSet，出错时为null</returns>
+		public static DataSet ExecuteDataSet(string sql, IList<object> values, string connString)
+		{
+			return (DataSet)Execute(sql, values, connString, cmd => FillDataset(GetDataAdapter(cmd), 0, 0));
+		}
+
+		private static object Execute(string sql, IList<object> values, string connString, Func<IDbCommand, object> run)
+		{
 			if (DbBaseUtil.IsDevelopModal == "1")
 				FileLog.WriteLog("开发调试SQL：", sql);
 			try
 			{
-				using (IDbConnection cnn = GetConnection(""))
+				using (IDbConnection cnn = GetConnection(connString))
 				using (IDbCommand cmd = GetCommand(sql, cnn))
 				{
 					for (int i = 0; i < values.Count; i++)
 					{
 						IDbDataParameter p = cmd.CreateParameter();
 						p.ParameterName = "@p" + i;
-						p.Value = values[i];
+						p.Value = values[i] ?? DBNull.Value;
 						cmd.Parameters.Add(p);
 					}
 					cnn.Open();
-					return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
+					return run(cmd);
 				}
 			}
 			catch (Exception e)

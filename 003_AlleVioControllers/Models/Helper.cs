@@ -1,4 +1,4 @@
-using System.Configuration;
+using CommonBasic.Config;
 using CommonBasic.Data;
 
 namespace AlleVio.Models
@@ -22,7 +22,7 @@ namespace AlleVio.Models
         /// </summary>
         public static string GetWebConfig(string key)
         {
-            return ConfigurationManager.AppSettings[key];
+            return ConfigUtil.GetValueFromWebConfig(key);
         }
     }
 }

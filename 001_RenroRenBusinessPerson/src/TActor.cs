@@ -1,0 +1,10 @@
+namespace BusinessWorkBench
+{
+	/// <summary>
+	/// 展商（Actor表）
+	/// </summary>
+	public class TActor
+	{
+		public string AtrID;
+	}
+}
