@@ -45,5 +45,17 @@ CREATE OR REPLACE FUNCTION tsql_style(d timestamp, style int) RETURNS text LANGU
     ELSE to_char(d, 'YYYY-MM-DD HH24:MI:SS') END $$;
 CREATE OR REPLACE FUNCTION tsql_style(d text, style int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
 CREATE OR REPLACE FUNCTION tsql_style(d numeric, style int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
+-- SQL Server converts text to numbers and dates where a column takes them (INSERT ... SELECT 'text', UPDATE SET)
+DO $$ BEGIN
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'integer'::regtype) THEN
+    CREATE CAST (text AS integer) WITH INOUT AS ASSIGNMENT;
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'timestamp'::regtype) THEN
+    CREATE CAST (text AS timestamp) WITH INOUT AS ASSIGNMENT;
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'citext'::regtype AND casttarget = 'integer'::regtype) THEN
+    CREATE CAST (citext AS integer) WITH INOUT AS ASSIGNMENT;
+  END IF;
+END $$;
 -- a table of the other database FaxInfo (FaxInfo.dbo.MailTask) lives in schema faxinfo
 CREATE SCHEMA IF NOT EXISTS faxinfo;

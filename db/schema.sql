@@ -133,7 +133,7 @@ CREATE TABLE IF NOT EXISTS Exhibition (
   ExhMaxCurrentCard citext,
   exhName citext,
   ExhOwner citext,
-  ExhParentID int,
+  ExhParentID citext,
   ExhProject citext,
   ExhServiceOjaID int,
   ExhSName citext

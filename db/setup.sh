@@ -13,7 +13,9 @@ su postgres -c "psql -qAtc \"select 1 from pg_roles where rolname='exhibition'\"
 su postgres -c "psql -qAtc \"select 1 from pg_database where datname='exhibition'\"" | grep -q 1 ||
   su postgres -c "psql -qc 'create database exhibition owner exhibition'"
 su postgres -c "psql -q -v ON_ERROR_STOP=1 -d exhibition -c 'create extension if not exists citext'"
-for f in compat.sql schema.sql procedures.sql; do
+# the compatibility definitions create casts between built-in types, which takes the superuser
+su postgres -c "psql -q -v ON_ERROR_STOP=1 -d exhibition" < "$here/compat.sql" >/dev/null
+for f in schema.sql procedures.sql; do
   [ -f "$here/$f" ] && PGPASSWORD=exhibition psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U exhibition -d exhibition -f "$here/$f" >/dev/null
 done
 echo "database exhibition ready on 127.0.0.1:5432"

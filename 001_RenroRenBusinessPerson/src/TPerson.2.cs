@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Data;
-using System.Data.SqlClient;
+using System.Data.Common;
 using CommonBasic.Common;
 using RenroRen.Business.Common;
 namespace RenroRen.Business.Person
@@ -24,7 +24,7 @@ namespace RenroRen.Business.Person
 		{
 			StringBuilder strSql=new StringBuilder();
 			strSql.Append("select  ");
-			strSql.Append("	PsnID,PsnName,PsnMsn,PsnSurName,PsnModifyTime,PsnLastName,PsnFirstEName,PsnLastEName,PsnIsAutoFax,PsnGender,PsnComName,PsnComEName,PsnTrade,PsnLevel,PsnType,PsnCountryCode,PsnCityCode,PsnContinent,PsnCountry,PsnArea,PsnProvince,PsnCity,PsnDistrict,PsnWebUrl,PsnEmail,PsnEmail1,PsnAddress,PsnEAddress,PsnMobile,PsnMobile1,PsnTel,PsnTel1,PsnTel2,PsnQQ,PsnFax,PsnFax1,PsnFax2,PsnOtherLinkInfo,PsnZipCode,PsnRank,PsnERank,PsnDept,PsnEDept,PsnUnifyRank,PsnUnifyDept,PsnIDCard,PsnRemark,PsnExtField1,PsnExtField2,CreatorID,ModifierID,DeleterID,PsnQuality,PsnExhIDs,PsnVisibility,PsnComTradeKey1,PsnComTradeKey2,PsnComNameKey,PsnComCityKey,PsnComModelKey,PsnSysState, Convert(Char(10),PsnCreateTime,120) as PsnCreateTime,PsnIfTreatKey,PsnIfTreatCom,PsnIfTelChk,PsnIfFaxChk,PsnIfMailChk,PsnIfMobChk,PsnIfAddChk,PsnVoucherID,ComID,PsnLoginName,PsnLoginPwd,PsnCredits");
+			strSql.Append("	PsnID,PsnName,PsnMsn,PsnSurName,PsnModifyTime,PsnLastName,PsnFirstEName,PsnLastEName,PsnIsAutoFax,PsnGender,PsnComName,PsnComEName,PsnTrade,PsnLevel,PsnType,PsnCountryCode,PsnCityCode,PsnContinent,PsnCountry,PsnArea,PsnProvince,PsnCity,PsnDistrict,PsnWebUrl,PsnEmail,PsnEmail1,PsnAddress,PsnEAddress,PsnMobile,PsnMobile1,PsnTel,PsnTel1,PsnTel2,PsnQQ,PsnFax,PsnFax1,PsnFax2,PsnOtherLinkInfo,PsnZipCode,PsnRank,PsnERank,PsnDept,PsnEDept,PsnUnifyRank,PsnUnifyDept,PsnIDCard,PsnRemark,PsnExtField1,PsnExtField2,CreatorID,ModifierID,DeleterID,PsnQuality,PsnExhIDs,PsnVisibility,PsnComTradeKey1,PsnComTradeKey2,PsnComNameKey,PsnComCityKey,PsnComModelKey,PsnSysState, Convert(Char(10),PsnCreateTime,120) as PsnCreateTime,PsnIfTreatKey,PsnIfTreatCom,PsnIfTelChk,PsnIfFaxChk,PsnIfMailChk,PsnIfMobChk,PsnIfAddChk,PsnVoucherID,ComID,PsnLoginName,PsnLoginPwd,PsnIfNameCheck,PsnIfComCheck,PsnEAddress2,PsnEAddress3,PsnEAddress4,PsnCredits");
 			strSql.Append(" from Person");
 			strSql.Append(" where  1=1 ");
 
@@ -834,19 +834,23 @@ namespace RenroRen.Business.Person
         /// <summary>
         /// 客商加常用词库时处理
         /// </summary>
-        /// <param name="myConn">SqlConnection</param>
-        public string UnitNameUnify(SqlConnection myConn)
+        /// <param name="myConn">数据库连接（配置的Provider）</param>
+        public string UnitNameUnify(DbConnection myConn)
         {
-            SqlDataAdapter myCommand = new SqlDataAdapter("dbo.spgetit", myConn);
+            DbProviderFactory factory = DbProviderFactories.GetFactory(CommonBasic.Config.SystemConfig.GetDefaultProviderName());
+            DbDataAdapter myCommand = factory.CreateDataAdapter();
+            myCommand.SelectCommand = factory.CreateCommand();
+            myCommand.SelectCommand.CommandText = "dbo.spgetit";
+            myCommand.SelectCommand.Connection = myConn;
             myCommand.SelectCommand.CommandType = CommandType.StoredProcedure;
-            SqlParameter parameterCharUnit = new SqlParameter("@charunit", SqlDbType.VarChar, 100);
+            DbParameter parameterCharUnit = NewParameter(factory, "@charunit", 100);
             parameterCharUnit.Value = RenroRen.Business.Common.CommonFunction.strSQL(PsnComName);
             myCommand.SelectCommand.Parameters.Add(parameterCharUnit);
 
-            SqlParameter parameterCharCity = new SqlParameter("@charcity", SqlDbType.VarChar, 20);
+            DbParameter parameterCharCity = NewParameter(factory, "@charcity", 20);
             parameterCharCity.Value = "";
             myCommand.SelectCommand.Parameters.Add(parameterCharCity);
-            SqlParameter parameterReturnValue = new SqlParameter("@rvalue", SqlDbType.VarChar, 110);
+            DbParameter parameterReturnValue = NewParameter(factory, "@rvalue", 110);
             parameterReturnValue.Value = "";
             parameterReturnValue.Direction = ParameterDirection.InputOutput;
             myCommand.SelectCommand.Parameters.Add(parameterReturnValue);
@@ -865,6 +869,15 @@ namespace RenroRen.Business.Person
             return returnValue;
         }
         
+        private static DbParameter NewParameter(DbProviderFactory factory, string name, int size)
+        {
+            DbParameter parameter = factory.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.DbType = DbType.AnsiString;
+            parameter.Size = size;
+            return parameter;
+        }
+
         /// <summary>
         /// 按查询条件获得数据集
         /// </summary>

@@ -25,7 +25,7 @@ namespace RenroRen.Business.Person
             if (psj.PsjName != string.Empty) strSql.Append(" and PsjName like '%" + EscapeLiteral(psj.PsjName) + "%' ");
             if (psj.PsjComName != string.Empty) strSql.Append(" and PsjComName like '%" + EscapeLiteral(psj.PsjComName) + "%' ");
             if (psj.PsjAddress != string.Empty)
-                strSql.Append(" and PsjAdress like '" + EscapeLiteral(psj.PsjAddress) + "' ");
+                strSql.Append(" and PsjAddress like '" + EscapeLiteral(psj.PsjAddress) + "' ");
             if (psj.PsjTel != string.Empty) strSql.Append(" and PsjTel like '" + EscapeLiteral(psj.PsjTel) + "' ");
             if (psj.PsjEmail != string.Empty)
                 strSql.Append(" and PsjEmail like '" + EscapeLiteral(psj.PsjEmail) + "' ");
