@@ -9,10 +9,13 @@ CREATE TABLE IF NOT EXISTS Dict (
 );
 
 CREATE TABLE IF NOT EXISTS Activity (
-  AtyID serial PRIMARY KEY
+  AtyID serial PRIMARY KEY,
+  ExhID int, AtyTheme citext, AtyDate timestamp, AtyBTime timestamp, AtyETime timestamp,
+  AtySource citext, AtyObj citext, AtyStatus citext
 );
 CREATE TABLE IF NOT EXISTS ActivityApply (
-  AtyID int
+  AtaID serial PRIMARY KEY,
+  AtyID int, AtaSource citext, AtaSourceID int, AtaStatus citext
 );
 CREATE TABLE IF NOT EXISTS Actor (
   AtrID serial PRIMARY KEY,
@@ -134,7 +137,7 @@ CREATE TABLE IF NOT EXISTS Exhibition (
   exhName citext,
   ExhOwner citext,
   ExhParentID citext,
-  ExhProject citext,
+  ExhProject int,
   ExhServiceOjaID int,
   ExhSName citext
 );
@@ -377,7 +380,6 @@ CREATE TABLE IF NOT EXISTS Person (
   PsnIfComCheck int,
   PsnModifyTime timestamp,
   PsnCredits int,
-  ExhID int,
   PsnBBSID int,
   PsnIfFirst citext,
   PsnSyncID int,

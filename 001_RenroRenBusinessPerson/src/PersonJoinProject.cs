@@ -280,7 +280,7 @@ namespace RenroRen.Business.Person
         /// <returns></returns>
         public static int DeleteSchedule(string ScheduleID)
         {
-            return SqlHelper.ExecuteSQL("delete from TSchedule where ID='" + EscapeSql(ScheduleID) + "'");
+            return SqlHelper.ExecuteSQL("delete from Schedule where SchID='" + EscapeSql(ScheduleID) + "'");
         }
 
         /// <summary>

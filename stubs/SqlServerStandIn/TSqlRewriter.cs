@@ -92,6 +92,7 @@ namespace SqlServerStandIn
                 if (p.Kind != "stmt") continue;
                 if (t[p.From].Is("update")) RewriteUpdateFrom(t, p.From, p.To);
                 if (t[p.From].Is("insert") && !t[p.From + 1].Is("into")) t[p.From].Text += " into";
+                if (t[p.From].Is("delete") && p.From + 2 < p.To && t[p.From + 1].Kind == K.Word && t[p.From + 2].Is("from")) RewriteDeleteFrom(t, p.From, p.To);
                 for (int i = p.From; i < p.To; i++)
                 {
                     if (t[i].Is("select")) RewriteSelect(t, i, p.To);
@@ -219,6 +220,17 @@ namespace SqlServerStandIn
                 int open = i >= 4 && t[i - 3].IsSym("(") ? i - 3 : i >= 6 && t[i - 3].IsSym(".") && t[i - 5].IsSym("(") ? i - 5 : -1;
                 bool isnull = before.IsSym(",") && column.Kind == K.Word && numeric.Contains(column.Text) && open > 0 && t[open - 1].Is("isnull");
                 if (isnull) numberIsnulls.Add(t[Close(t, open)]);
+                if (before.Is("when"))     // CASE number WHEN '' ...: the operand is the token before the CASE's first WHEN
+                    for (int k = i - 2; k > 0; k--)
+                        if (t[k].Is("case") && t[k].Depth == before.Depth)
+                        {
+                            int w = k + 1;
+                            while (w < i && !(t[w].Is("when") && t[w].Depth == before.Depth)) w++;
+                            Tok operand = t[w - 1];
+                            compared = operand.Kind == K.Word && numeric.Contains(operand.Text) || numberIsnulls.Contains(operand);
+                            column = operand;
+                            break;
+                        }
                 if (isnull || compared && (column.Kind == K.Word && numeric.Contains(column.Text) || numberIsnulls.Contains(column))
                     || i + 2 < t.Count && t[i + 1].Kind == K.Sym && Comparisons.Contains(t[i + 1].Text) && t[i + 2].Kind == K.Word
                        && numeric.Contains(t[i + 2].Text) && !(i + 3 < t.Count && t[i + 3].IsSym(".")))
@@ -248,7 +260,7 @@ namespace SqlServerStandIn
                 if (x.Depth != 0 || x.Kind != K.Word) continue;
                 if (x.Is("case")) { caseDepth++; continue; }
                 if (x.Is("end") && caseDepth > 0) { caseDepth--; continue; }
-                if (x.Is("begin") && !(i + 1 < t.Count && (t[i + 1].Is("tran") || t[i + 1].Is("transaction"))) || x.Is("end") || x.Is("else"))
+                if (x.Is("begin") && !(i + 1 < t.Count && (t[i + 1].Is("tran") || t[i + 1].Is("transaction"))) || x.Is("end") || x.Is("else") && caseDepth == 0)
                 {
                     close(i);
                     b.Parts.Add(new Part(x.Text.ToLowerInvariant(), i, i + 1));
@@ -356,6 +368,14 @@ namespace SqlServerStandIn
                 t[k - 1].Text += " FROM (SELECT 1) AS stand_in_one " + joins + " LIMIT 1)";
                 item = k + 1;
             }
+        }
+
+        /// <summary>DELETE a FROM t a, b WHERE ... becomes DELETE FROM t a USING b WHERE ...</summary>
+        static void RewriteDeleteFrom(List<Tok> t, int del, int end)
+        {
+            t[del + 1].Text = "";
+            for (int k = del + 3; k < end && !t[k].Is("where"); k++)
+                if (t[k].IsSym(",") && t[k].Depth == t[del].Depth) { t[k].Text = " USING "; return; }
         }
 
         /// <summary>CONVERT(type, x[, style]) as a CAST, or as tsql_style() where a style formats a date.</summary>

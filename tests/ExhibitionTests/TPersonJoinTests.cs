@@ -19,5 +19,263 @@ namespace ExhibitionTests
                     f.SetValue(p, "");
             return p;
         }
+
+        static string Mark() { return TPersonTests.Mark(); }
+
+        public static string NewExhibition(string card = null)
+        {
+            return SqlHelper.ExecuteScalar("insert into Exhibition(ExhName,ExhSName,ExhCode,ExhBTime,ExhETime,ExhProject,ExhMaxCurrentCard) values ('展会','展','" + Mark()
+                + "','2014-05-01','2014-05-03','2'," + (card == null ? "null" : "'" + card + "'") + ") select @@identity");
+        }
+
+        /// <summary>A registration saved through TPersonJoin.Insert; returns its PsjID.</summary>
+        public static string NewJoin(string psnID, string exhID, string joinType = "预登记", string state = "正常", string group = "")
+        {
+            TPersonJoin j = new TPersonJoin();
+            j.PsnID = psnID;
+            j.PsjName = "张三";
+            j.PsjComName = "上海华为电子科技有限公司";
+            j.PsjPreExhID = exhID;
+            j.PsjJoinType = joinType;
+            j.PsjSysState = state;
+            j.PsjGroup = group;
+            j.PsjEmail = "z@test.cn";
+            j.PsjMobile = "13900000000";
+            j.PsjCity = "上海";
+            j.PsjCreateTime = "2014-03-01 10:00:00";
+            j.ComID = psnID == "0" ? "0" : TPerson.GetVisitorFieldByID("ComID", psnID);
+            int id = j.Insert();
+            Assert.True(id > 0);
+            return id.ToString();
+        }
+
+        static void Setting(string exh, string type, string key, string value)
+        {
+            SqlHelper.ExecuteSQL("insert into Setting(ExhID,SetType,SetKey,SetValue) values (" + exh + ",'" + type + "','" + key + "','" + value + "')");
+        }
+
+        [Fact]
+        public void LoadAndSaveOneRegistration()
+        {
+            string exh = NewExhibition();
+            string psn = TPersonTests.NewPerson(Mark());
+            string psj = NewJoin(psn, exh);
+            TPersonJoin j = new TPersonJoin();
+            j.PsjID = psj;
+            j.GetOne();
+            Assert.Equal(psn, j.PsnID);
+            TPersonJoin byActor = new TPersonJoin();
+            byActor.PsjID = psj;
+            byActor.GetOneByActorCode();
+            Assert.Equal("张三", byActor.PsjName);
+            TPersonJoin byPerson = new TPersonJoin();
+            byPerson.PsnID = psn;
+            byPerson.PsjPreExhID = exh;
+            byPerson.GetOneByPsnIDExhiCode();
+            Assert.Equal(psj, byPerson.PsjID);
+            TPerson p = new TPerson();
+            p.PsnID = psn;
+            p.GetOne();
+            TPersonJoin copy = new TPersonJoin();
+            copy.GetInfoFromPerson(p);
+            Assert.Equal(p.PsnComName, copy.PsjComName);
+            Assert.Equal(1, j.AllDelRegistor(psj, "3"));
+            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + psj));
+        }
+
+        [Fact]
+        public void QueryAndLists()
+        {
+            string exh = NewExhibition();
+            string psn = TPersonTests.NewPerson(Mark());
+            NewJoin(psn, exh, "预登记", "正常", "g1");
+            NewJoin(TPersonTests.NewPerson(Mark()), exh, "预登记", "正常", "g2");
+            TPersonJoin filter = new TPersonJoin();
+            filter.PsjPreExhID = exh;
+            Assert.Equal(2, filter.GetList().Tables[0].Rows.Count);
+            Assert.Equal(1, filter.GetListByCondition(" and PsjGroup='g1'").Tables[0].Rows.Count);
+            Assert.Equal("2", TPersonJoin.GetExhPersonCount(exh));
+            Assert.Equal("g1", TPersonJoin.GetPersonGroups(psn));
+            Assert.True(TPersonJoin.CheckPerson(exh, psn, ""));
+        }
+
+        [Fact]
+        public void SearchVisitorsPerExhibition()
+        {
+            string exh = NewExhibition();
+            string user = new Random().Next(100000, 999999).ToString();
+            NewJoin(TPersonTests.NewPerson(Mark()), exh);
+            NewJoin(TPersonTests.NewPerson(Mark()), exh, "现场观众");
+            DataSet ds = TPersonJoin.GetVisitorListByGroup(exh, "", "u", user, "");   // the on-site visitors of the exhibition
+            Assert.Equal(1, ds.Tables[0].Rows.Count);
+            Assert.Equal("现场观众", SqlHelper.ExecuteScalar("select PsjJoinType from PersonJoin where PsjID=" + ds.Tables[0].Rows[0]["PsjID"]));
+        }
+
+        [Fact]
+        public void TreatImportedDataAndDeleteAllOrNothing()
+        {
+            string exh = NewExhibition();
+            string a = NewJoin("0", exh, "预登记", "0"), b = NewJoin("0", exh, "预登记", "0");
+            TPersonJoin filter = BlankFilter();
+            DataTable untreated = filter.GetUnTreatList(exh, "1", "u", "", "").Tables[0];
+            Assert.Single(untreated.Select("PsjID=" + a));
+            Assert.Single(untreated.Select("PsjID=" + b));
+            Assert.Equal(1, TPersonJoin.DeletePerson(a, false, exh, "", false));
+            SqlHelper.ExecuteSQL("alter table PersonjoinProject rename column PsnID to PsnIDx");
+            try
+            {
+                Assert.Equal(-1, TPersonJoin.DeletePerson(b, true, exh, "", false));
+                Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + b));
+            }
+            finally { SqlHelper.ExecuteSQL("alter table PersonjoinProject rename column PsnIDx to PsnID"); }
+        }
+
+        [Fact]
+        public void DuplicateCheckOfOneRegistration()
+        {
+            string mark = Mark();
+            SqlHelper.ExecuteSQL("delete from RepeatSet where RpsType='v'");
+            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','Rate','50')");
+            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','PsnComName','60')");
+            string psn = TPersonTests.NewPerson(mark, "钱七" + mark);
+            string psj = NewJoin("0", NewExhibition(), "预登记", "0");
+            TPersonJoin j = new TPersonJoin();
+            j.PsjID = psj;
+            j.GetOne();
+            j.PsjName = "钱七" + mark;
+            Assert.True(j.TreatRepeat());
+            j.GetOne();
+            Assert.Equal(psn, j.PsnID);
+            Assert.Equal("正常", j.PsjSysState);
+        }
+
+        [Fact]
+        public void StatisticsAndExport()
+        {
+            string exh = NewExhibition();
+            NewJoin(TPersonTests.NewPerson(Mark()), exh);
+            NewJoin(TPersonTests.NewPerson(Mark()), exh);
+            DataSet stat = TPersonJoin.GetStatListByKey("City", exh, false, false, "u", "1", "", "", "2", "");
+            Assert.Equal("上海", stat.Tables[0].Rows[0]["charkey"]);
+            Assert.Equal(2, TPersonJoin.GetExportData("", exh, "").Tables[0].Rows.Count);
+            Assert.Equal(2, TPersonJoin.GetPersonListByExhi(exh, false).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void AutoPreRegisterTakesTheCardOfThePotentialVisitorOrTheNextOne()
+        {
+            string exh = NewExhibition("000500");
+            string a = TPersonTests.NewPerson(Mark()), b = TPersonTests.NewPerson(Mark());
+            SqlHelper.ExecuteSQL("insert into PotentialVisitor(ExhID,PsnID,PtvVisitorCard,PtvSysState) values (" + exh + "," + a + ",'A77','潜在观众')");
+            Assert.True(new TPersonJoin().AutoPreRegistByPerson(exh, a, "网站", "观众", "", "预登记", "", ""));
+            Assert.True(new TPersonJoin().AutoPreRegistByPerson(exh, b, "网站", "观众", "", "预登记", "", DataLayerTests.Conn));
+            Assert.Equal("A77", SqlHelper.ExecuteScalar("select PsjVisitorCard from PersonJoin where PsnID=" + a));
+            Assert.Equal("000500", SqlHelper.ExecuteScalar("select PsjVisitorCard from PersonJoin where PsnID=" + b));
+            Assert.Equal("预登记", SqlHelper.ExecuteScalar("select PtvSysState from PotentialVisitor where PsnID=" + a));
+            Assert.Contains(exh, TPerson.GetVisitorFieldByID("PsnExhIDs", b));
+        }
+
+        [Fact]
+        public void ConfirmationMailAndSms()
+        {
+            string exh = NewExhibition();
+            string template = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confirm.html");
+            System.IO.File.WriteAllText(template, "$姓名$，欢迎参观！", System.Text.Encoding.GetEncoding("gb2312"));
+            string task = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('确认函" + Mark() + "','确认函','" + template + "','EMAIL','0','正常') select @@identity");
+            Setting(exh, "预登记设置", "默认中文确认函发送任务", task);
+            string sms = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('短信','$姓名$，欢迎！','短信','0','正常') select @@identity");
+            Setting(exh, "预登记设置", "默认中文确认函短信发送任务", sms);
+            string psj = NewJoin(TPersonTests.NewPerson(Mark()), exh);
+
+            string url = TPersonJoin.SendMailToPreRegistPerson(psj, false, "exhibition", false);
+            Assert.StartsWith("/files/DataFile/SendFile/", url);
+            string file = SqlHelper.ExecuteScalar("select Content from FaxInfo.dbo.MailTask where TargetMail='z@test.cn' order by TaskID desc");
+            Assert.Equal("张三，欢迎参观！", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
+
+            Assert.Equal("成功", TPersonJoin.SendMessageToPreRegistPerson(psj, false, "exhibition", "127.0.0.1", ""));
+            Assert.Equal("张三，欢迎！", SqlHelper.ExecuteScalar("select content from MessageTask where Mobile='13900000000' order by TID desc"));
+        }
+
+        [Fact]
+        public void PreRegistrationWindowStates()
+        {
+            string none = NewExhibition(), later = NewExhibition(), open = NewExhibition(), closed = NewExhibition();
+            Setting(later, "预登记设置", "预约登记开始时间", DateTime.Now.AddDays(5).ToString("yyyy-MM-dd"));
+            Setting(later, "预登记设置", "预约登记结束时间", DateTime.Now.AddDays(9).ToString("yyyy-MM-dd"));
+            Setting(open, "预登记设置", "预约登记开始时间", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
+            Setting(open, "预登记设置", "预约登记结束时间", DateTime.Now.ToString("yyyy-MM-dd"));
+            Setting(closed, "预登记设置", "预约登记开始时间", DateTime.Now.AddDays(-9).ToString("yyyy-MM-dd"));
+            Setting(closed, "预登记设置", "预约登记结束时间", DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd"));
+            Assert.Equal(0, TPersonJoin.CheckPreRegistStatus(none));
+            Assert.Equal(1, TPersonJoin.CheckPreRegistStatus(later));
+            Assert.Equal(2, TPersonJoin.CheckPreRegistStatus(open));
+            Assert.Equal(3, TPersonJoin.CheckPreRegistStatus(closed));
+        }
+
+        [Fact]
+        public void ParticipationRecordsOncePerPersonAndExhibition()
+        {
+            string exh = NewExhibition();
+            int psn = int.Parse(TPersonTests.NewPerson(Mark()));
+            TPersonJoinProject.Add(int.Parse(exh), psn, 3);
+            TPersonJoinProject.Add(int.Parse(exh), psn, 3);
+            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoinProject where ExhID=" + exh + " and PsnID=" + psn));
+            Assert.Equal("2014", SqlHelper.ExecuteScalar("select PjpYear from PersonJoinProject where ExhID=" + exh));
+            TPersonJoinProject p = new TPersonJoinProject();
+            p.ExhID = exh;
+            Assert.Equal(1, p.GetList().Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void ScheduleEntries()
+        {
+            string mark = Mark();
+            TSchedule s = new TSchedule();
+            s.SchLinkMan = mark;
+            s.SchLinkTool = mark + "@test.cn";
+            s.SchSendContent = "明天见";
+            s.SchPsnID = "1";
+            int id = s.Insert();
+            Assert.True(id > 0);
+            TSchedule list = new TSchedule();
+            list.SchLinkMan = mark;
+            Assert.Equal(1, list.GetList().Tables[0].Rows.Count);
+            Assert.Equal(1, s.AddToMailTask());
+            Assert.Equal("明天见", SqlHelper.ExecuteScalar("select Content from MailTask where TargetName='" + mark + "'"));
+            Assert.Equal(1, TSchedule.DeleteSchedule(id.ToString()));
+        }
+
+        [Fact]
+        public void PotentialVisitors()
+        {
+            string exh = NewExhibition();
+            string user = new Random().Next(100000, 999999).ToString();
+            string a = TPersonTests.NewPerson(Mark()), b = TPersonTests.NewPerson(Mark());
+            foreach (string id in new[] { a, b })
+                SqlHelper.ExecuteSQL("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID) values ('v','u'," + user + "," + id + ")");
+            Assert.Equal(2, TPotentialVisitor.AppendToUserDataBox(user, exh, DateTime.Now, "v", "u", ""));
+            Assert.Equal("2", TPotentialVisitor.GetRecordCount(user, exh, true));
+            Assert.Equal("2", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());
+            Assert.Equal(1, TPotentialVisitor.LogicDelete(a, exh, user));
+            Assert.Equal("1", TPotentialVisitor.GetRecordCount(user, exh, true));
+        }
+
+        [Fact]
+        public void CleanPersonData()
+        {
+            SqlHelper.ExecuteSQL("if not exists (select * from ZipTel where ZptCity='杭州') begin insert into ZipTel(ZptProvince,ZptCity,ZptArea,ZptCityCode,ZptZipCode) values ('浙江','杭州','华东','0571','310000') end");
+            string exh = NewExhibition();
+            string psn = TPersonTests.NewPerson(Mark());
+            SqlHelper.ExecuteSQL("update Person set PsnCity='杭州',PsnCityCode='',PsnZipCode='' where PsnID=" + psn);
+            NewJoin(psn, exh);
+            string where = " and PsjPreExhID=" + exh;
+            Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "TELCODE", true));
+            Assert.Equal("0571", TPerson.GetVisitorFieldByID("PsnCityCode", psn));
+            Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "ZIPCODE", true));
+            Assert.Equal("310000", TPerson.GetVisitorFieldByID("PsnZipCode", psn));
+            SqlHelper.ExecuteSQL("update Person set PsnSysState='0' where PsnID=" + psn);
+            Assert.True(TVisSetAvailable.DeleteUnAvailableVisitor("1", " and PsnID=" + psn) >= 1);
+            Assert.Equal("删除", TPerson.GetVisitorFieldByID("PsnSysState", psn));
+        }
     }
 }
