@@ -75,13 +75,13 @@ namespace RenroRen.Business.Person
 
             #region 生成确认函文件
             string rootPath = ConfigurationManager.AppSettings["Root"].ToString();
-            string strFilePath = @"\DataFile\SendFile\" + oTask.TskName;
+            string strFilePath = @"\DataFile\SendFile\".Replace('\\', System.IO.Path.DirectorySeparatorChar) + oTask.TskName;
             string strTargetFileName =CommonFunction.getRandomFildName(".html");
             if (!System.IO.Directory.Exists(rootPath + strFilePath))
             {
                 System.IO.Directory.CreateDirectory(rootPath + strFilePath);
             }
-            string strTargetPath = rootPath + strFilePath + "\\" + strTargetFileName;
+            string strTargetPath = rootPath + strFilePath + System.IO.Path.DirectorySeparatorChar + strTargetFileName;
             System.IO.StreamReader oStrR = new System.IO.StreamReader(strMailContentPath,System.Text.Encoding.GetEncoding("gb2312"));
             string strTargetCon= oStrR.ReadToEnd();
             oStrR.Close();
