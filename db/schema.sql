@@ -502,7 +502,8 @@ CREATE TABLE IF NOT EXISTS PersonLink (
   PlkLabel citext,
   ComID int,
   PlkCreator citext,
-  PlkPlanTime timestamp
+  PlkPlanTime timestamp,
+  PlkLinkState int
 );
 CREATE TABLE IF NOT EXISTS PotentialVisitor (
   PtvID serial PRIMARY KEY,
@@ -595,10 +596,11 @@ CREATE TABLE IF NOT EXISTS Setting (
 );
 CREATE TABLE IF NOT EXISTS Sort (
   SorID serial PRIMARY KEY,
-  StpID int
+  StpID int, SorName citext
 );
 CREATE TABLE IF NOT EXISTS SortType (
-  StpID serial PRIMARY KEY
+  StpID serial PRIMARY KEY,
+  StpName citext, StpType citext, StpIfMulti int, StpIfPublic int, StpOwnerID int
 );
 CREATE TABLE IF NOT EXISTS Stuff (
   StfID serial PRIMARY KEY,
@@ -612,7 +614,7 @@ CREATE TABLE IF NOT EXISTS SystemRight (
 );
 CREATE TABLE IF NOT EXISTS SystemRightAssign (
   SraTargetID int,
-  strid citext
+  strid int
 );
 CREATE TABLE IF NOT EXISTS Task (
   TskID serial PRIMARY KEY,
@@ -628,7 +630,7 @@ CREATE TABLE IF NOT EXISTS Task (
   TskGrade citext,
   TskStuffs citext,
   QtrID int,
-  TskIfShare int,
+  TskIfShare boolean,
   TskSource citext,
   TskSysState citext,
   TskRemark citext,
@@ -708,3 +710,5 @@ CREATE TABLE IF NOT EXISTS SourceEmail (MailID citext PRIMARY KEY, SysState cite
 CREATE TABLE IF NOT EXISTS OperationLog (
   OplID serial PRIMARY KEY, OplType citext, OplDescription citext, OplSql text, OplUserID int, OplCreateTime timestamp
 );
+-- a person's photo and business card (TPersonExtend)
+CREATE TABLE IF NOT EXISTS PersonExtend (PsnID int PRIMARY KEY, PedPhotoUrl citext, PedCardUrl citext, PedCreateTime timestamp);

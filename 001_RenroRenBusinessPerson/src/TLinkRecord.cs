@@ -229,7 +229,7 @@ namespace RenroRen.Business.Person
             StringBuilder sbHql = new StringBuilder();
             sbHql.Append(" update LinkRecord set LrdOwnerID = ISNULL(p.ptvOwnerID,0) ");
             sbHql.Append(" from LinkRecord l left join PotentialVisitor p on p.PsnID=l.PsnID and p.ExhID=l.ExhID");
-            sbHql.Append(" where TskID='" + EscapeSql(strTsk) + "' and PsnID in (" + QuoteSqlList(strPsnIDs) + ")");
+            sbHql.Append(" where TskID='" + EscapeSql(strTsk) + "' and l.PsnID in (" + QuoteSqlList(strPsnIDs) + ")");
             return SqlHelper.ExecuteSQL(sbHql.ToString());
         }
 

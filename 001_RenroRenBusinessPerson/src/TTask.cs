@@ -590,7 +590,7 @@ namespace RenroRen.Business.Person
 						strSql=strSql+"''";
 						break;
 				}
-				strSql=strSql+" from PersonLink l left join person p on p.psnid=l.psnid where ComID in (" + strComIDList + ") ";
+				strSql=strSql+" from PersonLink l left join person p on p.psnid=l.psnid where l.ComID in (" + strComIDList + ") ";
 				strSql=strSql+" and OjaID= " + myTask.OjaID;
 				 num=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
                 DeleteRepeateRecordFromTask(strTaskID,strDatabase,strTaskType,strCon);
@@ -604,8 +604,9 @@ namespace RenroRen.Business.Person
 				sbSql.Append(" left join PersonJoin j on j.ComID=c.ComID and j.PsjType like '%联系人%'");
 				sbSql.Append(" and j.PsjPreExhID=" + myTask.ExhID);
 				sbSql.Append(" and j.PsjID in (select min(psjid) from personjoin where PsjType like '%联系人%' and psjPreExhID=" +myTask.ExhID + " group by comid) ");
+				sbSql.Append(" left join Person a on a.PsnID=b.PsnID where b.TskID=" + strTaskID + " and b.LrdSysState='准备发送' ");
 				sbSql.Append(strWhereSql);
-				DataSet dsPartner = RenroRen.Business.Common.CommonFunction.GetSqlDataSet(strSql,strCon);
+				DataSet dsPartner = RenroRen.Business.Common.CommonFunction.GetSqlDataSet(sbSql.ToString(),strCon);
 
 				if(strTaskType=="短信")
 				{
@@ -722,7 +723,7 @@ namespace RenroRen.Business.Person
 				strWhereSql=" and isnull(PsnEmail,'')<>''";
 				if(notSendEmailToUnSubscribe)
 				{
-					strWhereSql +=" and PsnEmail not in (select distinct EusEmail from EmailUnSubscribe) and PsnEmail1 not in (select distinct EusEmail from EmailUnSubscribe) ";
+					strWhereSql +=" and PsnEmail not in (select distinct EusEmail from EmailUnSubscribe) and isnull(PsnEmail1,'') not in (select distinct EusEmail from EmailUnSubscribe) ";
 				}
 			}
 			else if (strTaskType=="传真")
@@ -978,7 +979,7 @@ namespace RenroRen.Business.Person
 				strWhereSql=" and isnull(PsnEmail,'')<>'' ";
 				if(notSendEmailToUnSubscribe)
 				{
-					strWhereSql +="  and PsnEmail not in (select distinct EusEmail from EmailUnSubscribe) and PsnEmail1 not in (select distinct EusEmail from EmailUnSubscribe) ";
+					strWhereSql +="  and PsnEmail not in (select distinct EusEmail from EmailUnSubscribe) and isnull(PsnEmail1,'') not in (select distinct EusEmail from EmailUnSubscribe) ";
 				}
 			}
 			else if (strTaskType=="传真")
@@ -1379,10 +1380,7 @@ namespace RenroRen.Business.Person
 		{
 			try
 			{
-				StreamWriter objSW = new StreamWriter("C:\\log\\Task_log.txt",true,System.Text.Encoding.GetEncoding("GB2312"));
-				objSW.Write(sContent + "\r\n");
-				objSW.Close();
-				objSW = null;
+				FileLog.WriteLog("Task_log", sContent);
 			}
 			catch(Exception)
 			{

@@ -59,28 +59,33 @@ namespace SqlServerStandIn
                 inner.CommandText = TSqlRewriter.RewriteProcedureCall(CommandText, inner.Parameters);
                 return null;
             }
-            ICollection<string> numeric = NumericColumns(inner.Connection);
+            Dictionary<string, string> numeric = EmptyValues(inner.Connection);
             TSqlRewriter.Batch batch = TSqlRewriter.Parse(CommandText, numeric);
             if (batch.Procedural && inner.Parameters.Count == 0) return batch;
             inner.CommandText = TSqlRewriter.Rewrite(CommandText, numeric);
             return null;
         }
 
-        private static readonly Dictionary<string, HashSet<string>> numericColumns = new Dictionary<string, HashSet<string>>();
+        private static readonly Dictionary<string, Dictionary<string, string>> emptyValues = new Dictionary<string, Dictionary<string, string>>();
 
-        /// <summary>The names of the database's number columns (no text column has the same name), read once.</summary>
-        private static HashSet<string> NumericColumns(NpgsqlConnection connection)
+        /// <summary>
+        /// What '' means for each number or date column of the database (0, or the date 1900-01-01), as SQL Server
+        /// converts it; names that tables use for columns of different kinds are left out. Read once.
+        /// </summary>
+        private static Dictionary<string, string> EmptyValues(NpgsqlConnection connection)
         {
-            lock (numericColumns)
+            lock (emptyValues)
             {
-                HashSet<string> names;
-                if (numericColumns.TryGetValue(connection.ConnectionString, out names)) return names;
-                names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                using (NpgsqlCommand cmd = new NpgsqlCommand("select column_name from information_schema.columns where table_schema in ('public', 'faxinfo') "
-                    + "group by column_name having bool_and(data_type in ('integer', 'bigint', 'smallint', 'numeric', 'double precision', 'real'))", connection))
+                Dictionary<string, string> names;
+                if (emptyValues.TryGetValue(connection.ConnectionString, out names)) return names;
+                names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                using (NpgsqlCommand cmd = new NpgsqlCommand("select column_name, min(k) from (select column_name, case when data_type in ('integer', 'bigint', "
+                    + "'smallint', 'numeric', 'double precision', 'real') then '0' when data_type like 'timestamp%' or data_type = 'date' then '''1900-01-01''' "
+                    + "else '' end as k from information_schema.columns where table_schema in ('public', 'faxinfo')) c group by column_name "
+                    + "having min(k) = max(k) and min(k) <> ''", connection))
                 using (NpgsqlDataReader r = cmd.ExecuteReader())
-                    while (r.Read()) names.Add(r.GetString(0));
-                numericColumns[connection.ConnectionString] = names;
+                    while (r.Read()) names[r.GetString(0)] = r.GetString(1);
+                emptyValues[connection.ConnectionString] = names;
                 return names;
             }
         }

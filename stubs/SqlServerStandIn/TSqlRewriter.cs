@@ -55,9 +55,9 @@ namespace SqlServerStandIn
         { "from", "into", "where", "group", "order", "union", "except", "intersect", "having" };
 
         /// <summary>Rewrites one T-SQL command text into PostgreSQL (statements joined by semicolons).</summary>
-        public static string Rewrite(string sql, ICollection<string> numericColumns = null)
+        public static string Rewrite(string sql, IDictionary<string, string> emptyAs = null)
         {
-            Batch b = Parse(sql, numericColumns);
+            Batch b = Parse(sql, emptyAs);
             StringBuilder sb = new StringBuilder();
             foreach (Part p in b.Parts)
                 if (p.Kind == "stmt") sb.Append(sb.Length > 0 ? ";" : "").Append(b.Text(p.From, p.To));
@@ -75,7 +75,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Tokenizes, splits and rewrites a batch.</summary>
-        internal static Batch Parse(string sql, ICollection<string> numericColumns = null)
+        internal static Batch Parse(string sql, IDictionary<string, string> emptyAs = null)
         {
             Batch b = new Batch();
             b.All = Tokenize(sql);
@@ -85,13 +85,14 @@ namespace SqlServerStandIn
             List<Tok> t = b.T;
             SetDepths(t);
             RewriteWords(t);
-            if (numericColumns != null) RewriteEmptyNumbers(t, numericColumns);
+            if (emptyAs != null) RewriteEmptyNumbers(t, emptyAs);
             Split(b);
             foreach (Part p in b.Parts)
             {
                 if (p.Kind != "stmt") continue;
                 if (t[p.From].Is("update")) RewriteUpdateFrom(t, p.From, p.To);
                 if (t[p.From].Is("insert") && !t[p.From + 1].Is("into")) t[p.From].Text += " into";
+                if (t[p.From].Is("insert")) RewriteIdentityInValues(t, p.From, p.To);
                 if (t[p.From].Is("delete") && p.From + 2 < p.To && t[p.From + 1].Kind == K.Word && t[p.From + 2].Is("from")) RewriteDeleteFrom(t, p.From, p.To);
                 for (int i = p.From; i < p.To; i++)
                 {
@@ -208,33 +209,54 @@ namespace SqlServerStandIn
 
         static readonly HashSet<string> Comparisons = new HashSet<string> { "=", "!=", "<>", "<", ">", "<=", ">=" };
 
-        /// <summary>'' compared with (or ISNULL'd onto) a number column is 0, as SQL Server converts it.</summary>
-        static void RewriteEmptyNumbers(List<Tok> t, ICollection<string> numeric)
+        /// <summary>
+        /// '' compared with, assigned or inserted to, or ISNULL'd onto a number or date column is what SQL Server
+        /// converts it to (emptyAs: column name -> 0 or the date 1900-01-01).
+        /// </summary>
+        static void RewriteEmptyNumbers(List<Tok> t, IDictionary<string, string> emptyAs)
         {
-            HashSet<Tok> numberIsnulls = new HashSet<Tok>();   // the ")" of ISNULL(number column, '')
+            Func<Tok, string> asOf = c => { string v; return c.Kind == K.Word && emptyAs.TryGetValue(c.Text, out v) ? v : null; };
+            Dictionary<Tok, string> isnulls = new Dictionary<Tok, string>();   // the ")" of ISNULL(number column, '')
             for (int i = 2; i < t.Count; i++)
             {
                 if (t[i].Kind != K.Str || t[i].Text != "''") continue;
                 Tok before = t[i - 1], column = t[i - 2];
-                bool compared = before.Kind == K.Sym && Comparisons.Contains(before.Text);
+                string value = null;
                 int open = i >= 4 && t[i - 3].IsSym("(") ? i - 3 : i >= 6 && t[i - 3].IsSym(".") && t[i - 5].IsSym("(") ? i - 5 : -1;
-                bool isnull = before.IsSym(",") && column.Kind == K.Word && numeric.Contains(column.Text) && open > 0 && t[open - 1].Is("isnull");
-                if (isnull) numberIsnulls.Add(t[Close(t, open)]);
-                if (before.Is("when"))     // CASE number WHEN '' ...: the operand is the token before the CASE's first WHEN
+                if (before.IsSym(",") && open > 0 && t[open - 1].Is("isnull") && (value = asOf(column)) != null) isnulls[t[Close(t, open)]] = value;
+                else if (before.Kind == K.Sym && Comparisons.Contains(before.Text))
+                    value = asOf(column) ?? (isnulls.ContainsKey(column) ? isnulls[column] : null);
+                else if (before.Is("when"))     // CASE x WHEN '': x is the token before the CASE's first WHEN
                     for (int k = i - 2; k > 0; k--)
                         if (t[k].Is("case") && t[k].Depth == before.Depth)
                         {
                             int w = k + 1;
                             while (w < i && !(t[w].Is("when") && t[w].Depth == before.Depth)) w++;
-                            Tok operand = t[w - 1];
-                            compared = operand.Kind == K.Word && numeric.Contains(operand.Text) || numberIsnulls.Contains(operand);
-                            column = operand;
+                            value = asOf(t[w - 1]) ?? (isnulls.ContainsKey(t[w - 1]) ? isnulls[t[w - 1]] : null);
                             break;
                         }
-                if (isnull || compared && (column.Kind == K.Word && numeric.Contains(column.Text) || numberIsnulls.Contains(column))
-                    || i + 2 < t.Count && t[i + 1].Kind == K.Sym && Comparisons.Contains(t[i + 1].Text) && t[i + 2].Kind == K.Word
-                       && numeric.Contains(t[i + 2].Text) && !(i + 3 < t.Count && t[i + 3].IsSym(".")))
-                    t[i].Text = "0";
+                if (value == null && i + 2 < t.Count && t[i + 1].Kind == K.Sym && Comparisons.Contains(t[i + 1].Text) && !(i + 3 < t.Count && t[i + 3].IsSym(".")))
+                    value = asOf(t[i + 2]);
+                if (value != null) t[i].Text = value;
+            }
+            // INSERT t (a, b) VALUES ('', ''): by the column in the same place
+            for (int i = 0; i + 3 < t.Count; i++)
+            {
+                if (!t[i].Is("insert")) continue;
+                int open = i + 1;
+                while (open < t.Count && !t[open].IsSym("(") && !t[open].Is("values") && !t[open].Is("select")) open++;
+                if (open >= t.Count || !t[open].IsSym("(")) continue;
+                int close = Close(t, open);
+                if (close + 2 >= t.Count || !t[close + 1].Is("values") || !t[close + 2].IsSym("(")) continue;
+                List<Tok> columns = new List<Tok>();
+                for (int k = open + 1; k < close; k++) if (t[k].Kind == K.Word && (t[k + 1].IsSym(",") || k + 1 == close)) columns.Add(t[k]);
+                int item = 0, vclose = Close(t, close + 2);
+                for (int k = close + 3; k < vclose; k++)
+                {
+                    if (t[k].IsSym(",") && t[k].Depth == t[close + 2].Depth + 1) { item++; continue; }
+                    string value;
+                    if (t[k].Text == "''" && t[k - 1].Kind == K.Sym && item < columns.Count && (value = asOf(columns[item])) != null) t[k].Text = value;
+                }
             }
         }
 
@@ -368,6 +390,25 @@ namespace SqlServerStandIn
                 t[k - 1].Text += " FROM (SELECT 1) AS stand_in_one " + joins + " LIMIT 1)";
                 item = k + 1;
             }
+        }
+
+        /// <summary>
+        /// INSERT ... VALUES (..., @@identity, ...) takes the identity of the insert before it: it becomes
+        /// INSERT ... SELECT ... FROM (SELECT lastval()), so that lastval() is read before this row's own identity.
+        /// </summary>
+        static void RewriteIdentityInValues(List<Tok> t, int ins, int end)
+        {
+            int values = ins;
+            while (values < end && !(t[values].Is("values") && t[values].Depth == t[ins].Depth)) values++;
+            if (values + 1 >= end || !t[values + 1].IsSym("(")) return;
+            int close = Close(t, values + 1);
+            bool found = false;
+            for (int k = values + 2; k < close; k++)
+                if (t[k].Text == "lastval()") { t[k].Text = "stand_in_identity.v"; found = true; }
+            if (!found) return;
+            t[values].Text = "select";
+            t[values + 1].Text = "";
+            t[close].Text = " from (select lastval() as v) stand_in_identity";
         }
 
         /// <summary>DELETE a FROM t a, b WHERE ... becomes DELETE FROM t a USING b WHERE ...</summary>
