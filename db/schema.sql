@@ -21,6 +21,7 @@ CREATE TABLE IF NOT EXISTS Actor (
   AtrID serial PRIMARY KEY,
   AtrCode citext,
   AtrEmail citext,
+  AtrGroup citext,
   AtrEName citext,
   AtrFiStatus citext,
   AtrLogName citext,

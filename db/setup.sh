@@ -3,6 +3,7 @@
 # database if they are missing, and loads the compatibility definitions, the schema and the procedures.
 # Usage: bash db/setup.sh      (as root; idempotent)
 set -e
+export PGOPTIONS="-c client_min_messages=warning"
 here=$(cd "$(dirname "$0")" && pwd)
 ver=$(ls /usr/lib/postgresql | sort -n | tail -1)
 pg_lsclusters -h | grep -q "^$ver main" || pg_createcluster "$ver" main >/dev/null

@@ -263,7 +263,7 @@ namespace AlleVio.Controllers
                 }
             }
             //添加t_person_project表
-            PersonJoinProject.Add(ExhID, sql_PsnID, 3);
+            TPersonJoinProject.Add(ExhID, sql_PsnID, 3);
             return RedirectToAction("Index", "Exhibitor");
         }
 
