@@ -62,7 +62,9 @@ CREATE TABLE IF NOT EXISTS Booth (
   BthID serial PRIMARY KEY,
   AtrID int,
   BthType citext,
-  ExhID int
+  ExhID int,
+  BthArea numeric,
+  BthCardNum int
 );
 CREATE TABLE IF NOT EXISTS Catalog (
   ClgID serial PRIMARY KEY,
@@ -586,7 +588,7 @@ CREATE TABLE IF NOT EXISTS ServiceJoin (
   SrjSysState citext,
   SrjTotalNum int,
   SrjUnit citext,
-  SrmID int,
+  SrmID citext,
   TypID int
 );
 CREATE TABLE IF NOT EXISTS Setting (
@@ -713,3 +715,7 @@ CREATE TABLE IF NOT EXISTS OperationLog (
 );
 -- a person's photo and business card (TPersonExtend)
 CREATE TABLE IF NOT EXISTS PersonExtend (PsnID int PRIMARY KEY, PedPhotoUrl citext, PedCardUrl citext, PedCreateTime timestamp);
+-- exhibitors' notices for the organiser (AlleVio.Models.Message)
+CREATE TABLE IF NOT EXISTS Message (
+  MsgID serial PRIMARY KEY, ExhID int, AtrID int, MsgContent citext, MsgType citext, MsgSysState citext, MsgCreateTime timestamp
+);

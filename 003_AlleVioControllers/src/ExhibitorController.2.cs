@@ -4,12 +4,8 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using CommonBasic.Data;
-using BusinessPerson.Action;
-using BusinessPerson.Entities;
 using System.Text;
 using System.Drawing.Imaging;
-using ThoughtWorks.QRCode.Codec;
-using BusinessPerson.Net;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
 

@@ -1,7 +1,20 @@
+using System;
+using System.Data;
 using System.Web.Mvc;
+using CommonBasic.Data;
+#if ALSAVIK
+using AlleVio.Models;
+
+namespace AlsaVik.Controllers
+#else
+using AlleVio.Models;
 
 namespace AlleVio.Controllers
+#endif
 {
+    /// <summary>
+    /// 展商模块中两个站点（AlleVio、AlsaVik）共用的部分：展商首页、服务预定截止日期、展商证件
+    /// </summary>
     public partial class ExhibitorController : Controller
     {
         #region 展商首页
@@ -19,6 +32,65 @@ namespace AlleVio.Controllers
         public ActionResult IndexSS()
         {
             return View();
+        }
+        #endregion
+
+        #region 服务预定截止日期
+        /// <summary>
+        /// 服务的预定截止日期（Setting：SetType='服务截止日期'，SetKey为服务类型），未设置时为null
+        /// </summary>
+        private DateTime? getSubmitDate(string typeName)
+        {
+            DataSet ds = DbAutoUtil.ExecuteDataSet("select SetValue from Setting where ExhID=@p0 and SetType='服务截止日期' and SetKey=@p1",
+                new object[] { Convert.ToInt32(Session["ExhID"]), typeName }, "");
+            DateTime date;
+            if (ds == null || ds.Tables[0].Rows.Count == 0 || !DateTime.TryParse(ds.Tables[0].Rows[0][0].ToString(), out date)) return null;
+            return date;
+        }
+
+        /// <summary>
+        /// 是否还能提交该服务的预定：截止日期当天仍可提交；inSelfServiceTime为true时还须在自服务开放时间内（登录时记入Session）
+        /// </summary>
+        private bool checkSubmitDate(string typeName, bool inSelfServiceTime = true)
+        {
+            DateTime? date = getSubmitDate(typeName);
+            if (date != null && DateTime.Now >= date.Value.Date.AddDays(1)) return false;
+            if (inSelfServiceTime && Session["ServerETime"] != null && DateTime.Now >= ((DateTime)Session["ServerETime"]).Date.AddDays(1)) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// 页面显示的截止日期与能否提交
+        /// </summary>
+        private void setCheckDateInfo(string typeName)
+        {
+            DateTime? date = getSubmitDate(typeName);
+            ViewData["SubmitDate"] = date == null ? "" : date.Value.ToString("yyyy-MM-dd");
+            ViewData["CanSubmit"] = checkSubmitDate(typeName, false);
+        }
+        #endregion
+
+        #region 展商证件
+        /// <summary>
+        /// 展商的参展证列表、展位面积与可办证数
+        /// </summary>
+        private void SetExhiActorCard(int atrID)
+        {
+            ViewData["Data"] = Ticket.GetTicketList(atrID, "参展证");
+            double boothArea = Actor.GetActorBoothArea(atrID);
+            ViewData["Area"] = boothArea;
+            int num = Actor.GetActorCardNumTotal(atrID);
+            ViewData["ActorCardNum"] = num;
+        }
+
+        /// <summary>
+        /// 持证人是否已有预约（未取消的洽谈预约）
+        /// </summary>
+        private bool IfHaveTreat(int tktID)
+        {
+            DataSet ds = DbAutoUtil.ExecuteDataSet("select count(*) from MatchMakingInfo where (MmiPersonID=@p0 or MmiInvitePersonID=@p0) and MmiSysState in ('确认','申请','重预订')",
+                new object[] { tktID }, "");
+            return ds != null && Convert.ToInt32(ds.Tables[0].Rows[0][0]) > 0;
         }
         #endregion
     }

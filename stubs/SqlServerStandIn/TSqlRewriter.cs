@@ -279,6 +279,7 @@ namespace SqlServerStandIn
                 Tok x = t[i];
                 if (x.IsSym(";")) { x.Text = ""; close(i); kind = null; continue; }
                 if (x.Kind == K.Var && x.Text[1] != '@') b.Procedural = true;
+                if (start < 0 && x.IsSym("(") && x.Depth == 0) { start = i; kind = "select"; continue; }   // (select ...) union (select ...)
                 if (x.Depth != 0 || x.Kind != K.Word) continue;
                 if (x.Is("case")) { caseDepth++; continue; }
                 if (x.Is("end") && caseDepth > 0) { caseDepth--; continue; }
