@@ -54,7 +54,7 @@ CREATE TABLE IF NOT EXISTS AnswerAndQuestion (
   PasID int
 );
 CREATE TABLE IF NOT EXISTS BodyProduct (
-  BypRevid citext,
+  BypRevid int,
   ComID int,
   ExhID int
 );
@@ -532,16 +532,8 @@ CREATE TABLE IF NOT EXISTS PrintInviteInfo (
   PioZipCode citext
 );
 CREATE TABLE IF NOT EXISTS Product (
-  PdtID serial PRIMARY KEY,
-  ComID int,
-  ExhID int,
-  ID int,
-  PdtCreateTime timestamp,
-  PdtIfrec citext,
-  PdtIfWeb citext,
-  PdtIntro citext,
-  PdtName citext,
-  TypID int
+  ID serial PRIMARY KEY,
+  ComID int, ExhID int, TypID int, PdtName citext, PdtIntro citext, PdtIfWeb int, PdtIfrec int, PdtCreateTime timestamp
 );
 CREATE TABLE IF NOT EXISTS Questionnaires (
   ExhID int,

@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Web.Hosting;
 
 namespace CommonBasic.Config
 {
@@ -8,11 +9,14 @@ namespace CommonBasic.Config
 	public class ConfigUtil
 	{
 		/// <summary>
-		/// 读取配置文件appSettings的值
+		/// 读取配置文件appSettings的值；网站中~/开头的值为站点目录下的路径
 		/// </summary>
 		public static string GetValueFromWebConfig(string key)
 		{
-			return ConfigurationManager.AppSettings[key];
+			string value = ConfigurationManager.AppSettings[key];
+			if (value != null && value.StartsWith("~/") && HostingEnvironment.IsHosted)
+				value = HostingEnvironment.MapPath(value);
+			return value;
 		}
 	}
 }

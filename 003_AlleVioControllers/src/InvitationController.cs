@@ -3,15 +3,11 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using BusinessPerson.Action;
-using BusinessPerson.Entities;
 using CommonBasic.Data;
 using AlleVio.Models;
 using System.IO;
 using System.Text;
-using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
-using BusinessPerson.Net;
 using Newtonsoft.Json;
 using System.Transactions;
 
@@ -40,7 +36,7 @@ namespace AlleVio.Controllers
                 string ImeID = fc.Get("ImeID");
                 return RedirectToAction("EmailInvitationEdit", new { Type, ImeID });
             }
-            else if (Type == "Send")
+            else if (Type == "Send" && (fc.Get("ImeIDs") ?? "") != "")
             {
                 string listImeID = string.Join(",", (fc.Get("ImeIDs") ?? "").Split(',').Select(s => s.Trim()).Where(s => { int v; return int.TryParse(s, out v); }));
                 DataSet dsInvite = CommonBasic.Data.SqlHelper.ExecuteDataset("select ImeID, ImeName,ImeEmail from InviteMessage where ImeID in ("+listImeID+")");

@@ -1,0 +1,136 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using CommonBasic.Data;
+using Xunit;
+using Browser = ExhibitionTests.SiteTests.Browser;
+
+namespace ExhibitionTests
+{
+    /// <summary>AlleVio's invitations (logged in as an exhibitor) and the public exhibitor and product show.</summary>
+    public class InvitationSiteTests
+    {
+        /// <summary>The AlleVio site's folder, where its data folder lies.</summary>
+        static readonly string SiteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_AlleVioControllers"));
+
+        static void AddInvitee(Browser b, string name, string email, string gender = "Mr.")
+        {
+            Assert.Equal("/Invitation/EmailInvitation", b.Redirect("/Invitation/EmailInvitationEdit",
+                SiteTests.Form("Type", "Add", "ImeID", "", "ImeName", name, "ImeGender", gender, "ImeComName", "某公司", "ImeTel", "1", "ImeEmail", email)));
+        }
+
+        static int MailsTo(string email)
+        {
+            string folder = Path.Combine(SiteFolder, "DataFile", "Mail");
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.eml").Count(f => File.ReadAllText(f).Contains(email)) : 0;
+        }
+
+        [Fact]
+        public void EmailInvitationsListSearchAndSend()
+        {
+            string exh, atr;
+            Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
+            string mark = TPersonTests.Mark();
+            for (int i = 0; i < 11; i++) AddInvitee(b, "客" + i, mark + i + "@test.cn");
+            string list = b.Get("/Invitation/EmailInvitation");
+            Assert.Contains("<span id=\"TotalNum\">11</span>", list);
+            Assert.Single(b.Get("/Invitation/EmailInvitation", SiteTests.Form("page", "2")).Split(new[] { "name=\"ImeIDs\"" }, StringSplitOptions.None).Skip(1));
+            string[] ids = SqlHelper.ExecuteDataset("select ImeID from InviteMessage where ImeSourceID=" + atr + " order by ImeID").Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray();
+            Assert.Contains("成功发送电子邀请函！", b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Send", "ImeIDs", ids[0] + "," + ids[1])));
+            Assert.Equal(1, MailsTo(mark + "0@test.cn"));
+            Assert.Equal(1, MailsTo(mark + "1@test.cn"));
+            Assert.Equal(0, MailsTo(mark + "2@test.cn"));
+            Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from InviteMessage where ImeSourceID=" + atr + " and ImeSendCount=1"));
+            b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Send"));     // none selected: the list again
+            string sent = b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Search", "SendStatus", "已发送", "txtName", ""));
+            Assert.Contains("<span id=\"TotalNum\">2</span>", sent);
+            Assert.Contains("<span id=\"TotalNum\">1</span>", b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Search", "SendStatus", "所有", "txtName", "客10")));
+        }
+
+        [Fact]
+        public void AddAndEditOneInvitee()
+        {
+            string exh, atr;
+            Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
+            AddInvitee(b, "孙女士", "sun@test.cn", "Ms.");
+            string id = SqlHelper.ExecuteScalar("select ImeID from InviteMessage where ImeSourceID=" + atr);
+            Assert.Equal("女士", SqlHelper.ExecuteScalar("select ImeGender from InviteMessage where ImeID=" + id));
+            Assert.Contains("value=\"孙女士\"", b.Get("/Invitation/EmailInvitationEdit?Type=Edit&ImeID=" + id));
+            Assert.Equal("/Invitation/EmailInvitation", b.Redirect("/Invitation/EmailInvitationEdit",
+                SiteTests.Form("Type", "Edit", "ImeID", id, "ImeName", "孙先生", "ImeGender", "Mr.", "ImeComName", "", "ImeTel", "", "ImeEmail", "sun@test.cn")));
+            Assert.Equal("先生", SqlHelper.ExecuteScalar("select ImeGender from InviteMessage where ImeID=" + id));
+            Assert.Contains("FileExhibitorBadges", b.Get("/Invitation/EmailInvitationImport"));
+        }
+
+        [Fact]
+        public void QRCodeInvitationAndWeChatCode()
+        {
+            string exh, atr;
+            Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
+            foreach (string page in new[] { "/Invitation/InviteTicket", "/Invitation/WechatInvitation" })
+            {
+                string html = b.Get(page);
+                string src = html.Substring(html.IndexOf("src=\"") + 5);
+                src = src.Substring(0, src.IndexOf('"'));
+                byte[] png = b.Send(src).Content.ReadAsByteArrayAsync().Result;
+                using (Image image = Image.FromStream(new MemoryStream(png)))
+                    Assert.True(image.Width > 100);
+            }
+        }
+
+        /// <summary>A signed exhibitor of the exhibition with products shown on the web; returns AtrID.</summary>
+        static string ShowActor(string exh, string name, string booth, string typ, params string[] products)
+        {
+            string com = SqlHelper.ExecuteScalar("insert into Company(ComName) values ('" + name + "') select @@identity");
+            string atr = SqlHelper.ExecuteScalar("insert into Actor(ExhID,ComID,AtrName,BthCode,AtrFiStatus) values (" + exh + "," + com + ",'" + name + "','" + booth + "','签约展商') select @@identity");
+            SqlHelper.ExecuteSQL("insert into Catalog(ExhID,ComID,ClgPdtKey,ClgIntro,ClgPdtType) values (" + exh + "," + com + ",'" + name + "关键字','简介','" + typ + ";')");
+            SqlHelper.ExecuteSQL("insert into CompanySort(ComID,TypID) values (" + com + "," + typ + ")");
+            for (int i = 0; i < products.Length; i++)
+                SqlHelper.ExecuteSQL("insert into Product(ExhID,ComID,TypID,PdtName,PdtIfWeb,PdtIfrec,PdtCreateTime) values (" + exh + "," + com + "," + typ + ",'" + products[i] + "',1,0,'2014-0" + (i + 1) + "-01')");
+            return atr;
+        }
+
+        [Fact]
+        public void ProductShowByPopularityNewestTypeAndName()
+        {
+            string exh = TPersonJoinTests.NewExhibition();
+            string food = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','食品','正常') select @@identity");
+            string toy = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','玩具','正常') select @@identity");
+            ShowActor(exh, "甲公司", "A1", food, "猫粮", "狗粮");
+            ShowActor(exh, "乙公司", "B2", toy, "逗猫棒");
+            string dogFood = SqlHelper.ExecuteScalar("select ID from Product where ExhID=" + exh + " and PdtName='狗粮'");
+            SqlHelper.ExecuteSQL("insert into BodyProduct(ExhID,ComID,BypRevid) select ExhID,ComID,ID from Product where ID=" + dogFood);
+            SqlHelper.ExecuteSQL("update Product set PdtCreateTime='2014-06-01' where ExhID=" + exh + " and PdtName='逗猫棒'");
+            Browser b = new Browser(SiteTests.AlleVio);
+            string url = "/WebShow/ProductList?ExhID=" + exh;
+            string all = b.Get(url);
+            Assert.True(all.IndexOf("逗猫棒") < all.IndexOf("狗粮") && all.IndexOf("狗粮") < all.IndexOf("猫粮"));   // newest first
+            string popular = b.Get(url, SiteTests.Form("OrderType", "0"));
+            Assert.True(popular.IndexOf("狗粮") < popular.IndexOf("逗猫棒"));
+            string foods = b.Get(url, SiteTests.Form("OrderType", "3", "SelectType", food, "ChangeType", "New"));
+            Assert.Contains("猫粮", foods);
+            Assert.DoesNotContain("逗猫棒", foods);
+            Assert.Contains("<span id=\"TotalNum\">1</span>", b.Get(url, SiteTests.Form("OrderType", "3", "PdtName", "狗")));
+        }
+
+        [Fact]
+        public void ExhibitorDirectoryAndDetail()
+        {
+            string exh = TPersonJoinTests.NewExhibition();
+            string food = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','食品','正常') select @@identity");
+            string a = ShowActor(exh, "甲公司", "A1", food, "猫粮");
+            ShowActor(exh, "乙公司", "B2", food);
+            Browser b = new Browser(SiteTests.AlleVio);
+            string list = b.Get("/WebShow/ActorList/" + exh);
+            Assert.Contains("甲公司关键字", list);
+            Assert.Contains("乙公司", list);
+            string found = b.Get("/WebShow/ActorList", SiteTests.Form("page", "1", "ExhID", exh, "Code", "A", "Name", "", "TypeList", food, "Key", "关键"));
+            Assert.Contains("甲公司", found);
+            Assert.DoesNotContain("乙公司", found);
+            string info = b.Get("/WebShow/ActorInfo/" + a);
+            Assert.Contains("<span id=\"TypeName\">食品</span>", info);
+            Assert.Contains("猫粮", info);
+        }
+    }
+}
