@@ -2,13 +2,11 @@ using System;
 using System.Data;
 using System.Web.Mvc;
 using CommonBasic.Data;
-#if ALSAVIK
 using AlleVio.Models;
 
+#if ALSAVIK
 namespace AlsaVik.Controllers
 #else
-using AlleVio.Models;
-
 namespace AlleVio.Controllers
 #endif
 {

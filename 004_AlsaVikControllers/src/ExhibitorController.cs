@@ -7,8 +7,7 @@ using CommonBasic.Data;
 using System.Text;
 using System.Data;
 
-using AlsaVik.Models;
-using ThoughtWorks.QRCode.Codec;
+using AlleVio.Models;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
@@ -758,15 +757,6 @@ namespace AlsaVik.Controllers
             SetExhiActorCard(atrID);
             ViewData["Message"] = saveResult;
             return View();
-        }
-
-        private void SetExhiActorCard(int atrID)
-        {
-            ViewData["Data"] = Ticket.GetTicketList(atrID, "参展证");
-            double boothArea = Actor.GetActorBoothArea(atrID);
-            ViewData["Area"] = boothArea;
-            int num = Actor.GetActorCardNumTotal(atrID);
-            ViewData["ActorCardNum"] = num;
         }
 
         /// <summary>

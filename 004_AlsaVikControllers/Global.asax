@@ -1,0 +1,1 @@
+../003_AlleVioControllers/Global.asax
