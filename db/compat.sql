@@ -58,4 +58,4 @@ DO $$ BEGIN
   END IF;
 END $$;
 -- a table of the other database FaxInfo (FaxInfo.dbo.MailTask) lives in schema faxinfo
-CREATE SCHEMA IF NOT EXISTS faxinfo;
+CREATE SCHEMA IF NOT EXISTS faxinfo AUTHORIZATION exhibition;
