@@ -139,6 +139,7 @@ namespace RenroRen.Business.Common
 			{
 				string[] merged = MergeEmail(email, title, File.ReadAllText(template, Encoding.GetEncoding("gb2312")), dbName, exhID, lrdID, row, remark);
 				title = merged[0];
+				folder = folder.Replace('\\', Path.DirectorySeparatorChar);   // the task folders are written Windows-style
 				Directory.CreateDirectory(folder);
 				file = Path.Combine(folder, getRandomFildName(".html"));
 				File.WriteAllText(file, merged[1], Encoding.GetEncoding("gb2312"));

@@ -102,6 +102,18 @@ namespace ExhibitionTests
         }
 
         [Fact]
+        public void FaxTasksQueueAFaxEach()
+        {
+            string mark = Mark();
+            string exh = TPersonJoinTests.NewExhibition();
+            string task = NewTask(exh, NewCampaign(exh), "传真", "c:/fax/invite.doc");
+            string a = Person(mark), noFax = Person(mark);
+            SqlHelper.ExecuteSQL("update Person set PsnFax1='021-6666' where PsnID=" + a);
+            Assert.Equal(1, TTask.AddPersonToTask(task, a + "," + noFax, "", "", "", "me", "1", "", "127.0.0.1", false));
+            Assert.Equal("files/Fax/exhibition\\" + task + "\\invite.doc", SqlHelper.ExecuteScalar("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax like '021-6666%'  order by TaskID desc"));
+        }
+
+        [Fact]
         public void CompanyTasksQueueForTheirContacts()
         {
             string mark = Mark();
