@@ -11,14 +11,7 @@ namespace ExhibitionTests
     public class TPersonJoinTests
     {
         /// <summary>A search filter: every string field blank, as the search pages post it.</summary>
-        public static TPersonJoin BlankFilter()
-        {
-            TPersonJoin p = new TPersonJoin();
-            foreach (FieldInfo f in typeof(TPersonJoin).GetFields())
-                if (f.FieldType == typeof(string) && f.Name != "TableName" && f.Name != "DatabaseColVsFieldName" && f.Name != "IdColumnName" && f.Name != "ElseString")
-                    f.SetValue(p, "");
-            return p;
-        }
+        public static TPersonJoin BlankFilter() { return TPersonTests.Blank<TPersonJoin>(); }
 
         static string Mark() { return TPersonTests.Mark(); }
 

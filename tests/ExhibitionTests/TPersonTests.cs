@@ -38,14 +38,16 @@ namespace ExhibitionTests
         }
 
         /// <summary>A search filter: every string field blank, as the search pages post it.</summary>
-        public static TPerson BlankFilter()
+        public static T Blank<T>() where T : new()
         {
-            TPerson p = new TPerson();
-            foreach (FieldInfo f in typeof(TPerson).GetFields())
+            T p = new T();
+            foreach (FieldInfo f in typeof(T).GetFields())
                 if (f.FieldType == typeof(string) && f.Name != "TableName" && f.Name != "DatabaseColVsFieldName" && f.Name != "IdColumnName" && f.Name != "ElseString")
                     f.SetValue(p, "");
             return p;
         }
+
+        public static TPerson BlankFilter() { return Blank<TPerson>(); }
 
         static string NewExhibition()
         {
