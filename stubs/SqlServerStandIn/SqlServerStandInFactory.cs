@@ -62,7 +62,7 @@ namespace SqlServerStandIn
             Dictionary<string, string> numeric = EmptyValues(inner.Connection);
             TSqlRewriter.Batch batch = TSqlRewriter.Parse(CommandText, numeric);
             if (batch.Procedural && inner.Parameters.Count == 0) return batch;
-            inner.CommandText = TSqlRewriter.Rewrite(CommandText, numeric);
+            inner.CommandText = batch.Statements();
             return null;
         }
 
@@ -104,7 +104,8 @@ namespace SqlServerStandIn
         {
             TSqlRewriter.Batch batch = Prepared();
             if (batch == null) return inner.ExecuteScalar();
-            using (DbDataReader r = ExecuteDbDataReader(CommandBehavior.Default))
+            int affected;
+            using (DbDataReader r = TSqlBatch.Run(inner, batch, CommandBehavior.Default, false, out affected))
                 return r.Read() && r.FieldCount > 0 ? r.GetValue(0) : null;
         }
 

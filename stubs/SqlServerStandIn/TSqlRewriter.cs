@@ -57,7 +57,12 @@ namespace SqlServerStandIn
         /// <summary>Rewrites one T-SQL command text into PostgreSQL (statements joined by semicolons).</summary>
         public static string Rewrite(string sql, IDictionary<string, string> emptyAs = null)
         {
-            Batch b = Parse(sql, emptyAs);
+            return Parse(sql, emptyAs).Statements();
+        }
+
+        /// <summary>The batch's statements as PostgreSQL text, joined by semicolons.</summary>
+        internal static string Statements(this Batch b)
+        {
             StringBuilder sb = new StringBuilder();
             foreach (Part p in b.Parts)
                 if (p.Kind == "stmt") sb.Append(sb.Length > 0 ? ";" : "").Append(b.Text(p.From, p.To));
