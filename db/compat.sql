@@ -46,16 +46,34 @@ CREATE OR REPLACE FUNCTION tsql_style(d timestamp, style int) RETURNS text LANGU
 CREATE OR REPLACE FUNCTION tsql_style(d text, style int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
 CREATE OR REPLACE FUNCTION tsql_style(d numeric, style int) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
 -- SQL Server converts text to numbers and dates where a column takes them (INSERT ... SELECT 'text', UPDATE SET)
+-- and in CAST; '' is the number 0, blanks around the digits don't count
+CREATE OR REPLACE FUNCTION tsql_int(text) RETURNS integer LANGUAGE sql IMMUTABLE AS
+  'SELECT CASE WHEN btrim($1) = '''' THEN 0 ELSE int4in(btrim($1)::cstring) END';
+DROP CAST IF EXISTS (text AS integer);
+CREATE CAST (text AS integer) WITH FUNCTION tsql_int(text) AS ASSIGNMENT;
+DROP CAST IF EXISTS (citext AS integer);
+CREATE CAST (citext AS integer) WITH FUNCTION tsql_int(text) AS ASSIGNMENT;
 DO $$ BEGIN
-  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'integer'::regtype) THEN
-    CREATE CAST (text AS integer) WITH INOUT AS ASSIGNMENT;
-  END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'timestamp'::regtype) THEN
     CREATE CAST (text AS timestamp) WITH INOUT AS ASSIGNMENT;
   END IF;
-  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'citext'::regtype AND casttarget = 'integer'::regtype) THEN
-    CREATE CAST (citext AS integer) WITH INOUT AS ASSIGNMENT;
-  END IF;
 END $$;
+-- text compared with a number is compared as a number, as SQL Server converts it ('' is 0);
+-- text that is no number matches nothing
+CREATE OR REPLACE FUNCTION tsql_num(text) RETURNS numeric LANGUAGE sql IMMUTABLE AS $$
+  SELECT CASE WHEN btrim($1) = '' THEN 0 WHEN btrim($1) ~ '^[-+]?[0-9]+(\.[0-9]+)?$' THEN btrim($1)::numeric END $$;
+DO $$ DECLARE o text[]; BEGIN
+  FOREACH o SLICE 1 IN ARRAY ARRAY[['=', 'eq'], ['<>', 'ne'], ['<', 'lt'], ['>', 'gt'], ['<=', 'le'], ['>=', 'ge']] LOOP
+    EXECUTE format('CREATE OR REPLACE FUNCTION tsql_%s(text, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS ''SELECT tsql_num($1) %s $2''', o[2], o[1]);
+    EXECUTE format('CREATE OR REPLACE FUNCTION tsql_%s(integer, text) RETURNS boolean LANGUAGE sql IMMUTABLE AS ''SELECT $1 %s tsql_num($2)''', o[2], o[1]);
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = o[1] AND oprleft = 'text'::regtype AND oprright = 'integer'::regtype) THEN
+      EXECUTE format('CREATE OPERATOR %s (LEFTARG = text, RIGHTARG = integer, FUNCTION = tsql_%s)', o[1], o[2]);
+      EXECUTE format('CREATE OPERATOR %s (LEFTARG = integer, RIGHTARG = text, FUNCTION = tsql_%s)', o[1], o[2]);
+    END IF;
+  END LOOP;
+END $$;
+-- @@identity: NULL where the session has made no identity yet (lastval() raises there)
+CREATE OR REPLACE FUNCTION tsql_identity() RETURNS bigint LANGUAGE plpgsql AS
+  'BEGIN RETURN lastval(); EXCEPTION WHEN object_not_in_prerequisite_state THEN RETURN NULL; END';
 -- a table of the other database FaxInfo (FaxInfo.dbo.MailTask) lives in schema faxinfo
 CREATE SCHEMA IF NOT EXISTS faxinfo AUTHORIZATION exhibition;

@@ -4,8 +4,9 @@
 
 -- the current (highest given) visitor card number of an exhibition, by its code or id
 CREATE OR REPLACE FUNCTION GetCurrentCard(exhicode text) RETURNS text LANGUAGE sql AS $$
-  SELECT max(j.PsjVisitorCard::text) FROM PersonJoin j JOIN Exhibition e ON e.ExhID = j.PsjPreExhID
-  WHERE (e.ExhCode = exhicode OR e.ExhID::text = exhicode) AND j.PsjVisitorCard::text ~ '^[0-9]+$' $$;
+  SELECT j.PsjVisitorCard::text FROM PersonJoin j JOIN Exhibition e ON e.ExhID = j.PsjPreExhID
+  WHERE (e.ExhCode = exhicode OR e.ExhID::text = exhicode) AND j.PsjVisitorCard::text ~ '^[0-9]+$'
+  ORDER BY j.PsjVisitorCard::text::numeric DESC LIMIT 1 $$;
 
 -- the next visitor card number of an exhibition: Exhibition.ExhMaxCurrentCard is the next unused number
 -- (kept at its width); where it is not set, one past the highest card given. It moves on by one.

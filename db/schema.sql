@@ -10,8 +10,8 @@ CREATE TABLE IF NOT EXISTS Dict (
 
 CREATE TABLE IF NOT EXISTS Activity (
   AtyID serial PRIMARY KEY,
-  ExhID int, AtyTheme citext, AtyDate timestamp, AtyBTime timestamp, AtyETime timestamp,
-  AtySource citext, AtyObj citext, AtyStatus citext
+  ExhID int, AtyTheme citext, AtyDate timestamp, AtyBTime citext, AtyETime citext,
+  AtySource citext, AtySourceID int, AtyObj citext, AtyStatus citext
 );
 CREATE TABLE IF NOT EXISTS ActivityApply (
   AtaID serial PRIMARY KEY,
@@ -28,7 +28,6 @@ CREATE TABLE IF NOT EXISTS Actor (
   AtrName citext,
   AtrPwd citext,
   AtrSName citext,
-  AtySourceID int,
   BthCode citext,
   ComID int,
   Exhicode citext,
@@ -51,7 +50,10 @@ CREATE TABLE IF NOT EXISTS ActorApply (
   ExhID int
 );
 CREATE TABLE IF NOT EXISTS AnswerAndQuestion (
-  PasID int
+  PasID int,
+  QusID int,
+  AnsID int,
+  AaqResult citext
 );
 CREATE TABLE IF NOT EXISTS BodyProduct (
   BypRevid int,
@@ -113,7 +115,7 @@ CREATE TABLE IF NOT EXISTS DataChangeHistory (
   DchBeforeChange citext,
   DchAfterChange citext,
   DchIfEng int,
-  DchCreateTime int,
+  DchCreateTime timestamp,
   DchCreatorID int,
   DchSysState citext,
   DchRemark citext,
@@ -124,6 +126,7 @@ CREATE TABLE IF NOT EXISTS DataFavoriteDetail (
   DfvID int
 );
 CREATE TABLE IF NOT EXISTS EmailLinkClick (
+  ElkID serial PRIMARY KEY,
   LrdID int
 );
 CREATE TABLE IF NOT EXISTS EmailUnSubscribe (
@@ -252,7 +255,7 @@ CREATE TABLE IF NOT EXISTS ModalSql (
 CREATE TABLE IF NOT EXISTS MonitorRecord (
   LrdID int,
   MrdOperate citext,
-  psjid citext,
+  PsjID int,
   TskID int
 );
 CREATE TABLE IF NOT EXISTS ObjectActive (
@@ -276,7 +279,7 @@ CREATE TABLE IF NOT EXISTS ObjectActive (
   OjaBDate timestamp,
   OjaEDate timestamp,
   OjaCreateTime timestamp,
-  OjaRemark timestamp
+  OjaRemark citext
 );
 CREATE TABLE IF NOT EXISTS ObjectSort (
   OjsID serial PRIMARY KEY,
@@ -393,6 +396,7 @@ CREATE TABLE IF NOT EXISTS Person (
 CREATE TABLE IF NOT EXISTS PersonAnswers (
   ExhID int,
   PasID int,
+  PasSource citext,
   PasTime timestamp,
   PsnID int,
   QsnID int
@@ -537,7 +541,8 @@ CREATE TABLE IF NOT EXISTS Product (
 );
 CREATE TABLE IF NOT EXISTS Questionnaires (
   ExhID int,
-  QsnID int
+  QsnID int,
+  QsnName citext
 );
 CREATE TABLE IF NOT EXISTS RepeatSet (
   RpsFieldName citext,
@@ -597,10 +602,16 @@ CREATE TABLE IF NOT EXISTS SortType (
   StpID serial PRIMARY KEY,
   StpName citext, StpType citext, StpIfMulti int, StpIfPublic int, StpOwnerID int
 );
+CREATE TABLE IF NOT EXISTS SpotArrival (
+  SalID serial PRIMARY KEY,
+  SalVisitorCard citext,
+  SalPosition citext,
+  PsnExhIDs citext
+);
 CREATE TABLE IF NOT EXISTS Stuff (
   StfID serial PRIMARY KEY,
-  CreatorID int,
   StfName citext,
+  StfFullName citext,
   stftype citext
 );
 CREATE TABLE IF NOT EXISTS SystemRight (
@@ -639,7 +650,14 @@ CREATE TABLE IF NOT EXISTS Task (
   TskCount int
 );
 CREATE TABLE IF NOT EXISTS TelHistory (
-  PsnID int
+  ThyID serial PRIMARY KEY,
+  PsnID int,
+  LrdID int,
+  ThyLinkNum citext,
+  ThyResult citext,
+  ThyReason citext,
+  ThyLinkTime timestamp,
+  StfName citext
 );
 CREATE TABLE IF NOT EXISTS Ticket (
   TktID serial PRIMARY KEY,
@@ -664,7 +682,9 @@ CREATE TABLE IF NOT EXISTS TypeInfo (
 CREATE TABLE IF NOT EXISTS UnifyDict (
   UfdDept citext,
   UfdKey citext,
-  UfdRank citext
+  UfdRank citext,
+  UfdUnifyRank citext,
+  UfdUnifyDept citext
 );
 CREATE TABLE IF NOT EXISTS UserDataBox (
   UdbID serial PRIMARY KEY,

@@ -21,6 +21,19 @@ namespace SqlServerStandIn
 
     public sealed class StandInDataAdapter : DbDataAdapter
     {
+        /// <summary>Fills as Npgsql reads, then names each result column as the query spells it, as SQL Server does.</summary>
+        protected override int Fill(DataSet dataSet, int startRecord, int maxRecords, string srcTable, IDbCommand command, CommandBehavior behavior)
+        {
+            int rows = base.Fill(dataSet, startRecord, maxRecords, srcTable, command, behavior);
+            Dictionary<string, string> names = command is StandInCommand ? ((StandInCommand)command).Names : null;
+            string name;
+            if (names != null)
+                foreach (DataTable table in dataSet.Tables)
+                    foreach (DataColumn c in table.Columns)
+                        if (c.ColumnName == c.ColumnName.ToLowerInvariant() && names.TryGetValue(c.ColumnName, out name))
+                            try { c.ColumnName = name; } catch (DuplicateNameException) { }
+            return rows;
+        }
     }
 
     /// <summary>A command whose T-SQL text is rewritten into PostgreSQL when it runs.</summary>
@@ -31,6 +44,8 @@ namespace SqlServerStandIn
         private DbTransaction transaction;
 
         public override string CommandText { get; set; }
+        /// <summary>The names of the last text run, as its query spells them.</summary>
+        internal Dictionary<string, string> Names;
         public override int CommandTimeout { get { return inner.CommandTimeout; } set { inner.CommandTimeout = value; } }
         public override CommandType CommandType { get; set; }
         public override bool DesignTimeVisible { get; set; }
@@ -61,6 +76,7 @@ namespace SqlServerStandIn
             }
             Dictionary<string, string> numeric = EmptyValues(inner.Connection);
             TSqlRewriter.Batch batch = TSqlRewriter.Parse(CommandText, numeric);
+            Names = batch.Names;
             if (batch.Procedural && inner.Parameters.Count == 0) return batch;
             inner.CommandText = batch.Statements();
             return null;

@@ -16,7 +16,10 @@ namespace SqlServerStandIn
         internal sealed class Tok
         {
             public K Kind; public string Text; public int Depth, Pos;
+            /// <summary>Text written before and after the token, so that it can still be recognised.</summary>
+            public string Head = "", Tail = "";
             public Tok(K kind, string text) { Kind = kind; Text = text; }
+            public string Out { get { return Head + Text + Tail; } }
             public bool Is(string word) { return Kind == K.Word && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase); }
             public bool IsSym(string sym) { return Kind == K.Sym && Text == sym; }
         }
@@ -33,11 +36,13 @@ namespace SqlServerStandIn
         {
             public List<Tok> All, T; public List<Part> Parts = new List<Part>();
             public bool Procedural;
+            /// <summary>Result column names as the query spells them (PostgreSQL gives them lower-cased).</summary>
+            public Dictionary<string, string> Names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             public string Text(int from, int to)
             {
                 if (from >= to) return "";
                 StringBuilder sb = new StringBuilder();
-                for (int i = T[from].Pos; i <= T[to - 1].Pos; i++) sb.Append(All[i].Text);
+                for (int i = T[from].Pos; i <= T[to - 1].Pos; i++) sb.Append(All[i].Out);
                 return sb.ToString();
             }
         }
@@ -89,22 +94,25 @@ namespace SqlServerStandIn
                 if (b.All[i].Kind != K.Space) { b.All[i].Pos = i; b.T.Add(b.All[i]); }
             List<Tok> t = b.T;
             SetDepths(t);
+            SpellNames(b);
             RewriteWords(t);
             if (emptyAs != null) RewriteEmptyNumbers(t, emptyAs);
             Split(b);
             foreach (Part p in b.Parts)
             {
                 if (p.Kind != "stmt") continue;
+                for (int i = p.From; i < p.To; i++)     // the forms inside a statement first: the rewrites of its clauses write around them
+                {
+                    if (t[i].Is("convert") && Next(t, i, "(")) RewriteConvert(t, i);
+                    else if (t[i].Is("cast") && Next(t, i, "(")) RewriteCast(t, i);
+                    else if (t[i].Is("order") && i + 1 < p.To && t[i + 1].Is("by")) RewriteOrderBy(t, i + 1, p.To);
+                }
                 if (t[p.From].Is("update")) RewriteUpdateFrom(t, p.From, p.To);
-                if (t[p.From].Is("insert") && !t[p.From + 1].Is("into")) t[p.From].Text += " into";
+                if (t[p.From].Is("insert") && !t[p.From + 1].Is("into")) t[p.From].Tail += " into";
                 if (t[p.From].Is("insert")) RewriteIdentityInValues(t, p.From, p.To);
                 if (t[p.From].Is("delete") && p.From + 2 < p.To && t[p.From + 1].Kind == K.Word && t[p.From + 2].Is("from")) RewriteDeleteFrom(t, p.From, p.To);
                 for (int i = p.From; i < p.To; i++)
-                {
                     if (t[i].Is("select")) RewriteSelect(t, i, p.To);
-                    else if (t[i].Is("convert") && Next(t, i, "(")) RewriteConvert(t, i);
-                    else if (t[i].Is("cast") && Next(t, i, "(")) RewriteCast(t, i);
-                }
             }
             return b;
         }
@@ -159,6 +167,7 @@ namespace SqlServerStandIn
                 {
                     while (j < s.Length && (char.IsDigit(s[j]) || s[j] == '.')) j++;
                     list.Add(new Tok(K.Num, s.Substring(i, j - i)));
+                    if (j < s.Length && char.IsLetter(s[j])) list.Add(new Tok(K.Space, " "));   // 41ORDER BY is 41 ORDER BY
                 }
                 else if (char.IsLetter(c) || c == '_' || c == '#')
                 {
@@ -170,6 +179,8 @@ namespace SqlServerStandIn
                     string two = j < s.Length ? s.Substring(i, 2) : "";
                     if (two == "!=" || two == "<>" || two == "<=" || two == ">=" || two == "::" || two == "||") j++;
                     list.Add(new Tok(K.Sym, s.Substring(i, j - i)));
+                    if (j < s.Length && "+-*/<>=!%&|^~".IndexOf(c) >= 0 && "+-*/<>=!%&|^~".IndexOf(s[j]) >= 0)
+                        list.Add(new Tok(K.Space, " "));    // != -1, not the operator !=-
                 }
                 i = j;
             }
@@ -203,7 +214,18 @@ namespace SqlServerStandIn
             {
                 Tok x = t[i];
                 if (x.Is("dbo") && Next(t, i, ".")) { x.Text = ""; t[i + 1].Text = ""; }
-                else if (x.Kind == K.Var && x.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) { x.Kind = K.Word; x.Text = "lastval()"; }
+                else if (x.Kind == K.Var && x.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) { x.Kind = K.Word; x.Text = "tsql_identity()"; }
+                else if (x.Is("isnull") && Next(t, i, "("))     // ISNULL(x, 0) takes the type of x
+                {
+                    int close = Close(t, i + 1);
+                    if (t[close - 1].Kind == K.Num && t[close - 2].IsSym(",") && t[close - 2].Depth == t[i + 1].Depth + 1) t[close - 1].Text = "'" + t[close - 1].Text + "'";
+                }
+                else if ((x.Is("currval") || x.Is("nextval")) && i > 1 && t[i - 1].IsSym(".") && t[i - 2].Kind == K.Word)   // seq.nextval from dual
+                {
+                    x.Text = x.Text.ToLowerInvariant() + "('" + t[i - 2].Text + "')";
+                    t[i - 2].Text = ""; t[i - 1].Text = "";
+                }
+                else if (x.Is("dual") && i > 0 && t[i - 1].Is("from")) { x.Text = ""; t[i - 1].Text = ""; }
                 else if (x.Is("rand") && Next(t, i, "(")) x.Text = "random";
                 else if ((x.Is("dateadd") || x.Is("datediff")) && Next(t, i, "(") && i + 2 < t.Count && t[i + 2].Kind == K.Word)
                     t[i + 2].Text = "'" + t[i + 2].Text + "'";
@@ -337,7 +359,12 @@ namespace SqlServerStandIn
                 int end = sel + 1;
                 while (end < stmtEnd && t[end].Depth >= d
                        && !(t[end].Depth == d && (t[end].Is("union") || t[end].Is("except") || t[end].Is("intersect")))) end++;
-                t[end - 1].Text += " LIMIT " + limit;
+                // a branch of a UNION keeps its LIMIT inside parentheses
+                Tok before = sel > 0 ? t[sel - 1] : null;
+                bool branch = end < stmtEnd && t[end].Depth == d
+                    || before != null && (before.Is("union") || before.Is("all") || before.Is("except") || before.Is("intersect"));
+                if (branch) t[sel].Head = "(" + t[sel].Head;
+                t[end - 1].Tail += " LIMIT " + limit + (branch ? ")" : "");
             }
             // the select list: items separated by commas at depth d
             int item = i;
@@ -350,11 +377,39 @@ namespace SqlServerStandIn
                     {
                         string alias = t[item].Text;
                         t[item].Text = ""; t[item + 1].Text = "";
-                        t[k - 1].Text += " AS " + alias;
+                        t[k - 1].Tail += " AS " + alias;
                     }
                     item = k + 1;
                 }
                 if (atEnd) break;
+            }
+        }
+
+        static readonly HashSet<string> OrderByEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        { "union", "except", "intersect", "for", "option", "limit", "offset" };
+
+        /// <summary>ORDER BY sorts NULLs as SQL Server does: first ascending, last descending.</summary>
+        static void RewriteOrderBy(List<Tok> t, int by, int stmtEnd)
+        {
+            int d = t[by].Depth;
+            for (int k = by + 1; k <= stmtEnd; k++)
+            {
+                bool atEnd = k == stmtEnd || t[k].Depth < d || t[k].Depth == d && t[k].Kind == K.Word && OrderByEnd.Contains(t[k].Text);
+                if (!atEnd && !(t[k].Depth == d && t[k].IsSym(","))) continue;
+                t[k - 1].Tail += t[k - 1].Is("desc") ? " NULLS LAST" : " NULLS FIRST";
+                if (atEnd) return;
+            }
+        }
+
+        /// <summary>The spelling of each name: an alias as the query writes it, any other name as it first appears.</summary>
+        static void SpellNames(Batch b)
+        {
+            List<Tok> t = b.T;
+            for (int i = 1; i < t.Count; i++)
+            {
+                if (t[i].Kind != K.Word) continue;
+                bool alias = t[i - 1].Is("as") || i + 1 < t.Count && t[i + 1].IsSym("=") && (t[i - 1].Is("select") || t[i - 1].IsSym(","));
+                if (alias || !b.Names.ContainsKey(t[i].Text)) b.Names[t[i].Text] = t[i].Text;
             }
         }
 
@@ -375,7 +430,7 @@ namespace SqlServerStandIn
             if (set < 0 || from < 0 || !t[from + 1].Is(t[upd + 1].Text) || t[from + 2].Kind != K.Word) return;
             int a = from + 2;
             string alias = t[a].Is("as") ? t[++a].Text : t[a].Text;
-            t[upd + 1].Text += " AS " + alias;
+            t[upd + 1].Tail += " AS " + alias;
             for (int k = set + 1; k < from; k++)      // SET targets take no alias in PostgreSQL
                 if ((k == set + 1 || t[k - 1].IsSym(",") && t[k - 1].Depth == t[set].Depth) && Next(t, k, ".")) { t[k].Text = ""; t[k + 1].Text = ""; }
             if (t[a + 1].IsSym(","))
@@ -392,8 +447,8 @@ namespace SqlServerStandIn
                 if (k < from && !(t[k].IsSym(",") && t[k].Depth == t[set].Depth)) continue;
                 int eq = item;
                 while (!t[eq].IsSym("=")) eq++;
-                t[eq + 1].Text = "(SELECT " + t[eq + 1].Text;
-                t[k - 1].Text += " FROM (SELECT 1) AS stand_in_one " + joins + " LIMIT 1)";
+                t[eq + 1].Head = "(SELECT " + t[eq + 1].Head;
+                t[k - 1].Tail += " FROM (SELECT 1) AS stand_in_one " + joins + " LIMIT 1)";
                 item = k + 1;
             }
         }
@@ -410,11 +465,11 @@ namespace SqlServerStandIn
             int close = Close(t, values + 1);
             bool found = false;
             for (int k = values + 2; k < close; k++)
-                if (t[k].Text == "lastval()") { t[k].Text = "stand_in_identity.v"; found = true; }
+                if (t[k].Text == "tsql_identity()") { t[k].Text = "stand_in_identity.v"; found = true; }
             if (!found) return;
             t[values].Text = "select";
             t[values + 1].Text = "";
-            t[close].Text = " from (select lastval() as v) stand_in_identity";
+            t[close].Text = " from (select tsql_identity() as v) stand_in_identity";
         }
 
         /// <summary>DELETE a FROM t a, b WHERE ... becomes DELETE FROM t a USING b WHERE ...</summary>
@@ -442,12 +497,12 @@ namespace SqlServerStandIn
             if (comma2 > 0 && chars)
             {
                 t[conv].Text = len != null ? "left(tsql_style" : "tsql_style";
-                if (len != null) t[close].Text = "), " + len + ")";
+                if (len != null) t[close].Tail = ", " + len + ")" + t[close].Tail;
                 return;
             }
             if (comma2 > 0) for (int k = comma2; k < close; k++) t[k].Text = "";
             t[conv].Text = "CAST";
-            t[close].Text = " AS " + type + ")";
+            t[close].Head = " AS " + type + t[close].Head;
         }
 
         static void RewriteCast(List<Tok> t, int cast)
@@ -460,7 +515,7 @@ namespace SqlServerStandIn
         internal static string Join(List<Tok> t, int from, int to)
         {
             StringBuilder sb = new StringBuilder();
-            for (int k = from; k < to; k++) sb.Append(k > from ? " " : "").Append(t[k].Text);
+            for (int k = from; k < to; k++) sb.Append(k > from ? " " : "").Append(t[k].Out);
             return sb.ToString();
         }
     }

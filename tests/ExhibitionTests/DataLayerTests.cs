@@ -99,6 +99,8 @@ namespace ExhibitionTests
             Assert.Equal(2, ds.Tables["Table"].Rows.Count);
             Assert.Equal(2, DbUtil.ExecuteSQL("update Dict set DctSort=5 where DctType='" + type + "'", Conn));
             Assert.Equal(-1, DbUtil.ExecuteSQL("update NoSuchTable set x=1", Conn));
+            int next = DbUtil.GetCurrentSequenceValue("person_psnid_seq", 1);
+            Assert.True(int.Parse(TPersonTests.NewPerson(type)) > next);
         }
 
         [Fact]

@@ -42,6 +42,9 @@ namespace ExhibitionTests
             Assert.Equal(1, MailsTo(mark + "1@test.cn"));
             Assert.Equal(0, MailsTo(mark + "2@test.cn"));
             Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from InviteMessage where ImeSourceID=" + atr + " and ImeSendCount=1"));
+            string last = b.Get("/Invitation/EmailInvitation", SiteTests.Form("page", "2"));    // the sent ones come first, as SQL Server sorts NULLs
+            Assert.DoesNotContain(mark + "0@", last);
+            Assert.DoesNotContain(mark + "1@", last);
             b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Send"));     // none selected: the list again
             string sent = b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Search", "SendStatus", "已发送", "txtName", ""));
             Assert.Contains("<span id=\"TotalNum\">2</span>", sent);

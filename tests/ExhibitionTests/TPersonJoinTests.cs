@@ -66,6 +66,10 @@ namespace ExhibitionTests
             byPerson.PsjPreExhID = exh;
             byPerson.GetOneByPsnIDExhiCode();
             Assert.Equal(psj, byPerson.PsjID);
+            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVoucherID=@p0 where PsjID=@p1", new object[] { psn, int.Parse(psj) }, "");
+            TPersonJoin voucher = new TPersonJoin();
+            voucher.PsnID = psn;
+            Assert.Equal(psj, voucher.GetListByPerson().Tables[0].Rows[0]["PsjID"].ToString());   // the text voucher id meets the number
             TPerson p = new TPerson();
             p.PsnID = psn;
             p.GetOne();
@@ -90,6 +94,12 @@ namespace ExhibitionTests
             Assert.Equal("2", TPersonJoin.GetExhPersonCount(exh));
             Assert.Equal("g1", TPersonJoin.GetPersonGroups(psn));
             Assert.True(TPersonJoin.CheckPerson(exh, psn, ""));
+            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjSource='网站',PsjName=@p0 where PsjGroup='g2' and PsjPreExhID=@p1", new object[] { "李四", int.Parse(exh) }, "");
+            DataTable groups = TPersonJoin.GetImportGroupDetailList(exh, "", "").Tables[0];
+            Assert.Equal("2014/03/01", groups.Select("PsjGroup='g2'")[0]["CreateTime"]);
+            filter.Mode = "姓名";
+            filter.Order = "升序";
+            Assert.Equal("李四", filter.GetList().Tables[0].Rows[0]["PsjName"]);     // li before zhang, as SQL Server's Chinese collation sorts
         }
 
         [Fact]
@@ -173,7 +183,7 @@ namespace ExhibitionTests
         {
             string exh = NewExhibition();
             string template = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confirm.html");
-            System.IO.File.WriteAllText(template, "$姓名$，欢迎参观！", System.Text.Encoding.GetEncoding("gb2312"));
+            System.IO.File.WriteAllText(template, "$姓名$，欢迎参观！$Email$", System.Text.Encoding.GetEncoding("gb2312"));
             string task = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('确认函" + Mark() + "','确认函','" + template + "','EMAIL','0','正常') select @@identity");
             Setting(exh, "预登记设置", "默认中文确认函发送任务", task);
             string sms = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('短信','$姓名$，欢迎！','短信','0','正常') select @@identity");
@@ -183,7 +193,7 @@ namespace ExhibitionTests
             string url = TPersonJoin.SendMailToPreRegistPerson(psj, false, "exhibition", false);
             Assert.StartsWith("/files/DataFile/SendFile/", url);
             string file = SqlHelper.ExecuteScalar("select Content from FaxInfo.dbo.MailTask where TargetMail='z@test.cn' order by TaskID desc");
-            Assert.Equal("张三，欢迎参观！", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
+            Assert.Equal("张三，欢迎参观！z@test.cn", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
 
             Assert.Equal("成功", TPersonJoin.SendMessageToPreRegistPerson(psj, false, "exhibition", "127.0.0.1", ""));
             Assert.Equal("张三，欢迎！", SqlHelper.ExecuteScalar("select content from MessageTask where Mobile='13900000000' order by TID desc"));
@@ -249,6 +259,8 @@ namespace ExhibitionTests
             Assert.Equal(2, TPotentialVisitor.AppendToUserDataBox(user, exh, DateTime.Now, "v", "u", ""));
             Assert.Equal("2", TPotentialVisitor.GetRecordCount(user, exh, true));
             Assert.Equal("2", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());
+            DbAutoUtil.ExecuteSQL("update PotentialVisitor set PtvVisitorCard=(case PsnID when @p0 then '105' else '' end) where ExhID=@p1", new object[] { int.Parse(a), int.Parse(exh) }, "");
+            Assert.Equal("1", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "", "100", "110").Tables[0].Rows[0][0].ToString());
             Assert.Equal(1, TPotentialVisitor.LogicDelete(a, exh, user));
             Assert.Equal("1", TPotentialVisitor.GetRecordCount(user, exh, true));
         }

@@ -159,6 +159,10 @@ namespace ExhibitionTests
             }
             Assert.Equal("苏州", p.PsnComCityKey);
             Assert.Equal("华为", p.PsnComNameKey);
+
+            string rank = Mark();
+            DbAutoUtil.ExecuteSQL("insert into UnifyDict(UfdKey,UfdUnifyRank) values (@p0,'经理')", new object[] { rank }, "");
+            Assert.Equal(";经理;", TPerson.GetUnifyInfo(rank, "", "", "", "职位"));
         }
 
         [Fact]
@@ -332,6 +336,13 @@ namespace ExhibitionTests
             SqlHelper.ExecuteSQL("insert into DataChangeHistory(DchSource,DchSourceID,DchFieldDes) values ('person'," + id + ",'地址')");
             Assert.Equal("地址,电话", TPerson.GetChangedFiled(id));
             Assert.Equal(0, TPerson.GetTelHistory(id).Rows.Count);
+            DbAutoUtil.ExecuteSQL("insert into Questionnaires(QsnID,QsnName) values (@p0,'问卷') insert into PersonAnswers(PsnID,QsnID,PasTime,PasSource) values (@p0,@p0,getdate(),'网站')"
+                + " insert into TelHistory(PsnID,LrdID,ThyLinkNum,ThyResult,ThyReason,ThyLinkTime,StfName) values (@p0,0,@p1,'已联络','会来','2014-05-01','王')"
+                + " insert into Activity(AtyDate,AtyBTime,AtyETime,AtySource) values ('2014-05-01','09:00','11:00','主办') insert into ActivityApply(AtyID,AtaSource,AtaSourceID) values (@@identity,'观众',@p0)",
+                new object[] { int.Parse(id), mark }, "");
+            Assert.Equal("网站", TPerson.GetAnserInfo(id).Rows[0]["PasSource"]);
+            Assert.Equal("王_已联络_会来_2014-05-01 00:00:00.000", TPerson.GetRecentLinkInfoByNum("-1", "", mark, "").Tables[0].Rows[0]["LinkResult"]);
+            Assert.Equal("2014-05-01(09:00-11:00)", TPerson.GetActivityJoinHistory(id).Rows[0]["AtyTime"]);
         }
 
         [Fact]
@@ -362,6 +373,22 @@ namespace ExhibitionTests
             NewJoin(NewPerson(Mark()), exh);
             string code = SqlHelper.ExecuteScalar("select ExhCode from Exhibition where ExhID=" + exh);
             Assert.Equal("0001", TPerson.GetVisitorCurrentCardNo(code));
+            foreach (string card in new[] { "9", "10" })
+                DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1", new object[] { card, int.Parse(NewJoin(NewPerson(Mark()), exh)) }, "");
+            Assert.Equal("10", TPerson.GetVisitorCurrentCardNo(code));
+        }
+
+        [Fact]
+        public void NearbyContacts()
+        {
+            string mark = Mark();
+            string a = NewPerson(mark), b = NewPerson(mark, "李四");
+            DbAutoUtil.ExecuteSQL("update Person set PsnZipCode=@p0,PsnCity=@p0 where PsnRemark=@p0", new object[] { mark }, "");
+            TPerson p = new TPerson();
+            p.PsnID = a;
+            p.PsnZipCode = mark;
+            Assert.Equal(b, p.GetNearbyPerson().Tables[0].Rows[0]["PsnID"].ToString());   // TOP in each branch of the UNION
+            Assert.Single(p.GetNearbyPerson().Tables[0].Rows);
         }
 
         [Fact]

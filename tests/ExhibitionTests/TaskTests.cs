@@ -20,6 +20,7 @@ namespace ExhibitionTests
             oja.OjaTargetType = "个人";
             oja.OjaBDate = "2014-01-01";
             oja.OjaEDate = DateTime.Now.AddDays(30).ToString("yyyy-MM-dd");
+            oja.OjaRemark = "备注";
             return oja.Insert().ToString();
         }
 
@@ -65,6 +66,7 @@ namespace ExhibitionTests
             Assert.Equal("1", TTask.GetExhiTaskCount(exh));
             Assert.Equal(task, TTask.GetTaskIDList(exh, "电话").Trim(','));
             Assert.Equal("1", TObjectActive.GetTaskCount(oja));
+            Assert.Equal("备注", SqlHelper.ExecuteScalar("select OjaRemark from ObjectActive where OjaID=" + oja));
         }
 
         [Fact]
@@ -111,6 +113,14 @@ namespace ExhibitionTests
             SqlHelper.ExecuteSQL("update Person set PsnFax1='021-6666' where PsnID=" + a);
             Assert.Equal(1, TTask.AddPersonToTask(task, a + "," + noFax, "", "", "", "me", "1", "", "127.0.0.1", false));
             Assert.Equal("files/Fax/exhibition\\" + task + "\\invite.doc", SqlHelper.ExecuteScalar("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax like '021-6666%'  order by TaskID desc"));
+            DataSet ds = new DataSet();                  // a list of the page: the row without a fax gives no record, the next one still does
+            ds.Tables.Add().Columns.AddRange(new[] { new DataColumn("PsnID"), new DataColumn("姓名"), new DataColumn("传真") });
+            string c = Person(mark);
+            DbAutoUtil.ExecuteSQL("update Person set PsnFax1=@p0 where PsnID=@p1", new object[] { mark, int.Parse(c) }, "");
+            ds.Tables[0].Rows.Add(Person(mark), "李四", "");
+            ds.Tables[0].Rows.Add(c, "王五", mark);
+            Assert.Equal(1, TTask.AddPersonToTask(task, ds, "", "", "", "me", "1", "", "127.0.0.1"));
+            Assert.Equal("王五", SqlHelper.ExecuteScalar("select TargetName from FaxInfo.dbo.FaxTask where TargetFax='" + mark + "'"));
         }
 
         [Fact]
@@ -262,10 +272,11 @@ namespace ExhibitionTests
             TLinkRecord link = new TLinkRecord();
             link.PsnID = Person(mark);
             link.ComID = "0";
-            link.TskID = "0";
+            link.TskID = NewTask("0", "0", "EMAIL");
             link.LrdLastLinkStfID = "1";
             Assert.Equal(2, mail.Insert(mail, link));
             string id = SqlHelper.ExecuteScalar("select max(TaskID) from FaxInfo.dbo.MailTask where TargetName='" + mark + "'");
+            Assert.Equal(id, mail.GetList(link.TskID).Tables[0].Rows[0]["TaskID"].ToString());
             string lrd = SqlHelper.ExecuteScalar("select ContactID from FaxInfo.dbo.MailTask where TaskID=" + id);
             Assert.Equal(link.PsnID, SqlHelper.ExecuteScalar("select PsnID from LinkRecord where LrdID=" + lrd));
             TMailTask one = new TMailTask();
@@ -331,7 +342,9 @@ namespace ExhibitionTests
             history.DchSource = "person";
             history.DchSourceID = "1";
             history.DchFieldDes = "电话";
-            Assert.True(history.Insert() > 0);
+            history.DchCreateTime = "2014-05-01 10:00:00";
+            int id = history.Insert();
+            Assert.Equal("2014-05-01 10:00:00", SqlHelper.ExecuteScalar("select convert(varchar(19),DchCreateTime,120) from DataChangeHistory where DchID=" + id));
         }
 
         [Fact]
