@@ -290,7 +290,7 @@ namespace RenroRen.Business.Person
         public int AddToMailTask()
         {
             TMailTask entity = new TMailTask();
-            entity.Subject = this.SchLinkTool;
+            entity.Subject = this.SchTitle;
             entity.TargetName = this.SchLinkMan;
             entity.TargetMail = this.SchLinkTool;
             entity.EmailLevel = "2";

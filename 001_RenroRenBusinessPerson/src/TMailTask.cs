@@ -368,9 +368,9 @@ namespace RenroRen.Business.Person
         {
             StringBuilder sql = new StringBuilder();
             sql.Append(" insert into FaxInfo.dbo.MailTask (Subject,[TargetName],[TargetMail],[EmailLevel],[SysState],[Content],[EmailType],[CreatorName],[SendSource],[SendSourceIP],ContactID,CreatorID,SenderName,ReceiveMail,CreateTime) ");
-            sql.Append(" values( '" + SqlText(ObjMailTask.Subject) + "','" + SqlText(ObjMailTask.TargetName) + "','" + SqlText(ObjMailTask.TargetMail) + "',1,'待发送'");
-            sql.Append("," + "'" + SqlText(ObjMailTask.Content) + "','file','" + SqlText(ObjMailTask.CreatorName) + "','" + SqlText(ObjMailTask.SendSource) + "'");
-            sql.Append(",'" + SqlText(ObjMailTask.SendSourceIP) + "',0,0");
+            sql.Append(" values( '" + SqlText(ObjMailTask.Subject) + "','" + SqlText(ObjMailTask.TargetName) + "','" + SqlText(ObjMailTask.TargetMail) + "'," + SqlIdList(ObjMailTask.EmailLevel ?? "1") + ",'待发送'");
+            sql.Append("," + "'" + SqlText(ObjMailTask.Content) + "','" + SqlText(ObjMailTask.EmailType ?? "file") + "','" + SqlText(ObjMailTask.CreatorName) + "','" + SqlText(ObjMailTask.SendSource) + "'");
+            sql.Append(",'" + SqlText(ObjMailTask.SendSourceIP) + "',0," + SqlIdList(ObjMailTask.CreatorID ?? "0"));
             sql.Append(",'" + SqlText(ObjMailTask.SenderName) + "','" + SqlText(ObjMailTask.ReceiveMail) + "','" + SqlText(ObjMailTask.CreateTime) + "')");
             return CommonBasic.Data.SqlHelper.ExecuteSQL(sql.ToString());
         }

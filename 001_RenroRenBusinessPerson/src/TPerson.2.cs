@@ -756,7 +756,7 @@ namespace RenroRen.Business.Person
                 {
                     string strProv = PsnProvince.Trim();
                     string strCity1 = PsnCity.Trim();
-                    if (strProv == "广西" || strProv == "新疆" || strProv == "内蒙古" || strProv == "西藏" || strProv == "宁厦")
+                    if (strProv == "广西" || strProv == "新疆" || strProv == "内蒙古" || strProv == "西藏" || strProv == "宁夏")
                     {
                         if (strMailCity != "") NewAdd = strMailCity + "市," + NewAdd;
                         NewAdd = strProv + NewAdd;
@@ -803,7 +803,7 @@ namespace RenroRen.Business.Person
                 {
                     string _strProv = strProv.Trim();
                     string _strCity = strCity.Trim();
-                    if (_strProv == "广西" || _strProv == "新疆" || _strProv == "内蒙古" || _strProv == "西藏" || _strProv == "宁厦")
+                    if (_strProv == "广西" || _strProv == "新疆" || _strProv == "内蒙古" || _strProv == "西藏" || _strProv == "宁夏")
                     {
                         if (strMailCity != "") NewAdd = strMailCity + "市," + NewAdd;
                         NewAdd = _strProv + NewAdd;

@@ -21,7 +21,7 @@ namespace RenroRen.Business.Person
             strSql.Append("delete from SearchTable where SrtSource='v' and SrtUserID="
                 + UserID + " and SrtUserType='" + UserType + "' ");
             strSql.Append("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID)");
-            strSql.Append("select distinct 'v','u','" + UserID + "',PsnID from Personjoin where PsjSysstate!='删除' and PsjJoinType='预登记' ");
+            strSql.Append("select distinct 'v','" + UserType + "','" + UserID + "',PsnID from Personjoin where PsjSysstate!='删除' and PsjJoinType='预登记' ");
             if (psj.PsjName != string.Empty) strSql.Append(" and PsjName like '%" + EscapeLiteral(psj.PsjName) + "%' ");
             if (psj.PsjComName != string.Empty) strSql.Append(" and PsjComName like '%" + EscapeLiteral(psj.PsjComName) + "%' ");
             if (psj.PsjAddress != string.Empty)
@@ -142,11 +142,11 @@ namespace RenroRen.Business.Person
             }
             if (begintime != "")
             {
-                strSqlPsj.Append(" and PsnCreateTime>='" + EscapeLiteral(begintime) + "' ");
+                strSqlPsj.Append(" and PsjCreateTime>='" + EscapeLiteral(begintime) + "' ");
             }
             if (endtime != "")
             {
-                strSqlPsj.Append(" and PsnCreateTime<='" + EscapeLiteral(endtime) + "' ");
+                strSqlPsj.Append(" and PsjCreateTime<='" + EscapeLiteral(endtime) + "' ");
             }
             if (group != "")
             {
@@ -502,9 +502,9 @@ namespace RenroRen.Business.Person
                 {
                     strSQL.Append(" select 'v','" + UserType + "'," + UserID + ",PsnID from ( ");
                     strSQL.Append(" select PsnID from ( ");
-                    strSQL.Append(" select PsnID,PsnPreExhiCode from PersonJoin ");
+                    strSQL.Append(" select PsnID,PsjPreExhID from PersonJoin ");
                     strSQL.Append(" where PsjSysState<>'删除' " + strSqlPsj + ") as a ");
-                    strSQL.Append(" group by PsnID,PshPreExhiCode) as aa group by PsnID ");
+                    strSQL.Append(" group by PsnID,PsjPreExhID) as aa group by PsnID ");
                     strSQL.Append(" having count(*)>=" + ExhiIDList.Split(',').Length);
                 }
                 else

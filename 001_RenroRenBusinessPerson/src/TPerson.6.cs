@@ -19,7 +19,7 @@ namespace RenroRen.Business.Person
 		{
 			StringBuilder sb = new StringBuilder(); 
 			sb.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-			sb.Append(" select distinct 'v','"+UserType+"',"+UserID+",PsnID ");
+			sb.Append(" select distinct 'v','"+UserType+"',"+UserID+",a.PsnID ");
 			if(Item.StartsWith("AppearTime1"))
 			{
 				sb.Append(" from Person as a where a.PsnID in ("+RenroRen.Business.SYS.TUserDataBox.GetUserDataBoxRecordSql(UserID,UserType,"v",false)+" group by UdbSourceID ");
@@ -50,7 +50,7 @@ namespace RenroRen.Business.Person
 			{
 				sb.Append(" from (select * from Person where PsnID in ("+RenroRen.Business.SYS.TUserDataBox.GetUserDataBoxRecordSql(UserID,UserType,"v")+")) as a,");
 			    sb.Append("(select * from Person where PsnID in ("+RenroRen.Business.SYS.TUserDataBox.GetUserDataBoxRecordSql(UserID,UserType,"v")+")) as b ");
-				sb.Append(" where a.PsnID=b.PsnID and a."+Item+"<>b."+Item);
+				sb.Append(" where a.PsnName=b.PsnName and a.PsnID<>b.PsnID and a."+Item+"<>b."+Item);
 				if(JoinNull!="1")
 				{
                     sb.Append(" and a."+Item+"<>'' and b."+Item+"<>''");
@@ -58,7 +58,7 @@ namespace RenroRen.Business.Person
 			}
            if (oExhi != "")
 	            {
-		            sb.Append(" and PsnID in (select PsnID from PersonJoin where PsjPreExhID in (" + ExhiIDList + ")) ");
+		            sb.Append(" and a.PsnID in (select PsnID from PersonJoin where PsjPreExhID in (" + ExhiIDList + ")) ");
 	            }
 
 			CommonBasic.Data.SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID="+UserID+" and SrtUserType='"+UserType+"'");
@@ -826,7 +826,7 @@ namespace RenroRen.Business.Person
                 sb.Append(" from Person p left join PotentialVisitor v on p.PsnID = v.PsnID where PsnSysState='正常'" + strSql);
                 if (strDataScope != "")
                 {
-                    sb.Append(" and p.PsnID in (select PsnID from Person " + strDataScope + ")");
+                    sb.Append(" and p.PsnID in (select PsnID from Person where 1=1 " + strDataScope + ")");
                 }    
             }
             else

@@ -39,7 +39,7 @@ namespace RenroRen.Business.Person
                         sbWhere.Append(" PsnComTradeKey1 like '%" + EscapeSqlText(keys[i]) + "%' or " + "PsnComTradeKey2 like '%" + EscapeSqlText(keys[i]) + "%' ");
                     }
                     else
-                        sbWhere.Append(" PsnComName like '%" + EscapeSqlText(keys[i]) + "%' ");
+                        sbWhere.Append(FieldName + " like '%" + EscapeSqlText(keys[i]) + "%' ");
                 }
             }
             sbWhere.Append(")");
@@ -250,7 +250,7 @@ namespace RenroRen.Business.Person
             strSQL.Append(" update Person set PsnRemark=isnull(PsnRemark,'')+';" + DateTime.Now.ToShortDateString() + "确认离职' ");
             strSQL.Append(" where PsnID=" + this.PsnID + " and ComID=" + ComID);
             int iRow = SqlHelper.ExecuteSQL(strSQL.ToString());
-            if (iRow < 0)
+            if (iRow < 1)
             {
                 return false;
             }
@@ -290,6 +290,7 @@ namespace RenroRen.Business.Person
                 CreatorID = null;
                 DeleterID = null;
                 PsnVoucherID = null;
+                PsnRemark = null;
                 PsnQuality = "";
                 PsnComTradeKey1 = "";
                 PsnComTradeKey2 = "";

@@ -807,7 +807,7 @@ namespace RenroRen.Business.Person
             strArrSql[3] = "Update TelHistory set PsnID=" + strRemainPersonID + " where PsnID=" + strDeletePersonID;
             strArrSql[4] = "delete from DataChangeHistory where DchSource='person' and DchSourceID=" + strDeletePersonID;
             strArrSql[5] = "delete from Person where PsnID=" + strDeletePersonID;
-            strArrSql[6] = "Update PersonJoin set PsjSysState='失效' where PsjID in (select PsjID from PersonJoin p where P.PsjSysState='正常' and Exists(select s.PsnID from PersonJoin s where s.PsnID=p.PsnID and s.PsjPreExhID=p.PsjPreExhID and s.PsjID>p.PsjID))";
+            strArrSql[6] = "Update PersonJoin set PsjSysState='失效' where PsjID in (select PsjID from PersonJoin p where p.PsnID=" + strRemainPersonID + " and P.PsjSysState='正常' and Exists(select s.PsnID from PersonJoin s where s.PsnID=p.PsnID and s.PsjPreExhID=p.PsjPreExhID and s.PsjJoinType=p.PsjJoinType and s.PsjID>p.PsjID))";
             bool bRet = SqlHelper.ExecuteTransaction(strArrSql);
             if (bRet)
             {

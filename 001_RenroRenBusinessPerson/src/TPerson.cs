@@ -287,7 +287,7 @@ namespace RenroRen.Business.Person
             sql = sql + "\tand PsnLoginPwd = '" + SqlText(PsnLoginPwd == null ? "" : PsnLoginPwd.Trim()) + "'\t";
             if ((ExhID != null) && (ExhID.Trim() != ""))
             {
-                sql = sql + " and psnid in (select psnid from personjoin where psjpreexhid=3 and PsjJoinType='预登记' and PsjSysState='正常')";
+                sql = sql + " and psnid in (select psnid from personjoin where psjpreexhid=" + CheckNumber(ExhID.Trim()) + " and PsjJoinType='预登记' and PsjSysState='正常')";
             }
             DataSet ds = CommonBasic.Data.SqlHelper.ExecuteDataset(sql);
             if (ds == null || ds.Tables[0].Rows.Count < 1) return;

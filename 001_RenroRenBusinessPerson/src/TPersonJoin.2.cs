@@ -64,7 +64,7 @@ namespace RenroRen.Business.Person
             }
             if (PsnID != null)
             {
-                sbCon.Append(" and PsnID = " + SqlInList(Convert.ToString(PsnID)) + "");
+                sbCon.Append(" and PsnID in (" + SqlInList(Convert.ToString(PsnID)) + ")");
             }
             if (PsjName != null)
             {

@@ -445,7 +445,7 @@ namespace RenroRen.Business.Person
 						.Append(s.ToString());
 					if (DataType != "")
 						query.Append(" and PsjJoinType='预登记' ");
-					query.Append(" and (" + ExhiIDSearchString)
+					query.Append(" and (PsnID in (select PsnID from (select PsnID,PsjPreExhID from PersonJoin where PsjSysState!='删除' and (" + ExhiIDSearchString)
 						.Append(") group by PsnID,PsjPreExhID) as aa group by PsnID having count(*)>=")
 						.Append(ss.Length.ToString()).Append(")");
 					query.Append(")");
@@ -460,13 +460,10 @@ namespace RenroRen.Business.Person
 					.Append(EscapeSqlValue(UserType)).Append("','")
 					.Append(EscapeSqlValue(UserID))
 					.Append("',PsnID");
-				// This branch always limits to on-site visitors. When DataType is also set, the
-				// pre-registered condition below conflicts with it and no rows can match.
+				// This branch limits to on-site visitors, or to pre-registered ones when DataType is set.
 				query.Append(" from PersonJoin where PsjSysState!='删除'")
-					.Append(" and PsjJoinType='现场观众'")
+					.Append(DataType != "" ? " and PsjJoinType='预登记' " : " and PsjJoinType='现场观众'")
 					.Append(s.ToString());
-				if (DataType != "")
-					query.Append(" and PsjJoinType='预登记' ");
 				if (IsMain == "1")
 				{
 					query.Append(" and psjtype like '%主联系人%'");
@@ -501,11 +498,11 @@ namespace RenroRen.Business.Person
 		/// </summary>
 		public static void AddPersonComToSearchTable(string UserType,string UserID)
 		{
-			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='c' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='u'");
+			SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='c' and SrtUserID='"+EscapeSqlValue(UserID)+"' and SrtUserType='"+EscapeSqlValue(UserType)+"'");
 			//检索公司档案
 			StringBuilder query = new StringBuilder();
 			query.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-			query.Append(" select distinct 'c','u','"+EscapeSqlValue(UserID)+"',ComID ");
+			query.Append(" select distinct 'c','"+EscapeSqlValue(UserType)+"','"+EscapeSqlValue(UserID)+"',ComID ");
 			query.Append(" from PersonJoin where PsnID in ( ");
 			query.Append(" select SrtSourceID from SearchTable where SrtUserID='"+EscapeSqlValue(UserID)+"'");
 			query.Append(" and SrtSource='v' and SrtUserType='"+EscapeSqlValue(UserType)+"')");
@@ -557,7 +554,7 @@ namespace RenroRen.Business.Person
 			s.Append(" ,PsjSysState,PsjID,PsjPreExhID,PsjVisibility,PsjProvince,PsjArea,ComID,PsjCreateTime,PsjMsn,PsjRank,PsjDept,PsnID");
 			s.Append(" from PersonJoin as a ");
 			//增加类型处理 v 1.0.9.5 修改
-			s.Append(" where PsjSysState!='删除' and PsjJoinType='现场观众' and PsnID in ("+TSearchTable.GetSearchResultSql(UserType,UserID,"v")+") and PsjPreExhID in ("+QuoteSqlList(CurrentExhiID)+")");
+			s.Append(" where PsjSysState!='删除' and PsnID in ("+TSearchTable.GetSearchResultSql(UserType,UserID,"v")+") and PsjPreExhID in ("+QuoteSqlList(CurrentExhiID)+")");
             if (Currview == "0")
                 s.Append(" and PsjJoinType='现场观众'");
             else if (Currview == "2")

@@ -665,7 +665,7 @@ namespace RenroRen.Business.Person
             this.PsjFax = objPsn.PsnFax;
             this.PsjFax1 = objPsn.PsnFax1;
             this.PsjFax2 = objPsn.PsnFax2;
-            this.PsjJoinType = objPsn.PsnOtherLinkInfo;
+            this.PsjOtherLinkInfo = objPsn.PsnOtherLinkInfo;
             this.PsjZipCode = objPsn.PsnZipCode;
             this.PsjRank = objPsn.PsnRank;                  
             this.PsjERank = objPsn.PsnERank;               

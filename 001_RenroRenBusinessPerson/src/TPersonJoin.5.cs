@@ -49,8 +49,8 @@ namespace RenroRen.Business.Person
             strsql.Append(",isnull(PsjComTradeKey1,'')+'  '+isnull(PsjComTradeKey2,'') as ComKey");
             strsql.Append(",(case PsjRank when '' then PsjERank else PsjRank end) as PsnRank ");
             strsql.Append(",(case PsjDept when '' then PsjEDept else PsjDept end) as PsnDept ");
-            strsql.Append(" from PersonJoin ");
-            strsql.Append(" where PsnID in (" + TSearchTable.GetSearchResultSql(UserType, UserID, "v") + ")");
+            strsql.Append(" from PersonJoin j ");
+            strsql.Append(this.GetTreatResultSearchCondition("未处理", "0", ExhiCode, UserID, UserType, BeginTime, EndTime));
             return SqlHelper.ExecuteDataset(strsql.ToString());
         }
         /// <summary>
@@ -299,11 +299,11 @@ namespace RenroRen.Business.Person
                 {
                     Sqls[0] = " delete from DataChangeHistory where DchSource='person' and DchSourceID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + "))";
                     Sqls[1] = " delete from Person where PsnID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + "))";
-                    Sqls[2] = " delete from PersonJoin where PsnID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + "))";
+                    Sqls[3] = " delete from PersonJoin where PsnID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + "))";
                     if (ExhiID != "" && !IsRepeat)
-                        Sqls[3] = " delete from PersonjoinProject where PsnID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + ")) and ExhID = " + ExhiID;
+                        Sqls[2] = " delete from PersonjoinProject where PsnID in (select distinct PsnID from PersonJoin where PsjID in (" + SelectedPerson + ")) and ExhID = " + ExhiID;
                     else
-                        Sqls[3] = " select 1";
+                        Sqls[2] = " select 1";
                 }
                 else
                 {
@@ -330,9 +330,8 @@ namespace RenroRen.Business.Person
         /// <param name="SelectedPerson"></param>
         public bool DeletePersonInfo(string SelectedPerson, bool DelPerson, string DataType, string IsBox, string ExhiCode, string UserID, string UserType, string BeginTime, string EndTime)
         {
-            string Condition = "";
-            if (SelectedPerson == "") { Condition = GetTreatResultSearchCondition(DataType, IsBox, ExhiCode, UserID, UserType, BeginTime, EndTime); }
-            else { Condition = " where PsnID in (" + SqlNumberList(SelectedPerson) + ")"; }
+            string Condition = GetTreatResultSearchCondition(DataType, IsBox, ExhiCode, UserID, UserType, BeginTime, EndTime);
+            if (SelectedPerson != "") { Condition += " and PsnID in (" + SqlNumberList(SelectedPerson) + ")"; }
             bool result = false;
             StringBuilder strsql = new StringBuilder();
             if ((DataType == "正常且有重复" || DataType == "正常") && DelPerson)
@@ -376,7 +375,7 @@ namespace RenroRen.Business.Person
             StringBuilder strsql = new StringBuilder();
             strsql.Append(" Update Person Set PsnSysState='正常' ");
             strsql.Append(" where PsnID in ( ");
-            strsql.Append(" select PsnID from PersonJoin ");
+            strsql.Append(" select PsnID from PersonJoin j ");
             strsql.Append(Condition);
             strsql.Append(")");
             Sqls[0] = strsql.ToString();
@@ -387,6 +386,7 @@ namespace RenroRen.Business.Person
             strsql.Append(Condition);
             strsql.Append(")");
             Sqls[1] = strsql.ToString();
+            SqlHelper.ExecuteSQL(Sqls[0]);
             return SqlHelper.ExecuteSQL(strsql.ToString());
         }
 

@@ -130,7 +130,7 @@ namespace RenroRen.Business.Person
 					{
 						WhereString = WhereString + " PsjComTradeKey1 like '%" + key + "%' or PsjComTradeKey2 like '%" + key + "%' ";
 					} 
-					else WhereString = WhereString + " PsjComName like '%" + key + "%' ";
+					else WhereString = WhereString + SqlField(FieldName) + " like '%" + key + "%' ";
 				}
 			}
 			StringBuilder sbSql = new StringBuilder();

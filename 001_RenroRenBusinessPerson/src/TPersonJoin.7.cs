@@ -520,7 +520,8 @@ namespace RenroRen.Business.Person
         public static DataSet GetSearchDataSet(string UserID, string UserType, string CurrentExhiID)
         {
             UserID = SqlIdListRequired(UserID);
-            CurrentExhiID = SqlIdListRequired(CurrentExhiID);
+            //全部展会（""或","）时不按展会筛选
+            string strExhCon = CurrentExhiID == "" || CurrentExhiID == "," ? "" : " and PsjPreExhID in (" + SqlIdListRequired(CurrentExhiID) + ")";
             StringBuilder oStrBuilder = new StringBuilder();
             oStrBuilder.Append("delete from SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlValue(UserType) + "'");
             oStrBuilder.Append(" and not exists(select PsnID from PersonJoin p where p.PsnID= SearchTable.SrtSourceID and p.PsjSysState!='删除')");
@@ -533,7 +534,7 @@ namespace RenroRen.Business.Person
             oStrBuilder.Append(" ,PsjSysState,PsjID,PsjPreExhID,PsjVisibility,PsjProvince,PsjArea,ComID,PsjCreateTime,PsjMsn,PsjRank,PsjDept,PsnID");
             oStrBuilder.Append(" from PersonJoin as a ");
             oStrBuilder.Append(" where PsjSysState='正常' and PsjJoinType='现场观众' and PsnID in (");
-            oStrBuilder.Append(TSearchTable.GetSearchResultSql(UserType, UserID, "v") + ") and PsjPreExhID in (" + CurrentExhiID + ")");
+            oStrBuilder.Append(TSearchTable.GetSearchResultSql(UserType, UserID, "v") + ")" + strExhCon);
             oStrBuilder.Append(" and (isnull(PsjName,'')<>'' or isnull(PsjFirstEName,'')<>'' or isnull(PsjLastEName,'')<>'')");
             oStrBuilder.Append(" order by PsnID");
             DataSet ds = SqlHelper.ExecuteDataset(oStrBuilder.ToString());
@@ -544,7 +545,7 @@ namespace RenroRen.Business.Person
             oStrBuilder.Append(" ,PsjSysState,PsjID,PsjPreExhID,PsjVisibility,PsjProvince,PsjArea,ComID,PsjCreateTime,PsjMsn,PsjRank,PsjDept,PsnID");
             oStrBuilder.Append(" from PersonJoin as a ");
             oStrBuilder.Append(" where PsjSysState='正常' and PsjJoinType='现场观众' and PsnID in (");
-            oStrBuilder.Append(TSearchTable.GetSearchResultSql(UserType, UserID, "v") + ") and PsjPreExhID in (" + CurrentExhiID + ")");
+            oStrBuilder.Append(TSearchTable.GetSearchResultSql(UserType, UserID, "v") + ")" + strExhCon);
             oStrBuilder.Append(" and isnull(PsjName,'')='' and isnull(PsjFirstEName,'')='' and isnull(PsjLastEName,'')=''");
             oStrBuilder.Append(" order by PsnID");
             DataSet ds1 = SqlHelper.ExecuteDataset(oStrBuilder.ToString());
@@ -582,7 +583,7 @@ namespace RenroRen.Business.Person
                 {
                     string p = PsjProvince.Trim();
                     string ct = PsjCity.Trim();
-                    if (p == "广西" || p == "新疆" || p == "内蒙古" || p == "西藏" || p == "宁厦")
+                    if (p == "广西" || p == "新疆" || p == "内蒙古" || p == "西藏" || p == "宁夏")
                     {
                         if (strArea != "") strMailAddress = strArea + "市," + strMailAddress;
                         strMailAddress = p + strMailAddress;

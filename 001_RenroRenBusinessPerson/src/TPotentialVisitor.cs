@@ -519,10 +519,10 @@ namespace RenroRen.Business.Person {
         /// <param name="UserID">用户ID</param>
         public static void AddPersonComToSearchTable(string UserType, string UserID) {
             SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='c' and SrtUserID=" + UserID +
-                                 " and SrtUserType='u'");
+                                 " and SrtUserType='" + EscapeSqlText(UserType) + "'");
             var strSql = new StringBuilder();
             strSql.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
-            strSql.Append(" select distinct 'c','u'," + UserID + ",ComID ");
+            strSql.Append(" select distinct 'c','" + EscapeSqlText(UserType) + "'," + UserID + ",ComID ");
             strSql.Append(" from PotentialVisitor,Person where Person.PsnID = PotentialVisitor.PsnID and Person.PsnID in ( ");
             strSql.Append(" select SrtSourceID from SearchTable where SrtUserID=" + UserID);
             strSql.Append(" and SrtSource='v' and SrtUserType='" + EscapeSqlText(UserType) + "')");

@@ -73,9 +73,11 @@ namespace ExhibitionTests
             TPerson p = new TPerson();
             p.PsnID = psn;
             p.GetOne();
+            p.PsnOtherLinkInfo = "QQ 12345";
             TPersonJoin copy = new TPersonJoin();
             copy.GetInfoFromPerson(p);
             Assert.Equal(p.PsnComName, copy.PsjComName);
+            Assert.Equal("QQ 12345", copy.PsjOtherLinkInfo);
             Assert.Equal(1, j.AllDelRegistor(psj, "3"));
             Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + psj));
         }
@@ -85,11 +87,15 @@ namespace ExhibitionTests
         {
             string exh = NewExhibition();
             string psn = TPersonTests.NewPerson(Mark());
+            string psn2 = TPersonTests.NewPerson(Mark());
             NewJoin(psn, exh, "预登记", "正常", "g1");
-            NewJoin(TPersonTests.NewPerson(Mark()), exh, "预登记", "正常", "g2");
+            NewJoin(psn2, exh, "预登记", "正常", "g2");
             TPersonJoin filter = new TPersonJoin();
             filter.PsjPreExhID = exh;
             Assert.Equal(2, filter.GetList().Tables[0].Rows.Count);
+            TPersonJoin byPersons = new TPersonJoin();
+            byPersons.PsnID = psn + "," + psn2;
+            Assert.Equal(2, byPersons.GetList().Tables[0].Rows.Count);
             Assert.Equal(1, filter.GetListByCondition(" and PsjGroup='g1'").Tables[0].Rows.Count);
             Assert.Equal("2", TPersonJoin.GetExhPersonCount(exh));
             Assert.Equal("g1", TPersonJoin.GetPersonGroups(psn));
@@ -105,13 +111,19 @@ namespace ExhibitionTests
         [Fact]
         public void SearchVisitorsPerExhibition()
         {
-            string exh = NewExhibition();
+            string exh = NewExhibition(), exh2 = NewExhibition();
             string user = new Random().Next(100000, 999999).ToString();
-            NewJoin(TPersonTests.NewPerson(Mark()), exh);
-            NewJoin(TPersonTests.NewPerson(Mark()), exh, "现场观众");
+            string pre = NewJoin(TPersonTests.NewPerson(Mark()), exh), onSite = TPersonTests.NewPerson(Mark());
+            NewJoin(onSite, exh, "现场观众");
+            NewJoin(onSite, exh2, "现场观众");
             DataSet ds = TPersonJoin.GetVisitorListByGroup(exh, "", "u", user, "");   // the on-site visitors of the exhibition
             Assert.Equal(1, ds.Tables[0].Rows.Count);
             Assert.Equal("现场观众", SqlHelper.ExecuteScalar("select PsjJoinType from PersonJoin where PsjID=" + ds.Tables[0].Rows[0]["PsjID"]));
+            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjName='' where PsjID=@p0", new object[] { int.Parse(pre) }, "");
+            Assert.Equal(pre, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh, "or", false, user, "u", "预登记", "", "").Tables[0].Rows[0]["PsjID"].ToString());
+            Assert.Equal(2, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh + "," + exh2, "and", false, user, "u", "", "", "").Tables[0].Rows.Count);
+            Assert.Single(TPersonJoin.GetPersonListByUnitKey("PsjMobile", "0", new[] { "1390000" }, exh, "or", "", "", user, "u", "0").Tables[0].Rows);
+            Assert.Equal(2, TPersonJoin.GetVisitorListByLinkTy(new[] { "PsjMobile:1,20" }, "", user, "u", " and PsnID=" + onSite, "").Tables[0].Rows.Count);   // all exhibitions
         }
 
         [Fact]
@@ -123,6 +135,7 @@ namespace ExhibitionTests
             DataTable untreated = filter.GetUnTreatList(exh, "1", "u", "", "").Tables[0];
             Assert.Single(untreated.Select("PsjID=" + a));
             Assert.Single(untreated.Select("PsjID=" + b));
+            Assert.Equal(2, untreated.Rows.Count);
             Assert.Equal(1, TPersonJoin.DeletePerson(a, false, exh, "", false));
             SqlHelper.ExecuteSQL("alter table PersonjoinProject rename column PsnID to PsnIDx");
             try
@@ -131,6 +144,20 @@ namespace ExhibitionTests
                 Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + b));
             }
             finally { SqlHelper.ExecuteSQL("alter table PersonjoinProject rename column PsnIDx to PsnID"); }
+            string c = TPersonTests.NewPerson(Mark());
+            TPersonJoinProject.Add(int.Parse(exh), int.Parse(c), 3);
+            Assert.Equal(1, TPersonJoin.DeletePerson(NewJoin(c, exh), true, exh, "", false));
+            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoinProject where PsnID=" + c));
+
+            string d = TPersonTests.NewPerson(Mark()), e = TPersonTests.NewPerson(Mark()), exh2 = NewExhibition();
+            DbAutoUtil.ExecuteSQL("update Person set PsnSysState='失效' where PsnID in (@p0,@p1)", new object[] { int.Parse(d), int.Parse(e) }, "");
+            string gone = NewJoin(d, exh, "预登记", "失效"), kept = NewJoin(d, exh2);
+            NewJoin(e, exh, "预登记", "失效");
+            Assert.True(filter.DeletePersonInfo(d, false, "失效", "0", exh, "1", "u", "", ""));
+            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + gone));
+            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + kept));   // the other exhibition's registration stays
+            Assert.Equal(1, filter.SetPersonAvailable(e, "失效", "0", exh, "1", "u", "", ""));
+            Assert.Equal("正常", TPerson.GetVisitorFieldByID("PsnSysState", e));
         }
 
         [Fact]
@@ -237,6 +264,7 @@ namespace ExhibitionTests
             s.SchLinkMan = mark;
             s.SchLinkTool = mark + "@test.cn";
             s.SchSendContent = "明天见";
+            s.SchTitle = "约见";
             s.SchPsnID = "1";
             int id = s.Insert();
             Assert.True(id > 0);
@@ -244,7 +272,8 @@ namespace ExhibitionTests
             list.SchLinkMan = mark;
             Assert.Equal(1, list.GetList().Tables[0].Rows.Count);
             Assert.Equal(1, s.AddToMailTask());
-            Assert.Equal("明天见", SqlHelper.ExecuteScalar("select Content from MailTask where TargetName='" + mark + "'"));
+            DataRow mail = SqlHelper.ExecuteDataset("select Content, Subject, EmailType from MailTask where TargetName='" + mark + "'").Tables[0].Rows[0];
+            Assert.Equal("明天见|约见|text", mail["Content"] + "|" + mail["Subject"] + "|" + mail["EmailType"]);
             Assert.Equal(1, TSchedule.DeleteSchedule(id.ToString()));
         }
 
@@ -258,7 +287,8 @@ namespace ExhibitionTests
                 SqlHelper.ExecuteSQL("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID) values ('v','u'," + user + "," + id + ")");
             Assert.Equal(2, TPotentialVisitor.AppendToUserDataBox(user, exh, DateTime.Now, "v", "u", ""));
             Assert.Equal("2", TPotentialVisitor.GetRecordCount(user, exh, true));
-            Assert.Equal("2", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());
+            Assert.Equal("2", TPotentialVisitor.GetTableResult("s", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());
+            Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from SearchTable where SrtSource='c' and SrtUserType='s' and SrtUserID=" + user));
             DbAutoUtil.ExecuteSQL("update PotentialVisitor set PtvVisitorCard=(case PsnID when @p0 then '105' else '' end) where ExhID=@p1", new object[] { int.Parse(a), int.Parse(exh) }, "");
             Assert.Equal("1", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "", "100", "110").Tables[0].Rows[0][0].ToString());
             Assert.Equal(1, TPotentialVisitor.LogicDelete(a, exh, user));

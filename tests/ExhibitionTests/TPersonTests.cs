@@ -125,6 +125,13 @@ namespace ExhibitionTests
             again.PsnLoginPwd = "new";
             again.GetOneByPsnLoginNameAndPwd();
             Assert.NotNull(again.PsnID);
+            again = new TPerson();
+            again.PsnLoginName = login;
+            again.PsnLoginPwd = "new";
+            again.ExhID = TPersonJoinTests.NewExhibition();
+            TPersonJoinTests.NewJoin(id, again.ExhID);
+            again.GetOneByPsnLoginNameAndPwdAndExhID();
+            Assert.Equal(id, again.PsnID);
         }
 
         [Fact]
@@ -149,6 +156,7 @@ namespace ExhibitionTests
             Assert.Equal("中国", p.PsnCountry);
             Assert.Equal("215000", p.PsnZipCode);
             Assert.Equal("江苏省苏州市,人民路1号", p.CreatMailAddress(deal));
+            Assert.Equal("宁夏人民路1号", TPerson.CreatMailAddress("人民路1号", "宁夏", "银川", deal));
 
             p.PsnComName = "苏州华为电子科技有限公司";
             using (System.Data.Common.DbConnection cnn = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStandIn").CreateConnection())
@@ -183,6 +191,9 @@ namespace ExhibitionTests
             filter.PsnName = "张";
             Assert.Equal("2", TPerson.GetPersonListByInfo(filter, "", user, "u", "", "", "", scope).Tables[0].Rows[0][0].ToString());
             Assert.Equal("2", TPerson.GetSearchPersonCount(user, "u"));
+            Assert.Equal("2", TPerson.GetPersonListByUnitKey("PsnEmail", "0", new[] { mark }, "", user, "u", scope, "").Tables[0].Rows[0][0].ToString());
+            DbAutoUtil.ExecuteSQL("update Person set PsnRank='经理' where PsnID=@p0", new object[] { int.Parse(noTel) }, "");
+            Assert.Equal("1", TPerson.GetVisitorListByRankDept("PsnRank,PsnDept", new[] { "经理" }, "", user, "u", "Potential", scope).Tables[0].Rows[0][0].ToString());
         }
 
         [Fact]
@@ -197,7 +208,12 @@ namespace ExhibitionTests
             SqlHelper.ExecuteSQL("update PersonJoin set PsjAddress='人民路1号' where PsjPreExhID=" + exh);
             TPersonJoin psj = TPersonJoinTests.BlankFilter();
             psj.PsjAddress = "人民路%";
-            Assert.Equal("1", TPerson.GetSearchDataSetPerjoin("", user, "u", psj, " and PsjPreExhID=" + exh).Tables[0].Rows[0][0].ToString());
+            Assert.Equal("1", TPerson.GetSearchDataSetPerjoin("", user, "s", psj, " and PsjPreExhID=" + exh).Tables[0].Rows[0][0].ToString());
+            string exh2 = TPersonJoinTests.NewExhibition(), spotted = NewPerson(mark);
+            foreach (string e in new[] { exh, exh2 })
+                DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1 insert into SpotArrival(SalVisitorCard,SalPosition,PsnExhIDs) values (@p0,'经理',@p2)",
+                    new object[] { mark, int.Parse(TPersonJoinTests.NewJoin(spotted, e)), e }, "");
+            Assert.Equal("1", TPerson.GetVisitorListBySpot("经理", "", exh + "," + exh2, "and", "", "", false, user, "u").Tables[0].Rows[0][0].ToString());
             TActor actor = new TActor();
             actor.AtrID = "";
             Assert.NotNull(TPerson.GetPersonListFromAtrJoin(exh, "", user, actor, "u"));
@@ -224,6 +240,9 @@ namespace ExhibitionTests
             string scope = TPerson.GetUserDataScopeCondition(user, "u", "1", false, "", "", "", "");
             Assert.Equal(1, TPerson.GetPersonSearchResult("select PsnID from Person where 1=1 " + scope, "u", user));
             Assert.Equal("1", TPerson.GetSearchDataSet("", user, "u").Tables[0].Rows[0][0].ToString());
+            string exh = TPersonJoinTests.NewExhibition();
+            TPersonJoinTests.NewJoin(id, exh);
+            Assert.Equal(TPerson.GetVisitorFieldByID("ComID", id), TPerson.GenerateUnitListAndGetFirst(exh, "2014-02-01", "2014-04-01", "", "or", "", "ComID", user, "u"));
             Assert.Equal("PsnName like '%张%'", TPerson.PareSql("PsnName", "张", "0"));
         }
 
@@ -259,12 +278,15 @@ namespace ExhibitionTests
             string second = NewPerson(mark, "赵六" + mark);
             string exh = NewExhibition();
             NewJoin(second, exh);
+            string other = NewPerson(mark), otherExh = NewExhibition(), otherPre = NewJoin(other, otherExh);
+            NewJoin(other, otherExh, "现场观众");
             TPerson keep = new TPerson();
             keep.PsnID = first;
             keep.GetOne();
             Assert.Equal(first, keep.MergePerson(second));
             Assert.Equal(first, SqlHelper.ExecuteScalar("select PsnID from PersonJoin where PsjPreExhID=" + exh));
             Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from Person where PsnID=" + second));
+            Assert.Equal("正常", SqlHelper.ExecuteScalar("select PsjSysState from PersonJoin where PsjID=" + otherPre));
 
             // a failing statement leaves everything as it was
             SqlHelper.ExecuteSQL("alter table TelHistory rename column PsnID to PsnIDx");
@@ -305,6 +327,8 @@ namespace ExhibitionTests
             foreach (string id in new[] { a, b })
                 SqlHelper.ExecuteSQL("insert into UserDataBox(UdbUserID,UdbUserType,UdbSource,UdbSourceID) values (" + user + ",'u','v'," + id + ")");
             Assert.Equal(2, TPerson.GetPersonListInBox(user, "u", "v").Tables[0].Rows.Count);
+            DbAutoUtil.ExecuteSQL("update Person set PsnComName='别的公司' where PsnID=@p0", new object[] { int.Parse(b) }, "");
+            Assert.Equal("2", TPerson.GetVisitorListByMid("PsnComName", "0", "", "", "", user, "u").Tables[0].Rows[0][0].ToString());
             Assert.True(TPerson.ClearPersonColumns("PsnRank", user, "u", "v") >= 0);
             Assert.Equal(2, TPerson.GetExportDataFromBox("", user, "u", "v").Tables[0].Rows.Count);
             Assert.Equal(1, TPerson.ClearPersonInBox(a, user, "u", "v"));
@@ -362,6 +386,9 @@ namespace ExhibitionTests
             p.GetOne();
             Assert.True(p.QuitJob("1"));
             Assert.Equal("", TPerson.GetVisitorFieldByID("PsnComName", id));
+            Assert.EndsWith("确认离职", TPerson.GetVisitorFieldByID("PsnRemark", id));
+            p.ComID = "-1";
+            Assert.False(p.QuitJob("1"));       // not of that company
         }
 
         [Fact]
