@@ -118,6 +118,7 @@ namespace RenroRen.Business.Common
 		{
 			string fax = Field(row, "传真");
 			if (fax == "") return;
+			faxFile = faxFile.Replace('\\', Path.DirectorySeparatorChar);
 			int rows = DbAutoUtil.ExecuteSQL("insert into FaxInfo.dbo.FaxTask(TargetName,TargetFax,FaxFile,LocalCode,StatusFile,SysState,CreatorID,CreatorName,CreateTime,ContactID,SendSource)"
 				+ " values (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,getdate(),@p8,@p9)",
 				new object[] { Field(row, "姓名"), fax, faxFile, localCode, statusFile, "待发送", LinkID(senderID), senderName, LinkID(lrdID), dbName }, strCon);
@@ -126,7 +127,7 @@ namespace RenroRen.Business.Common
 
 		/// <summary>
 		/// 邮件排入发送队列FaxInfo.dbo.MailTask（由项目外的发送服务发出），并记入联络记录。
-		/// 模板合并后写为folder下的html文件；共用文件时直接发送该文件
+		/// 模板合并后写为folder下的html文件；共用文件时模板原样存入folder，每封邮件都发送这一个文件
 		/// </summary>
 		public static void SendEmail(DataRow row, string template, bool isSharedFile, string title, string lrdID, string remark, string senderName,
 			string dbName, string senderIP, string grade, string taskStatus, string folder, string mailSender, string rxMail, string linkServer,
@@ -134,13 +135,18 @@ namespace RenroRen.Business.Common
 		{
 			string email = Field(row, "Email");
 			if (email == "") return;
-			string file = template;
-			if (!isSharedFile)
+			string file;
+			folder = folder.Replace('\\', Path.DirectorySeparatorChar);   // 任务目录按Windows写法拼接，换成本机的分隔符
+			Directory.CreateDirectory(folder);
+			if (isSharedFile)
+			{
+				file = Path.Combine(folder, Path.GetFileName(template));
+				if (!File.Exists(file)) File.Copy(template, file);
+			}
+			else
 			{
 				string[] merged = MergeEmail(email, title, File.ReadAllText(template, Encoding.GetEncoding("gb2312")), dbName, exhID, lrdID, row, remark);
 				title = merged[0];
-				folder = folder.Replace('\\', Path.DirectorySeparatorChar);   // the task folders are written Windows-style
-				Directory.CreateDirectory(folder);
 				file = Path.Combine(folder, getRandomFildName(".html"));
 				File.WriteAllText(file, merged[1], Encoding.GetEncoding("gb2312"));
 			}

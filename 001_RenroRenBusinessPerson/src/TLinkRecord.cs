@@ -258,7 +258,7 @@ namespace RenroRen.Business.Person
             {
                 sbHql.Append(",'" + EscapeSql(ExhID) + "'");
             }
-            sbHql.Append(",'" + EscapeSql(PersonID) + "','1',getdate(),1,'" + EscapeSql(strInfo) + "'," + strComID + ")");
+            sbHql.Append(",'" + EscapeSql(PersonID) + "','1',getdate(),1,'" + EscapeSql(strInfo) + "','" + EscapeSql(strComID) + "')");
             sbHql.Append(" select @@identity ");
             
             return SqlHelper.ExecuteScalar(sbHql.ToString());

@@ -293,7 +293,7 @@ namespace RenroRen.Business.Person
         {
             string strSql = string.Empty;
                 strSql = "SELECT MatchMakingInfo.MmiID AS BookID,PersonJoin.PsjName AS PsnName,MatchMakingInfo.MmiInvitePerson AS InvitePersonName,MatchMakingInfo.MmiCreateTime AS CreateTime,MatchMakingInfo.MmiReson AS InviteReson,MatchMakingInfo.MmiReply AS Reply,MatchMakingInfo.MmiSysState AS SysStatus,PersonJoin.PsjComName AS PsnComName FROM PersonJoin INNER JOIN   " +
-                        "MatchMakingInfo ON PersonJoin.PsnID = MatchMakingInfo.MmiInvitePersonID  WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = '" + ExhID + "') " +
+                        "MatchMakingInfo ON PersonJoin.PsnID = MatchMakingInfo.MmiInvitePersonID AND PersonJoin.PsjPreExhID = MatchMakingInfo.ExhID WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = '" + ExhID + "') " +
                         "AND (PersonJoin.ActorCode is null OR PersonJoin.ActorCode='') ORDER BY MatchMakingInfo.MmiID DESC";
 
                 return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);

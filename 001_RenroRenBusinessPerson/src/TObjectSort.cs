@@ -136,14 +136,14 @@ namespace RenroRen.Business.Person
             strSql.Append("select s.StpID,StpName,StpIfMulti,s.SorID, SorName,OjsSourceID ");
             strSql.Append(" from Sort s left join SortType t on t.StpID=s.StpID");
             strSql.Append(" left join (select SorID,OjsSourceID from ObjectSort where OjsSource='" + SqlText(strSource) + "'");
-            strSql.Append(" and OjsSourceID=" + SqlIdList(strSourceID) + " ) o on o.SorID=s.SorID ");
+            strSql.Append(" and OjsSourceID=" + SqlIdList(strSourceID) + " ) o on o.SorID=s.SorID where 1=1 ");
             if (Per == "系统管理员")
             {
-                strSql.Append(" where StpIfPublic=1 ");
+                strSql.Append(" and StpIfPublic=1 ");
             }
             if (Per == "当前用户")
             {
-                strSql.Append(" where StpOwnerID=" + SqlIdList(UserID));
+                strSql.Append(" and StpOwnerID=" + SqlIdList(UserID));
             }
             strSql.Append(" and StpType='"+strSortType+"'");
             strSql.Append(" order by StpName,SorName ");

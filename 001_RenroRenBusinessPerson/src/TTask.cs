@@ -314,7 +314,7 @@ namespace RenroRen.Business.Person
 					//生成个人联系记录					
 					sb=new StringBuilder();
 					sb.Append(" insert into LinkRecord(ExhID,TskID,ComID,PsnID,TskType,LrdGrade,LrdPlanTime,LrdCreator,LrdSysState,LrdSource,LrdOwnerID,LrdLinkState,PlkID)");
-					sb.Append(" select ExhID,TskID," + strComID + "," + strPersonID + ",TskType,TskGrade,getdate(),'" + SqlSafe(UserName) + "'" + ",'正常','person'," + UserID + ",0,"+strPlkID);
+					sb.Append(" select ExhID,TskID," + strComID + "," + strPersonID + ",TskType,TskGrade,getdate(),'" + SqlSafe(UserName) + "'" + ",'正常','person'," + UserID + ",0,'"+strPlkID+"'");
 					sb.Append(" from Task where TskID=" + strTaskID);
 					sb.Append(" select @@identity");
 					strLrdID=SqlHelper.ExecuteScalar(sb.ToString());
@@ -383,7 +383,7 @@ namespace RenroRen.Business.Person
 					//生成个人联系记录					
 					sb=new StringBuilder();
 					sb.Append(" insert into LinkRecord(ExhID,TskID,ComID,PsnID,TskType,LrdGrade,LrdPlanTime,LrdCreator,LrdSysState,LrdSource,LrdOwnerID,LrdLinkState,PlkID)");
-					sb.Append(" select ExhID,TskID," + strComID + "," + strPersonID + ",TskType,TskGrade,getdate(),'" + SqlSafe(UserName) + "'" + ",'正常','person'," + UserID + ",0,"+strPlkID);
+					sb.Append(" select ExhID,TskID," + strComID + "," + strPersonID + ",TskType,TskGrade,getdate(),'" + SqlSafe(UserName) + "'" + ",'正常','person'," + UserID + ",0,'"+strPlkID+"'");
 					sb.Append(" from Task where TskID=" + strTaskID);
 					sb.Append(" select @@identity");
 					strLrdID=SqlHelper.ExecuteScalar(sb.ToString());
@@ -659,7 +659,7 @@ namespace RenroRen.Business.Person
 						}
 						else
 						{
-							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strFolder+"\\"+Path.GetFileName(strTemplate),true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
+							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strTemplate,true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
 						}
 					}
 					dsPartner.Dispose();
@@ -918,7 +918,7 @@ namespace RenroRen.Business.Person
 						}
 						else
 						{
-							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strFolder+"\\"+Path.GetFileName(strTemplate),true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,myRow["ID"].ToString());
+							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strTemplate,true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,myRow["ID"].ToString());
 						}
 					}
 					dsPartner.Dispose();
@@ -1032,7 +1032,11 @@ namespace RenroRen.Business.Person
 					int iVisitorCount=ds.Tables[0].Rows.Count/strWorkManRow.Length;
 					for(int i=0;i<strWorkManRow.Length;i++)
 					{
-						num1=AddTask(myTask.OjaID,strTaskID,strSql,strGrade,strTaskType,strWorkManRow[i],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+						//每人分得iVisitorCount个，余下的归最后一人
+						sbSql=new StringBuilder();
+						int iEnd=(i==strWorkManRow.Length-1)?ds.Tables[0].Rows.Count:(i+1)*iVisitorCount;
+						for(int y=i*iVisitorCount;y<iEnd;y++) sbSql.Append("," + ds.Tables[0].Rows[y]["PsnID"].ToString());
+						num1=num1+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[i],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 					}
 				}
 				else
@@ -1151,7 +1155,7 @@ namespace RenroRen.Business.Person
 						}
 						else
 						{
-							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strFolder+"\\"+Path.GetFileName(strTemplate),true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
+							RenroRen.Business.Common.CommonFunction.SendEmail(myRow,strTemplate,true,strTitle,myRow["LrdID"].ToString(),"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
 						}
 					}
 					dsPartner.Dispose();
@@ -1320,7 +1324,7 @@ namespace RenroRen.Business.Person
 						sbSql.Append(" from Person where PsnSysState='正常' and PsnID =" + PsnID);
 						sbSql.Append(strWhereSql);
 						sbSql.Append(" and not exists (select PsnID from PersonLink ");
-						sbSql.Append(" where PsnID=" + PsnID + ")");
+						sbSql.Append(" where PsnID=" + PsnID + " and OjaID=" + myTask.OjaID + ")");
 						int iCount=CommonBasic.Data.SqlHelper.ExecuteSQL(sbSql.ToString(),true);
 
 						//添加到联系记录
@@ -1355,7 +1359,7 @@ namespace RenroRen.Business.Person
 							}
 							else
 							{
-								RenroRen.Business.Common.CommonFunction.SendEmail(dr,strFolder+"\\"+Path.GetFileName(strTemplate),true,strTitle,strLrdID,"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
+								RenroRen.Business.Common.CommonFunction.SendEmail(dr,strTemplate,true,strTitle,strLrdID,"",strSenderName,strDatabase,strSenderIP,strGrade,strTaskStatus,strFolder,myTask.TskMailSender,myTask.TskRxMail,strLinkServer,strCon,myTask.ExhID,strWizard,"");
 							}
 						}
 					}
@@ -1513,7 +1517,7 @@ namespace RenroRen.Business.Person
             sbSql.Append(" ,(case SuccessCount when 0 then '0.00%' else cast(cast(OpenCount*1.0*100/SuccessCount as decimal(10,2)) as varchar(8)) +'%' end) as OpenPercent ");
             sbSql.Append(" ,(case TskCount when 0 then '0.00%' else cast(cast(PreRegistCount*1.0*100/TskCount as decimal(10,2)) as varchar(8)) +'%' end) as MailPreRegistPercent ");
             sbSql.Append(" ,(case TskCount when 0 then '0.00%' else cast(cast(SceneCount*1.0*100/TskCount as decimal(10,2)) as varchar(8)) +'%' end) as MailScenePercent ");
-            sbSql.Append(" ,(case " + preRegist + " when 0 then '0.00%' else cast(cast(SceneCount*1.0*100/" + preRegist + " as decimal(10,2)) as varchar(8)) +'%' end) as PreRegistPercent ");
+            sbSql.Append(" ,(case " + preRegist + " when 0 then '0.00%' else cast(cast(PreRegistCount*1.0*100/" + preRegist + " as decimal(10,2)) as varchar(8)) +'%' end) as PreRegistPercent ");
             sbSql.Append(" ,(case " + siteVisitor + " when 0 then '0.00%' else cast(cast(SceneCount*1.0*100/" + siteVisitor + " as decimal(10,2)) as varchar(8)) +'%' end) as ScenePercent");
             sbSql.Append(" from (select TskID,TskName,TskCount ");
             sbSql.Append(" ,(select Count(LrdID) from LinkRecord s where s.TskID=x.TskID and s.LrdResult in ('待联络','已联络')) as SuccessCount ");

@@ -5,6 +5,7 @@ using System.Data;
 using System.Text;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
+using System.Data.Common;
 using CommonBasic.File;
 using CommonBasic.Common;
 using CommonBasic.Config;
@@ -641,7 +642,7 @@ namespace CommonBasic.Data
 					connString = SystemConfig.GetDefaultConnectionString();
 				}
 			} 
-			using (SqlConnection sqlConnectionRead = CreateSqlConnection(connString))
+			using (IDbConnection sqlConnectionRead = GetConnection(connString))
 			{
 				if (ValidateUtil.isBlank(tableName))
 				{
@@ -650,7 +651,7 @@ namespace CommonBasic.Data
 				try 
 				{
 					//定义数据集，赋值后返回
-					SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(sqlString, sqlConnectionRead);
+					DbDataAdapter sqlDataAdapter = (DbDataAdapter)GetDataAdapter(GetCommand(sqlString, sqlConnectionRead));
 					//选择根据赋值执行分页的SQL方法
 					if (startRecord>=0 && maxRecords>0)
 					{
@@ -662,14 +663,14 @@ namespace CommonBasic.Data
 					}
 					sqlDataAdapter=null;
 				}
-				catch (SqlException e)
+				catch (DbException e)
 				{
 					//选择错误信息写入Log，暂时将错误写入本地
 					FileLog.WriteLog("CommonBasic.Data.DbUniversalUtil.GetSqlDataSet",sqlString+":"+e.Message);
 				}
 				finally
 				{
-					closeSqlConn(sqlConnectionRead);
+					sqlConnectionRead.Close();
 				}
 			}
 			return nullDataSet;

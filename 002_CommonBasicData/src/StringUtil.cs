@@ -17,7 +17,7 @@ namespace CommonBasic.Common
 			foreach (char c in text)
 			{
 				if (c == '\u3000') sb.Append(' ');
-				else if (c >= '\uFF01' && c <= '\uFF5E') sb.Append((char)(c - 0xFEE0));
+				else if (c >= '\uFF01' && c <= '\uFF5E' && c != '\uFF07') sb.Append((char)(c - 0xFEE0));   // 全角单引号不转：调用方已转义过引号
 				else sb.Append(c);
 			}
 			return sb.ToString();

@@ -266,7 +266,7 @@ namespace SqlServerStandIn
                     value = asOf(t[i + 2]);
                 if (value != null) t[i].Text = value;
             }
-            // INSERT t (a, b) VALUES ('', ''): by the column in the same place
+            // INSERT t (a, b) VALUES ('', '') or SELECT x, '': by the column in the same place
             for (int i = 0; i + 3 < t.Count; i++)
             {
                 if (!t[i].Is("insert")) continue;
@@ -274,13 +274,15 @@ namespace SqlServerStandIn
                 while (open < t.Count && !t[open].IsSym("(") && !t[open].Is("values") && !t[open].Is("select")) open++;
                 if (open >= t.Count || !t[open].IsSym("(")) continue;
                 int close = Close(t, open);
-                if (close + 2 >= t.Count || !t[close + 1].Is("values") || !t[close + 2].IsSym("(")) continue;
+                bool values = close + 2 < t.Count && t[close + 1].Is("values") && t[close + 2].IsSym("(");
+                if (!values && !(close + 1 < t.Count && t[close + 1].Is("select"))) continue;
                 List<Tok> columns = new List<Tok>();
                 for (int k = open + 1; k < close; k++) if (t[k].Kind == K.Word && (t[k + 1].IsSym(",") || k + 1 == close)) columns.Add(t[k]);
-                int item = 0, vclose = Close(t, close + 2);
-                for (int k = close + 3; k < vclose; k++)
+                int item = 0, d = t[close + 1].Depth + (values ? 1 : 0);
+                for (int k = close + (values ? 3 : 2); k < t.Count && t[k].Depth >= d; k++)
                 {
-                    if (t[k].IsSym(",") && t[k].Depth == t[close + 2].Depth + 1) { item++; continue; }
+                    if (!values && t[k].Depth == d && (t[k].Is("select") || t[k].Kind == K.Word && SelectListEnd.Contains(t[k].Text))) break;
+                    if (t[k].IsSym(",") && t[k].Depth == d) { item++; continue; }
                     string value;
                     if (t[k].Text == "''" && t[k - 1].Kind == K.Sym && item < columns.Count && (value = asOf(columns[item])) != null) t[k].Text = value;
                 }

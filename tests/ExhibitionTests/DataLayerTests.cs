@@ -29,8 +29,10 @@ namespace ExhibitionTests
             DataSet ds = SqlHelper.ExecuteDataset("select DctCode, DctName from Dict where DctType='" + type + "' order by DctCode");
             Assert.Equal(2, ds.Tables[0].Rows.Count);
             Assert.Equal("甲", ds.Tables[0].Rows[0]["DctName"]);
+            Assert.Equal(2, DbUniversalUtil.GetSqlDataSet("select DctCode from Dict where DctType='" + type + "'", 0, 0, "t", Conn).Tables["t"].Rows.Count);
             Assert.Equal(2, SqlHelper.ExecuteSQL("update Dict set DctSort=2 where DctType='" + type + "'"));
             Assert.Equal("2", SqlHelper.ExecuteScalar("select top 1 DctSort from Dict where DctType='" + type + "'"));
+            Assert.Equal(1, SqlHelper.ExecuteSQL("update Dict set DctName='O＇Neil' where DctType='" + type + "' and DctCode='b'"));   // the full-width apostrophe stays
             Assert.Equal("", SqlHelper.ExecuteScalar("select DctSort from Dict where DctType='none" + type + "'"));
             Assert.Equal(1, SqlHelper.ExecuteSQL("delete from Dict where DctType='" + type + "' and DctCode='a'", Conn));
             Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from Dict where DctType='" + type + "'", Conn));

@@ -78,10 +78,15 @@ namespace ExhibitionTests
             string ids = "";
             for (int i = 0; i < 5; i++) ids += (i > 0 ? "," : "") + Person(mark);
             Assert.Equal(5, TTask.AddPersonToTask(task, ids, "", "", "", "me", "1", "11,12", "127.0.0.1", false));
-            DataTable split = SqlHelper.ExecuteDataset("select LrdOwnerID, count(*) as n from LinkRecord where TskID=" + task + " group by LrdOwnerID order by LrdOwnerID").Tables[0];
-            Assert.Equal(2, split.Rows.Count);
-            Assert.Equal("2", split.Rows[0]["n"].ToString());
-            Assert.Equal("3", split.Rows[1]["n"].ToString());
+            string paged = NewTask(exh, NewCampaign(exh), "电话");        // one page of the list
+            Assert.Equal(5, TTask.AddPersonToTask2(paged, ids, 5, 1, "", "", "", "me", "1", "11,12", "127.0.0.1", false, 0, 5));
+            foreach (string t in new[] { task, paged })
+            {
+                DataTable split = SqlHelper.ExecuteDataset("select LrdOwnerID, count(*) as n from LinkRecord where TskID=" + t + " group by LrdOwnerID order by LrdOwnerID").Tables[0];
+                Assert.Equal(2, split.Rows.Count);
+                Assert.Equal("2", split.Rows[0]["n"].ToString());
+                Assert.Equal("3", split.Rows[1]["n"].ToString());
+            }
             Assert.Equal(0, TTask.AddPersonToTask(task, ids, "", "", "", "me", "1", "11,12", "127.0.0.1", false));
         }
 
@@ -92,8 +97,9 @@ namespace ExhibitionTests
             string exh = TPersonJoinTests.NewExhibition();
             string template = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "task.html");
             System.IO.File.WriteAllText(template, "$姓名$: 欢迎", System.Text.Encoding.GetEncoding("gb2312"));
-            string task = NewTask(exh, NewCampaign(exh), "EMAIL", template);
+            string task = NewTask(exh, NewCampaign(exh), "EMAIL", template, "1");
             string a = Person(mark, mark + "a@test.cn"), b = Person(mark, mark + "b@test.cn", mark + "b1@test.cn"), gone = Person(mark, mark + "x@test.cn");
+            TPersonJoinTests.NewJoin(a, exh);
             SqlHelper.ExecuteSQL("insert into EmailUnSubscribe(EusEmail) values ('" + mark + "x@test.cn')");
             Assert.Equal(2, TTask.AddPersonToTask(task, a + "," + b + "," + gone, "", "files", "", "me", "1", "", "127.0.0.1", true));
             DataTable mails = SqlHelper.ExecuteDataset("select TargetMail, Subject, Content from FaxInfo.dbo.MailTask where TargetMail like '" + mark + "%' order by TargetMail").Tables[0];
@@ -101,6 +107,13 @@ namespace ExhibitionTests
             Assert.Equal("张三您好", mails.Rows[0]["Subject"]);
             Assert.Equal("张三: 欢迎", System.IO.File.ReadAllText(mails.Rows[0]["Content"].ToString(), System.Text.Encoding.GetEncoding("gb2312")));
             Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from LinkRecord where TskID=" + task + " and LrdLinkState='已联络' and LrdSysState='正常'"));
+            Assert.Equal("100.00%", TTask.GetMailResultStat(exh, "1").Tables[0].Rows[0]["PreRegistPercent"]);   // pre-registered of the exhibition's pre-registrations
+
+            string shared = NewTask(exh, NewCampaign(exh), "EMAIL", template);   // one file for every mail
+            SqlHelper.ExecuteSQL("update Task set TskIfShare=true where TskID=" + shared);
+            Assert.Equal(1, TTask.AddPersonToTask(shared, a, "", "files", "", "me", "1", "", "127.0.0.1", true));
+            string file = SqlHelper.ExecuteScalar("select Content from FaxInfo.dbo.MailTask where ContactID in (select LrdID from LinkRecord where TskID=" + shared + ")");
+            Assert.Equal("$姓名$: 欢迎", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
         }
 
         [Fact]
@@ -112,11 +125,11 @@ namespace ExhibitionTests
             string a = Person(mark), noFax = Person(mark);
             SqlHelper.ExecuteSQL("update Person set PsnFax1='021-6666' where PsnID=" + a);
             Assert.Equal(1, TTask.AddPersonToTask(task, a + "," + noFax, "", "", "", "me", "1", "", "127.0.0.1", false));
-            Assert.Equal("files/Fax/exhibition\\" + task + "\\invite.doc", SqlHelper.ExecuteScalar("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax like '021-6666%'  order by TaskID desc"));
+            Assert.Equal(System.IO.Path.Combine("files", "Fax", "exhibition", task, "invite.doc"), SqlHelper.ExecuteScalar("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax like '021-6666%'  order by TaskID desc"));
             DataSet ds = new DataSet();                  // a list of the page: the row without a fax gives no record, the next one still does
             ds.Tables.Add().Columns.AddRange(new[] { new DataColumn("PsnID"), new DataColumn("姓名"), new DataColumn("传真") });
             string c = Person(mark);
-            DbAutoUtil.ExecuteSQL("update Person set PsnFax1=@p0 where PsnID=@p1", new object[] { mark, int.Parse(c) }, "");
+            DbAutoUtil.ExecuteSQL("update Person set PsnFax1=@p0 where PsnID=@p1 insert into PersonLink(PsnID,OjaID) values (@p1,@p2)", new object[] { mark, int.Parse(c), int.Parse(NewCampaign(exh)) }, "");
             ds.Tables[0].Rows.Add(Person(mark), "李四", "");
             ds.Tables[0].Rows.Add(c, "王五", mark);
             Assert.Equal(1, TTask.AddPersonToTask(task, ds, "", "", "", "me", "1", "", "127.0.0.1"));
@@ -151,6 +164,8 @@ namespace ExhibitionTests
             Assert.Equal(psn, info[1]);
             Assert.Equal(info[2], TTask.GetComLinkRecordByTask(oja, task, com, "", "1", "me", exh)[2]);
             Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonLink where ComID=" + com + " and OjaID=" + oja));
+            string chosen = Person(Mark());
+            Assert.NotNull(TTask.GetComLinkRecordByOja(oja, TPerson.GetVisitorFieldByID("ComID", chosen), chosen, "1", "me", exh)[2]);
         }
 
         [Fact]
@@ -173,6 +188,9 @@ namespace ExhibitionTests
             string lrd = TLinkRecord.AddVisitorToTask("电话", psn, task, exh, "info", "me", "1");
             Assert.Equal(lrd, TLinkRecord.AddVisitorToTask("电话", psn, task, exh, "info", "me", "1"));
             Assert.True(TLinkRecord.CheckIsVisiotrInTask(psn, task));
+            string solo = Person(Mark());
+            SqlHelper.ExecuteSQL("update Person set ComID=null where PsnID=" + solo);
+            Assert.NotEqual("", TLinkRecord.AddVisitorToTask("电话", solo, task, exh, "info", "me", "1"));
             Assert.Equal("未联络", TLinkRecord.GetLinkResult(psn, task));
             Assert.Equal(1, TLinkRecord.SetLinkResult(lrd, "已联络", "同意"));
             Assert.Equal("已联络:同意", TLinkRecord.GetLinkResult(psn, task));
@@ -244,6 +262,8 @@ namespace ExhibitionTests
             Assert.True(TObjectSort.SetSort("p", "1", psn, silver));
             Assert.Equal(silver, SqlHelper.ExecuteScalar("select SorID from ObjectSort where OjsSource='p' and OjsSourceID=" + psn));
             Assert.Equal(psn, TObjectSort.GetSort("p", psn, "1", "系统管理员").Select("SorID=" + silver)[0]["OjsSourceID"].ToString());
+            string company = SqlHelper.ExecuteScalar("insert into SortType(StpName,StpType) values ('规模','公司') insert into Sort(StpID,SorName) values (@@identity,'大') select @@identity");
+            Assert.Empty(TObjectSort.GetSort("p", psn, "1", "").Select("SorID=" + company));
             Assert.Equal(1, TObjectSort.DeleteSort("p", "1", psn, silver));
             Assert.Empty(TObjectSort.GetSort("p", psn, "1", "系统管理员").Select("OjsSourceID=" + psn));
         }
@@ -326,6 +346,15 @@ namespace ExhibitionTests
             list.MmiPersonID = booker;
             Assert.Equal(2, list.GetList().Tables[0].Rows.Count);
             Assert.Equal("展会", TMatchMakingInfo.GetExhiNameByExhID(exh));
+            string visitor = Person(Mark());
+            TPersonJoinTests.NewJoin(visitor, exh);
+            TPersonJoinTests.NewJoin(visitor, TPersonJoinTests.NewExhibition());
+            TMatchMakingInfo invite = new TMatchMakingInfo();
+            invite.ExhID = exh;
+            invite.MmiInvitePersonID = visitor;
+            invite.MmiReson = "洽谈";
+            Assert.True(invite.Insert() > 0);
+            Assert.Single(new TMatchMakingInfo().GetPersonInviteList(exh).Tables[0].Rows);
         }
 
         [Fact]
