@@ -8,8 +8,8 @@ top=$(pwd)
 stop_only=""; [ "$1" = stop ] && { stop_only=1; shift; }
 site=$1
 case "$site" in
-  AlleVio) dir=003_AlleVioControllers; port=${2:-8081} ;;
-  AlsaVik) dir=004_AlsaVikControllers; port=${2:-8082} ;;
+  AlleVio) dir=003_AlleVioControllers; port=${2:-8081}; start=/ ;;
+  AlsaVik) dir=004_AlsaVikControllers; port=${2:-8082}; start=/Login/Login ;;
   *) echo "usage: bash site.sh [stop] AlleVio|AlsaVik [port]"; exit 2 ;;
 esac
 run=$top/.run/$site
@@ -47,12 +47,14 @@ http {
   }
 }
 CONF
-TMPDIR=$run/tmp MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$root" /socket=tcp:127.0.0.1:$fport \
+# an exception thrown by a finalizer (OleDb's, after the Excel import fails under Mono) must not end the server
+sed 's|</configuration>|<runtime><legacyUnhandledExceptionPolicy enabled="1"/></runtime></configuration>|' /etc/mono/config > "$run/mono.config"
+TMPDIR=$run/tmp MONO_IOMAP=all MONO_CONFIG=$run/mono.config nohup fastcgi-mono-server4 /applications=/:"$root" /socket=tcp:127.0.0.1:$fport \
   > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 nginx -c "$run/nginx.conf"
 for i in $(seq 1 120); do
-  curl -sf -o /dev/null -m 60 "http://127.0.0.1:$port/" && break
+  curl -sf -o /dev/null -m 60 "http://127.0.0.1:$port$start" && break
   sleep 1
 done
-echo "$site: http://127.0.0.1:$port/"
+echo "$site: http://127.0.0.1:$port$start"

@@ -106,7 +106,11 @@ namespace AlleVio.Models
             Exhibition exh = Exhibition.GetExhibitionByExhID(exhID);
             MailMessage mail = new MailMessage();
             mail.To.Add(toEmail);
-            if (!string.IsNullOrEmpty(atrEmail)) mail.ReplyToList.Add(atrEmail);
+            if (!string.IsNullOrEmpty(atrEmail))
+            {
+                mail.ReplyToList.Add(atrEmail);
+                mail.Headers["Reply-To"] = atrEmail;     // Mono写入拾取目录时不写ReplyToList，故也写入邮件头
+            }
             mail.Subject = (exh == null ? "" : exh.ExhName) + " 邀请函 - " + atrName;
             mail.SubjectEncoding = mail.BodyEncoding = System.Text.Encoding.UTF8;
             mail.IsBodyHtml = true;

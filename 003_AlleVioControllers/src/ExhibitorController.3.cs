@@ -82,12 +82,13 @@ namespace AlleVio.Controllers
         }
 
         /// <summary>
-        /// 持证人是否已有预约（未取消的洽谈预约）
+        /// 持证人在本展会是否已有预约（本公司的预约与被预约，未取消的洽谈预约）
         /// </summary>
         private bool IfHaveTreat(int tktID)
         {
-            DataSet ds = DbAutoUtil.ExecuteDataSet("select count(*) from MatchMakingInfo where (MmiPersonID=@p0 or MmiInvitePersonID=@p0) and MmiSysState in ('确认','申请','重预订')",
-                new object[] { tktID }, "");
+            DataSet ds = DbAutoUtil.ExecuteDataSet("select count(*) from MatchMakingInfo where ExhID=@p1 and (ComID=@p2 and MmiPersonID=@p0 or InviteComID=@p2 and MmiInvitePersonID=@p0)"
+                + " and MmiSysState in ('确认','申请','重预订')",
+                new object[] { tktID, Convert.ToInt32(Session["ExhID"]), Convert.ToInt32(Session["ComID"]) }, "");
             return ds != null && Convert.ToInt32(ds.Tables[0].Rows[0][0]) > 0;
         }
         #endregion

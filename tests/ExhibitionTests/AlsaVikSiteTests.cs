@@ -64,9 +64,11 @@ namespace ExhibitionTests
             string tkt = SqlHelper.ExecuteScalar("select TktID from Ticket where AtrID=" + atr);
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Modify", "ID", tkt, "Name", "持证人乙", "Rank", "经理", "ComName", "某公司")));
             Assert.Contains("value=\"持证人乙\"", b.Get("/Exhibitor/ExhiActorCard"));
-            SqlHelper.ExecuteSQL("insert into MatchMakingInfo(ExhID,MmiPersonID,MmiInvitePersonID,MmiSysState) values (" + exh + "," + tkt + ",1,'确认')");
+            object[] meeting = { int.Parse(exh), int.Parse(SqlHelper.ExecuteScalar("select ComID from Actor where AtrID=" + atr)), int.Parse(tkt), int.Parse(TPersonJoinTests.NewExhibition()) };
+            DbAutoUtil.ExecuteSQL("insert into MatchMakingInfo(ExhID,ComID,MmiPersonID,MmiSysState) values (@p0,@p1,@p2,'确认')", meeting, "");
             Assert.Contains("该人员已有预约", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Delete", "ID", tkt, "Name", "", "Rank", "", "ComName", "")));
-            SqlHelper.ExecuteSQL("update MatchMakingInfo set MmiSysState='取消' where MmiPersonID=" + tkt);
+            DbAutoUtil.ExecuteSQL("update MatchMakingInfo set MmiSysState='取消' where ExhID=@p0 and ComID=@p1 and MmiPersonID=@p2"
+                + " insert into MatchMakingInfo(ExhID,MmiInvitePersonID,MmiSysState) values (@p3,@p2,'确认')", meeting, "");   // that number as a visitor elsewhere
             Assert.Contains("删除成功！", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Delete", "ID", tkt, "Name", "", "Rank", "", "ComName", "")));
             ExhibitorSiteTests.Deadline(exh, "展商胸卡", -1);
             string closed = b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Add", "Name", "丙", "Rank", "", "ComName", ""));

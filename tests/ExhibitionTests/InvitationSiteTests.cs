@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using CommonBasic.Data;
 using Xunit;
 using Browser = ExhibitionTests.SiteTests.Browser;
@@ -41,6 +42,7 @@ namespace ExhibitionTests
             Assert.Equal(1, MailsTo(mark + "0@test.cn"));
             Assert.Equal(1, MailsTo(mark + "1@test.cn"));
             Assert.Equal(0, MailsTo(mark + "2@test.cn"));
+            Assert.Equal(2, MailsTo("Reply-To: " + SqlHelper.ExecuteScalar("select AtrEmail from Actor where AtrID=" + atr)));
             Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from InviteMessage where ImeSourceID=" + atr + " and ImeSendCount=1"));
             string last = b.Get("/Invitation/EmailInvitation", SiteTests.Form("page", "2"));    // the sent ones come first, as SQL Server sorts NULLs
             Assert.DoesNotContain(mark + "0@", last);
@@ -64,6 +66,11 @@ namespace ExhibitionTests
                 SiteTests.Form("Type", "Edit", "ImeID", id, "ImeName", "孙先生", "ImeGender", "Mr.", "ImeComName", "", "ImeTel", "", "ImeEmail", "sun@test.cn")));
             Assert.Equal("先生", SqlHelper.ExecuteScalar("select ImeGender from InviteMessage where ImeID=" + id));
             Assert.Contains("FileExhibitorBadges", b.Get("/Invitation/EmailInvitationImport"));
+            MultipartFormDataContent upload = new MultipartFormDataContent();
+            upload.Add(new ByteArrayContent(new byte[512]), "FileExhibitorBadges", "invitees.xls");
+            new HttpClient(new HttpClientHandler { CookieContainer = b.Cookies }).PostAsync(b.Site + "/Invitation/EmailInvitationImport", upload).Wait();
+            for (int i = 0; i < 3; i++, System.Threading.Thread.Sleep(1000))
+                b.Get("/Login/SelectExhibition");       // reading needs Windows' OleDb; the site keeps serving
         }
 
         [Fact]
