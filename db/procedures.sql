@@ -1,6 +1,6 @@
 -- The stored procedures that the project calls, as PostgreSQL functions reached by the same EXEC
 -- (the stand-in turns "exec p a, b, @v output" into "select * from p(a, b)" and sets @v from its row).
--- Their rules are not in the project; they are worked out from the callers (see the README).
+-- Their rules are not in the project; they are worked out from the callers.
 
 -- the current (highest given) visitor card number of an exhibition, by its code or id
 CREATE OR REPLACE FUNCTION GetCurrentCard(exhicode text) RETURNS text LANGUAGE sql AS $$

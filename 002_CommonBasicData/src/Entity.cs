@@ -106,7 +106,7 @@ namespace CommonBasic.Common
 			return "update " + TableName + " set " + sets + " where " + IdColumnName + "=@p" + (values.Count - 1);
 		}
 
-		/// <summary>SQL whose @pN are replaced by their values as escaped literals</summary>
+		/// <summary>SQL中的@pN替换为其值的转义文本</summary>
 		private static string Literal(Func<List<object>, string> build, List<object> values)
 		{
 			string sql = build(values);

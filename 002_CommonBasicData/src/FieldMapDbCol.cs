@@ -12,8 +12,6 @@ namespace CommonBasic.Common
 		public string FieldName;
 		/// <summary>数据库字段名</summary>
 		public string DbColName;
-		/// <summary>字段类型</summary>
-		public string FieldVarType;
 		/// <summary>文本类型，含P为自动编号（标识）字段</summary>
 		public string TextKind;
 
@@ -35,7 +33,6 @@ namespace CommonBasic.Common
 				FieldMapDbCol col = new FieldMapDbCol();
 				col.FieldName = parts[0].Trim();
 				col.DbColName = parts[2].Trim();
-				col.FieldVarType = parts[7].Trim();
 				col.TextKind = parts[8].Trim();
 				list.Add(col);
 			}

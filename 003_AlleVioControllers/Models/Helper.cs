@@ -34,7 +34,6 @@ namespace AlleVio.Models
         {
             return ConfigUtil.GetValueFromWebConfig(key);
         }
-    
 
         private static readonly Random random = new Random();
 
@@ -61,7 +60,6 @@ namespace AlleVio.Models
             }
             return ms;
         }
-    
 
         #region 分页
         /// <summary>
@@ -119,7 +117,7 @@ namespace AlleVio.Models
                 + HttpUtility.HtmlEncode(InviteUrl(atrID.ToString(), exhID.ToString())) + "</p>";
             using (SmtpClient client = new SmtpClient())
             {
-                // the delivery settings are applied here: Mono's SmtpClient reads only the network ones
+                // 投递方式在此设置：Mono的SmtpClient只读取网络设置
                 SmtpSection smtp = (SmtpSection)System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp");
                 if (smtp != null && smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                 {

@@ -11,7 +11,6 @@ namespace AlleVio.Models
     {
         public int TypID;
         public string TypName;
-        public int TypParentID;
 
         /// <summary>
         /// 展览会某种类别的正常项
@@ -19,11 +18,11 @@ namespace AlleVio.Models
         public static List<TypeInfo> GetTypeInfoList(string typType, int exhID)
         {
             List<TypeInfo> list = new List<TypeInfo>();
-            DataSet ds = DbAutoUtil.ExecuteDataSet("select TypID,TypName,isnull(TypParentID,0) as TypParentID from TypeInfo where TypType=@p0 and ExhID=@p1"
+            DataSet ds = DbAutoUtil.ExecuteDataSet("select TypID,TypName from TypeInfo where TypType=@p0 and ExhID=@p1"
                 + " and isnull(TypSysState,'正常')='正常' order by TypID", new object[] { typType, exhID }, "");
             if (ds == null) return list;
             foreach (DataRow row in ds.Tables[0].Rows)
-                list.Add(new TypeInfo { TypID = (int)row["TypID"], TypName = row["TypName"].ToString(), TypParentID = (int)row["TypParentID"] });
+                list.Add(new TypeInfo { TypID = (int)row["TypID"], TypName = row["TypName"].ToString() });
             return list;
         }
     }

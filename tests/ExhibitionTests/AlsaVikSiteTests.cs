@@ -1,6 +1,7 @@
 using System;
 using CommonBasic.Data;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 using Browser = ExhibitionTests.SiteTests.Browser;
 
 namespace ExhibitionTests
@@ -31,10 +32,10 @@ namespace ExhibitionTests
             Assert.Contains("新品套餐", b.Get("/Exhibitor/ServiceBookAdvertisement2"));
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ServiceBookAdvertisement2", SiteTests.Form("OrderStr", pack + ":1:500;")));
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ServiceBookAdvertisement2", SiteTests.Form("OrderStr", pack + ":2:1000;")));
-            Assert.Equal("2", SqlHelper.ExecuteScalar("select OddNum from OrderDetail where OddSourceID=" + pack));
+            Assert.Equal("2", Sql("select OddNum from OrderDetail where OddSourceID=@p0", pack));
             ExhibitorSiteTests.Deadline(exh, "刊物及电子广告", -1);
             Assert.Contains("这个服务的截止日期已过", b.Get("/Exhibitor/ServiceBookAdvertisement3", SiteTests.Form("OrderStr", ad + ":1:900;")));
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from OrderDetail where OddSourceID=" + ad));
+            Assert.Equal("0", Sql("select count(*) from OrderDetail where OddSourceID=@p0", ad));
         }
 
         [Fact]
@@ -47,7 +48,7 @@ namespace ExhibitionTests
             Assert.Equal("/Exhibitor/ServiceBookTechnology", b.Redirect("/Exhibitor/ServiceBookTechnologyList"));
             Assert.Equal("/Exhibitor/ServiceBookTechnologyList", b.Redirect("/Exhibitor/ServiceBookTechnology",
                 SiteTests.Form("OrderStr", tech + ":1:150:2014-05-01 09:00:00:2014-05-01 12:00:00;")));
-            string odd = SqlHelper.ExecuteScalar("select OddID from OrderDetail where OddSourceID=" + tech);
+            string odd = Sql("select OddID from OrderDetail where OddSourceID=@p0", tech);
             Assert.Contains("删除成功！", b.Get("/Exhibitor/ServiceBookTechnologyList", SiteTests.Form("Type", "Del", "ID", odd)));
             Assert.Equal("/Exhibitor/ServiceBookInterpreterList", b.Redirect("/Exhibitor/ServiceBookInterpreter",
                 SiteTests.Form("OrderStr", tr + ":1:700:2014-05-02 09:00:00:2014-05-02 18:00:00;")));
@@ -61,19 +62,19 @@ namespace ExhibitionTests
             string exh, atr;
             Browser b = SiteTests.LoggedIn(AlsaVik, out exh, out atr);
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Add", "Name", "持证人甲", "Rank", "经理", "ComName", "某公司")));
-            string tkt = SqlHelper.ExecuteScalar("select TktID from Ticket where AtrID=" + atr);
+            string tkt = Sql("select TktID from Ticket where AtrID=@p0", atr);
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Modify", "ID", tkt, "Name", "持证人乙", "Rank", "经理", "ComName", "某公司")));
             Assert.Contains("value=\"持证人乙\"", b.Get("/Exhibitor/ExhiActorCard"));
-            object[] meeting = { int.Parse(exh), int.Parse(SqlHelper.ExecuteScalar("select ComID from Actor where AtrID=" + atr)), int.Parse(tkt), int.Parse(TPersonJoinTests.NewExhibition()) };
-            DbAutoUtil.ExecuteSQL("insert into MatchMakingInfo(ExhID,ComID,MmiPersonID,MmiSysState) values (@p0,@p1,@p2,'确认')", meeting, "");
+            object[] meeting = { exh, Sql("select ComID from Actor where AtrID=@p0", atr), tkt, TPersonJoinTests.NewExhibition() };
+            Sql("insert into MatchMakingInfo(ExhID,ComID,MmiPersonID,MmiSysState) values (@p0,@p1,@p2,'确认')", meeting);
             Assert.Contains("该人员已有预约", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Delete", "ID", tkt, "Name", "", "Rank", "", "ComName", "")));
-            DbAutoUtil.ExecuteSQL("update MatchMakingInfo set MmiSysState='取消' where ExhID=@p0 and ComID=@p1 and MmiPersonID=@p2"
-                + " insert into MatchMakingInfo(ExhID,MmiInvitePersonID,MmiSysState) values (@p3,@p2,'确认')", meeting, "");   // that number as a visitor elsewhere
+            Sql("update MatchMakingInfo set MmiSysState='取消' where ExhID=@p0 and ComID=@p1 and MmiPersonID=@p2"
+                + " insert into MatchMakingInfo(ExhID,MmiInvitePersonID,MmiSysState) values (@p3,@p2,'确认')", meeting);   // that number as a visitor elsewhere
             Assert.Contains("删除成功！", b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Delete", "ID", tkt, "Name", "", "Rank", "", "ComName", "")));
             ExhibitorSiteTests.Deadline(exh, "展商胸卡", -1);
             string closed = b.Get("/Exhibitor/ExhiActorCard", SiteTests.Form("Type", "Add", "Name", "丙", "Rank", "", "ComName", ""));
             Assert.Contains("这个服务的截止日期已过", closed);
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from Ticket where AtrID=" + atr));
+            Assert.Equal("0", Sql("select count(*) from Ticket where AtrID=@p0", atr));
             Assert.Contains("FileExhibitorBadges", b.Get("/Exhibitor/ExhiActorCardAddMany"));
         }
     }

@@ -35,7 +35,7 @@ namespace ExhibitionTests
             fc["ExhID"] = exh; fc["ComName"] = "申请公司"; fc["Name"] = "赵"; fc["Country"] = "中国"; fc["Tel"] = "-021-5-"; fc["TypID"] = "3"; fc["VC"] = "ab12";
             RedirectToRouteResult result = (RedirectToRouteResult)controller.Regist(fc);
             Assert.Equal("RegistSuccess", result.RouteValues["action"]);
-            Assert.Equal("021-5", SqlHelper.ExecuteScalar("select AlyTel from ActorApply where ExhID=" + exh + " and AlyComName='申请公司'"));
+            Assert.Equal("021-5", TPersonTests.Sql("select AlyTel from ActorApply where ExhID=@p0 and AlyComName='申请公司'", exh));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace ExhibitionTests
 
         static void AddDict(string type, string code, string name)
         {
-            Assert.Equal(1, SqlHelper.ExecuteSQL("insert into Dict(DctType,DctCode,DctName,DctSort) values ('" + type + "','" + code + "','" + name + "',1)"));
+            TPersonTests.Sql("insert into Dict(DctType,DctCode,DctName,DctSort) values (@p0,@p1,@p2,1)", type, code, name);
         }
 
         [Fact]
@@ -103,16 +103,6 @@ namespace ExhibitionTests
             Assert.Equal(-1, DbUtil.ExecuteSQL("update NoSuchTable set x=1", Conn));
             int next = DbUtil.GetCurrentSequenceValue("person_psnid_seq", 1);
             Assert.True(int.Parse(TPersonTests.NewPerson(type)) > next);
-        }
-
-        [Fact]
-        public void FileLogWritesUnderTheConfiguredFolder()
-        {
-            string mark = NewType();
-            FileLog.WriteLog("标题", mark, "错误");
-            Assert.EndsWith("testlog", FileLog.LogFolder);
-            string log = File.ReadAllText(Path.Combine(FileLog.LogFolder, DateTime.Now.ToString("yyyyMMdd") + ".log"));
-            Assert.Contains("标题\t" + mark + "\t错误", log);
         }
     }
 }

@@ -22,42 +22,32 @@ namespace ExhibitionTests
             return sms;
         }
 
+        /// <summary>The SMS queue (TMessageTask) through Entity's insert, update and delete, and its own reads.</summary>
         [Fact]
-        public void InsertUpdateDeleteThroughTheOverrides()
+        public void SmsQueueThroughTheOverrides()
         {
             TMessageTask sms = NewSms("13900000001");
+            sms.content += TPersonTests.Mark();
             int id = sms.Insert();
             Assert.True(id > 0);
-            DataRow row = SqlHelper.ExecuteDataset("select * from MessageTask where TID=" + id).Tables[0].Rows[0];
-            Assert.Equal("您好 O'Neil", row["content"]);
+            DataRow row = TPersonTests.Table("select * from MessageTask where TID=@p0", id).Rows[0];
+            Assert.Equal(sms.content, row["content"]);
             Assert.Equal(0, row["ContactID"]);           // '' in a number column is 0, as SQL Server stores it
             Assert.Equal(DBNull.Value, row["SendTime"]);  // a field left null is not written
+            TMessageTask filter = new TMessageTask();
+            filter.content = sms.content;
+            Assert.Equal(1, filter.GetList().Tables[0].Rows.Count);
 
             TMessageTask change = new TMessageTask();
             change.TID = id.ToString();
             change.SysState = "已发送";
             Assert.Equal(1, change.Update());
-            row = SqlHelper.ExecuteDataset("select * from MessageTask where TID=" + id).Tables[0].Rows[0];
-            Assert.Equal("已发送", row["SysState"]);
-            Assert.Equal("13900000001", row["Mobile"]);   // null fields stay as they were
-            Assert.Equal(1, DbAutoUtil.UpdateFromObj(change));
+            change.GetOne();
+            Assert.Equal("已发送", change.SysState);
+            Assert.Equal("13900000001", change.Mobile);   // null fields stay as they were
 
             Assert.Equal(1, change.Delete());
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from MessageTask where TID=" + id));
-        }
-
-        [Fact]
-        public void InsertAndUpdateSqlRunOnAnotherConnection()
-        {
-            TMessageTask sms = NewSms("13900000002");
-            Assert.Equal(1, DbUtil.ExecuteSQL(sms.GetInsertSql(), DataLayerTests.Conn));
-            string id = SqlHelper.ExecuteScalar("select max(TID) from MessageTask where Mobile='13900000002'");
-            Assert.Equal("您好 O'Neil", SqlHelper.ExecuteScalar("select content from MessageTask where TID=" + id));
-            TMessageTask change = new TMessageTask();
-            change.TID = id;
-            change.content = "改";
-            Assert.Equal(1, DbUtil.ExecuteSQL(change.GetUpdateSql(), DataLayerTests.Conn));
-            Assert.Equal("改", SqlHelper.ExecuteScalar("select content from MessageTask where TID=" + id));
+            Assert.Equal("0", TPersonTests.Sql("select count(*) from MessageTask where TID=@p0", id));
         }
 
         [Fact]

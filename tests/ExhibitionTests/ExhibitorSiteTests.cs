@@ -1,6 +1,7 @@
 using System;
 using CommonBasic.Data;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 using Browser = ExhibitionTests.SiteTests.Browser;
 
 namespace ExhibitionTests
@@ -11,19 +12,19 @@ namespace ExhibitionTests
         /// <summary>A bookable service of the exhibition, of the type named; returns its SrjID.</summary>
         public static string NewService(string exh, string type, string name, int price)
         {
-            string typ = SqlHelper.ExecuteScalar("select TypID from TypeInfo where ExhID=" + exh + " and TypName='" + type + "'");
-            if (typ == "") typ = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypName,TypType,TypSysState) values (" + exh + ",'" + type + "','服务','正常') select @@identity");
-            return SqlHelper.ExecuteScalar("insert into ServiceJoin(ExhID,TypID,SrjName,SrjSalePrice,SrjSysState,SrjIfShow,SrjUnit) values (" + exh + "," + typ + ",'" + name + "','" + price + "','正常','1','个') select @@identity");
+            string typ = Sql("select TypID from TypeInfo where ExhID=@p0 and TypName=@p1", exh, type);
+            if (typ == "") typ = Sql("insert into TypeInfo(ExhID,TypName,TypType,TypSysState) values (@p0,@p1,'服务','正常') select @@identity", exh, type);
+            return Sql("insert into ServiceJoin(ExhID,TypID,SrjName,SrjSalePrice,SrjSysState,SrjIfShow,SrjUnit) values (@p0,@p1,@p2,@p3,'正常','1','个') select @@identity", exh, typ, name, price.ToString());
         }
 
         public static void Deadline(string exh, string type, int days)
         {
-            SqlHelper.ExecuteSQL("insert into Setting(ExhID,SetType,SetKey,SetValue) values (" + exh + ",'服务截止日期','" + type + "','" + DateTime.Now.AddDays(days).ToString("yyyy-MM-dd") + "')");
+            Sql("insert into Setting(ExhID,SetType,SetKey,SetValue) values (@p0,'服务截止日期',@p1,@p2)", exh, type, DateTime.Now.AddDays(days).ToString("yyyy-MM-dd"));
         }
 
         static string Orders(string exh, string atr)
         {
-            return SqlHelper.ExecuteScalar("select count(*) from OrderDetail where ExhID=" + exh + " and ComID=(select ComID from Actor where AtrID=" + atr + ")");
+            return Sql("select count(*) from OrderDetail where ExhID=@p0 and ComID=(select ComID from Actor where AtrID=@p1)", exh, atr);
         }
 
         [Fact]
@@ -36,12 +37,12 @@ namespace ExhibitionTests
             Assert.Contains("金牌赞助", b.Get("/Exhibitor/ServiceBookAdvertisement1"));
             Assert.Contains("保存成功！", b.Get("/Exhibitor/ServiceBookAdvertisement1", SiteTests.Form("OrderStr", gold + ":1:1000;" + badge + ":2:600;")));
             Assert.Equal("2", Orders(exh, atr));
-            Assert.Contains("预定了 1 个 金牌赞助，2 个 胸卡赞助。", SqlHelper.ExecuteScalar("select MsgContent from Message where AtrID=" + atr));
+            Assert.Contains("预定了 1 个 金牌赞助，2 个 胸卡赞助。", Sql("select MsgContent from Message where AtrID=@p0", atr));
             b.Get("/Exhibitor/ServiceBookAdvertisement1", SiteTests.Form("OrderStr", badge + ":3:900;"));
             Assert.Equal("1", Orders(exh, atr));
-            Assert.Equal("3", SqlHelper.ExecuteScalar("select OddNum from OrderDetail where OddSourceID=" + badge));
+            Assert.Equal("3", Sql("select OddNum from OrderDetail where OddSourceID=@p0", badge));
 
-            SqlHelper.ExecuteSQL("update Setting set SetValue='" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") + "' where ExhID=" + exh + " and SetType='服务截止日期'");
+            Sql("update Setting set SetValue=@p0 where ExhID=@p1 and SetType='服务截止日期'", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), exh);
             Assert.Contains("这个服务的截止日期已过", b.Get("/Exhibitor/ServiceBookAdvertisement1", SiteTests.Form("OrderStr", gold + ":1:1000;")));
             Assert.Equal("1", Orders(exh, atr));
         }
@@ -71,8 +72,8 @@ namespace ExhibitionTests
                 SiteTests.Form("OrderStr", tech + ":2:400:2014-05-01 09:00:00:2014-05-01 17:00:00;")));
             string list = b.Get("/Exhibitor/ServiceBookTechnologyList");
             Assert.Contains("电工", list);
-            string odd = SqlHelper.ExecuteScalar("select OddID from OrderDetail where OddSourceID=" + tech);
-            Assert.Equal("2014-05-01 17:00:00", SqlHelper.ExecuteScalar("select convert(varchar(19),OddWorkEDate,120) from OrderDetail where OddID=" + odd));
+            string odd = Sql("select OddID from OrderDetail where OddSourceID=@p0", tech);
+            Assert.Equal("2014-05-01 17:00:00", Sql("select convert(varchar(19),OddWorkEDate,120) from OrderDetail where OddID=@p0", odd));
             Assert.Equal("/Exhibitor/ServiceBookTechnology", b.Redirect("/Exhibitor/ServiceBookTechnologyList", SiteTests.Form("Type", "Add")));
             Assert.Contains("删除成功！", b.Get("/Exhibitor/ServiceBookTechnologyList", SiteTests.Form("Type", "Del", "ID", odd)));
             Assert.Equal("0", Orders(exh, atr));
@@ -103,8 +104,7 @@ namespace ExhibitionTests
         {
             string exh, atr;
             Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
-            SqlHelper.ExecuteSQL("update Booth set BthArea=18,BthCardNum=4 where AtrID=" + atr);
-            SqlHelper.ExecuteSQL("insert into Ticket(ExhID,AtrID,TktName,TktType,TktSysState) values (" + exh + "," + atr + ",'持证人甲','参展证','正常')");
+            Sql("update Booth set BthArea=18,BthCardNum=4 where AtrID=@p1 insert into Ticket(ExhID,AtrID,TktName,TktType,TktSysState) values (@p0,@p1,'持证人甲','参展证','正常')", exh, atr);
             string page = b.Get("/Exhibitor/ExhiActorCard");
             Assert.Contains("持证人甲", page);
             Assert.Contains("<span id=\"Area\">18</span>", page);
@@ -116,11 +116,11 @@ namespace ExhibitionTests
         {
             string exh, atr;
             Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
-            string com = SqlHelper.ExecuteScalar("select ComID from Actor where AtrID=" + atr);
+            string com = Sql("select ComID from Actor where AtrID=@p0", atr);
             string visitor = TPersonTests.NewPerson(TPersonTests.Mark(), "访客乙");
-            string tkt = SqlHelper.ExecuteScalar("insert into Ticket(ExhID,AtrID,TktName,TktType,TktSysState) values (" + exh + "," + atr + ",'销售丙','参展证','正常') select @@identity");
-            SqlHelper.ExecuteSQL("insert into MatchMakingInfo(ExhID,ComID,MmiPersonID,MmiInvitePersonID,MmiSysState,MmiBTime,MmiInviteArea) values (" + exh + "," + com + "," + tkt + "," + visitor + ",'确认','2014-05-01 10:00','A1')");
-            SqlHelper.ExecuteSQL("insert into MatchMakingInfo(ExhID,InviteComID,MmiPersonID,MmiInvitePersonID,MmiSysState,MmiBTime) values (" + exh + "," + com + "," + visitor + "," + tkt + ",'确认','2014-05-02 10:00')");
+            string tkt = Sql("insert into Ticket(ExhID,AtrID,TktName,TktType,TktSysState) values (@p0,@p1,'销售丙','参展证','正常') select @@identity", exh, atr);
+            Sql("insert into MatchMakingInfo(ExhID,ComID,MmiPersonID,MmiInvitePersonID,MmiSysState,MmiBTime,MmiInviteArea) values (@p0,@p1,@p2,@p3,'确认','2014-05-01 10:00','A1')"
+                + " insert into MatchMakingInfo(ExhID,InviteComID,MmiPersonID,MmiInvitePersonID,MmiSysState,MmiBTime) values (@p0,@p1,@p3,@p2,'确认','2014-05-02 10:00')", exh, com, tkt, visitor);
             string page = b.Get("/Exhibitor/ShowMeetingInfo/" + visitor);
             Assert.Contains("<td>预约</td>", page);
             Assert.Contains("<td>被预约</td>", page);

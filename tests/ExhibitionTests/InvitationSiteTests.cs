@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using CommonBasic.Data;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 using Browser = ExhibitionTests.SiteTests.Browser;
 
 namespace ExhibitionTests
@@ -37,13 +38,13 @@ namespace ExhibitionTests
             string list = b.Get("/Invitation/EmailInvitation");
             Assert.Contains("<span id=\"TotalNum\">11</span>", list);
             Assert.Single(b.Get("/Invitation/EmailInvitation", SiteTests.Form("page", "2")).Split(new[] { "name=\"ImeIDs\"" }, StringSplitOptions.None).Skip(1));
-            string[] ids = SqlHelper.ExecuteDataset("select ImeID from InviteMessage where ImeSourceID=" + atr + " order by ImeID").Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray();
+            string[] ids = Table("select ImeID from InviteMessage where ImeSourceID=@p0 order by ImeID", atr).Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToArray();
             Assert.Contains("成功发送电子邀请函！", b.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Send", "ImeIDs", ids[0] + "," + ids[1])));
             Assert.Equal(1, MailsTo(mark + "0@test.cn"));
             Assert.Equal(1, MailsTo(mark + "1@test.cn"));
             Assert.Equal(0, MailsTo(mark + "2@test.cn"));
-            Assert.Equal(2, MailsTo("Reply-To: " + SqlHelper.ExecuteScalar("select AtrEmail from Actor where AtrID=" + atr)));
-            Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from InviteMessage where ImeSourceID=" + atr + " and ImeSendCount=1"));
+            Assert.Equal(2, MailsTo("Reply-To: " + Sql("select AtrEmail from Actor where AtrID=@p0", atr)));
+            Assert.Equal("2", Sql("select count(*) from InviteMessage where ImeSourceID=@p0 and ImeSendCount=1", atr));
             string last = b.Get("/Invitation/EmailInvitation", SiteTests.Form("page", "2"));    // the sent ones come first, as SQL Server sorts NULLs
             Assert.DoesNotContain(mark + "0@", last);
             Assert.DoesNotContain(mark + "1@", last);
@@ -59,12 +60,12 @@ namespace ExhibitionTests
             string exh, atr;
             Browser b = SiteTests.LoggedIn(SiteTests.AlleVio, out exh, out atr);
             AddInvitee(b, "孙女士", "sun@test.cn", "Ms.");
-            string id = SqlHelper.ExecuteScalar("select ImeID from InviteMessage where ImeSourceID=" + atr);
-            Assert.Equal("女士", SqlHelper.ExecuteScalar("select ImeGender from InviteMessage where ImeID=" + id));
+            string id = Sql("select ImeID from InviteMessage where ImeSourceID=@p0", atr);
+            Assert.Equal("女士", Sql("select ImeGender from InviteMessage where ImeID=@p0", id));
             Assert.Contains("value=\"孙女士\"", b.Get("/Invitation/EmailInvitationEdit?Type=Edit&ImeID=" + id));
             Assert.Equal("/Invitation/EmailInvitation", b.Redirect("/Invitation/EmailInvitationEdit",
                 SiteTests.Form("Type", "Edit", "ImeID", id, "ImeName", "孙先生", "ImeGender", "Mr.", "ImeComName", "", "ImeTel", "", "ImeEmail", "sun@test.cn")));
-            Assert.Equal("先生", SqlHelper.ExecuteScalar("select ImeGender from InviteMessage where ImeID=" + id));
+            Assert.Equal("先生", Sql("select ImeGender from InviteMessage where ImeID=@p0", id));
             Assert.Contains("FileExhibitorBadges", b.Get("/Invitation/EmailInvitationImport"));
             MultipartFormDataContent upload = new MultipartFormDataContent();
             upload.Add(new ByteArrayContent(new byte[512]), "FileExhibitorBadges", "invitees.xls");
@@ -92,12 +93,11 @@ namespace ExhibitionTests
         /// <summary>A signed exhibitor of the exhibition with products shown on the web; returns AtrID.</summary>
         static string ShowActor(string exh, string name, string booth, string typ, params string[] products)
         {
-            string com = SqlHelper.ExecuteScalar("insert into Company(ComName) values ('" + name + "') select @@identity");
-            string atr = SqlHelper.ExecuteScalar("insert into Actor(ExhID,ComID,AtrName,BthCode,AtrFiStatus) values (" + exh + "," + com + ",'" + name + "','" + booth + "','签约展商') select @@identity");
-            SqlHelper.ExecuteSQL("insert into Catalog(ExhID,ComID,ClgPdtKey,ClgIntro,ClgPdtType) values (" + exh + "," + com + ",'" + name + "关键字','简介','" + typ + ";')");
-            SqlHelper.ExecuteSQL("insert into CompanySort(ComID,TypID) values (" + com + "," + typ + ")");
+            string com = Sql("insert into Company(ComName) values (@p0) select @@identity", name);
+            string atr = Sql("insert into Actor(ExhID,ComID,AtrName,BthCode,AtrFiStatus) values (@p0,@p1,@p2,@p3,'签约展商') select @@identity", exh, com, name, booth);
+            Sql("insert into Catalog(ExhID,ComID,ClgPdtKey,ClgIntro,ClgPdtType) values (@p0,@p1,@p2,'简介',@p3) insert into CompanySort(ComID,TypID) values (@p1,@p4)", exh, com, name + "关键字", typ + ";", typ);
             for (int i = 0; i < products.Length; i++)
-                SqlHelper.ExecuteSQL("insert into Product(ExhID,ComID,TypID,PdtName,PdtIfWeb,PdtIfrec,PdtCreateTime) values (" + exh + "," + com + "," + typ + ",'" + products[i] + "',1,0,'2014-0" + (i + 1) + "-01')");
+                Sql("insert into Product(ExhID,ComID,TypID,PdtName,PdtIfWeb,PdtIfrec,PdtCreateTime) values (@p0,@p1,@p2,@p3,1,0,@p4)", exh, com, typ, products[i], "2014-0" + (i + 1) + "-01");
             return atr;
         }
 
@@ -105,13 +105,12 @@ namespace ExhibitionTests
         public void ProductShowByPopularityNewestTypeAndName()
         {
             string exh = TPersonJoinTests.NewExhibition();
-            string food = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','食品','正常') select @@identity");
-            string toy = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','玩具','正常') select @@identity");
+            string food = Sql("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (@p0,'展品','食品','正常') select @@identity", exh);
+            string toy = Sql("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (@p0,'展品','玩具','正常') select @@identity", exh);
             ShowActor(exh, "甲公司", "A1", food, "猫粮", "狗粮");
             ShowActor(exh, "乙公司", "B2", toy, "逗猫棒");
-            string dogFood = SqlHelper.ExecuteScalar("select ID from Product where ExhID=" + exh + " and PdtName='狗粮'");
-            SqlHelper.ExecuteSQL("insert into BodyProduct(ExhID,ComID,BypRevid) select ExhID,ComID,ID from Product where ID=" + dogFood);
-            SqlHelper.ExecuteSQL("update Product set PdtCreateTime='2014-06-01' where ExhID=" + exh + " and PdtName='逗猫棒'");
+            Sql("insert into BodyProduct(ExhID,ComID,BypRevid) select ExhID,ComID,ID from Product where ExhID=@p0 and PdtName='狗粮'"
+                + " update Product set PdtCreateTime='2014-06-01' where ExhID=@p0 and PdtName='逗猫棒'", exh);
             Browser b = new Browser(SiteTests.AlleVio);
             string url = "/WebShow/ProductList?ExhID=" + exh;
             string all = b.Get(url);
@@ -128,7 +127,7 @@ namespace ExhibitionTests
         public void ExhibitorDirectoryAndDetail()
         {
             string exh = TPersonJoinTests.NewExhibition();
-            string food = SqlHelper.ExecuteScalar("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','食品','正常') select @@identity");
+            string food = Sql("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (@p0,'展品','食品','正常') select @@identity", exh);
             string a = ShowActor(exh, "甲公司", "A1", food, "猫粮");
             ShowActor(exh, "乙公司", "B2", food);
             Browser b = new Browser(SiteTests.AlleVio);

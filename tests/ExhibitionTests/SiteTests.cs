@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using CommonBasic.Data;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 
 namespace ExhibitionTests
 {
@@ -59,13 +60,13 @@ namespace ExhibitionTests
         {
             exh = TPersonJoinTests.NewExhibition();
             string mark = TPersonTests.Mark();
-            SqlHelper.ExecuteSQL("update Exhibition set ExhName='展会" + mark + "' where ExhID=" + exh);
-            SqlHelper.ExecuteSQL("insert into Setting(ExhID,SetType,SetKey,SetValue) values (" + exh + ",'自服务设置','自服务开始时间','" + DateTime.Now.AddDays(open ? -1 : 5).ToString("yyyy-MM-dd") + "')");
-            SqlHelper.ExecuteSQL("insert into Setting(ExhID,SetType,SetKey,SetValue) values (" + exh + ",'自服务设置','自服务结束时间','" + DateTime.Now.AddDays(open ? 9 : 9).ToString("yyyy-MM-dd") + "')");
-            string com = SqlHelper.ExecuteScalar("insert into Company(ComName,ComSysState) values ('公司" + mark + "','正常') select @@identity");
+            Sql("update Exhibition set ExhName=@p1 where ExhID=@p0 insert into Setting(ExhID,SetType,SetKey,SetValue) values (@p0,'自服务设置','自服务开始时间',@p2),(@p0,'自服务设置','自服务结束时间',@p3)",
+                exh, "展会" + mark, DateTime.Now.AddDays(open ? -1 : 5).ToString("yyyy-MM-dd"), DateTime.Now.AddDays(9).ToString("yyyy-MM-dd"));
+            string com = Sql("insert into Company(ComName,ComSysState) values (@p0,'正常') select @@identity", "公司" + mark);
             login = "l" + mark;
-            string atr = SqlHelper.ExecuteScalar("insert into Actor(ExhID,ComID,AtrName,AtrLogName,AtrPwd,AtrFiStatus,BthCode,AtrEmail) values (" + exh + "," + com + ",'展商" + mark + "','" + login + "','pw','签约展商','A1','" + mark + "@test.cn') select @@identity");
-            SqlHelper.ExecuteSQL("insert into Booth(ExhID,AtrID,BthType) values (" + exh + "," + atr + ",'" + boothType + "')");
+            string atr = Sql("insert into Actor(ExhID,ComID,AtrName,AtrLogName,AtrPwd,AtrFiStatus,BthCode,AtrEmail) values (@p0,@p1,@p2,@p3,'pw','签约展商','A1',@p4) select @@identity",
+                exh, com, "展商" + mark, login, mark + "@test.cn");
+            Sql("insert into Booth(ExhID,AtrID,BthType) values (@p0,@p1,@p2)", exh, atr, boothType);
             return atr;
         }
 
@@ -123,11 +124,10 @@ namespace ExhibitionTests
             Assert.Contains("<span id=\"Booth\">A1</span>", page);
             Assert.Equal("/Exhibitor", b.Redirect("/Login/AddEFormPerson", Form("Password", "new", "Name", "王经理", "Email", "w@test.cn",
                 "Rank", "经理", "CountryStr", "中国", "Country", "86", "Tel", "021-1", "Fax", "021-2")));
-            string com = SqlHelper.ExecuteScalar("select ComID from Actor where AtrID=" + atr);
-            string psn = SqlHelper.ExecuteScalar("select PsnID from Person where ComID=" + com + " and PsnName='王经理'");
-            Assert.Equal("联系人,表格联系人", SqlHelper.ExecuteScalar("select PsjType from PersonJoin where PsnID=" + psn + " and PsjPreExhID=" + exh));
-            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoinProject where PsnID=" + psn + " and ExhID=" + exh + " and PjpType=3"));
-            Assert.Equal("new", SqlHelper.ExecuteScalar("select AtrPwd from Actor where AtrID=" + atr));
+            string psn = Sql("select PsnID from Person where ComID=(select ComID from Actor where AtrID=@p0) and PsnName='王经理'", atr);
+            Assert.Equal("联系人,表格联系人", Sql("select PsjType from PersonJoin where PsnID=@p0 and PsjPreExhID=@p1", psn, exh));
+            Assert.Equal("1", Sql("select count(*) from PersonJoinProject where PsnID=@p0 and ExhID=@p1 and PjpType=3", psn, exh));
+            Assert.Equal("new", Sql("select AtrPwd from Actor where AtrID=@p0", atr));
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace ExhibitionTests
         public void ExhibitorApplication()
         {
             string exh = TPersonJoinTests.NewExhibition();
-            SqlHelper.ExecuteSQL("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (" + exh + ",'展品','电子元件','正常')");
+            Sql("insert into TypeInfo(ExhID,TypType,TypName,TypSysState) values (@p0,'展品','电子元件','正常')", exh);
             Browser b = new Browser(AlleVio);
             Assert.Contains("电子元件", b.Get("/Regist/Regist/" + exh));
             HttpResponseMessage image = b.Send("/Regist/ValidateCode");
@@ -155,7 +155,7 @@ namespace ExhibitionTests
                 "Fax", "", "Email", "", "WebUrl", "", "Address", "", "ZipCode", "", "TypID", "1", "VC", "WRONG"));
             Assert.Contains("验证码错误！", page);
             Assert.Contains("value=\"申请公司\"", page);
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from ActorApply where ExhID=" + exh));
+            Assert.Equal("0", Sql("select count(*) from ActorApply where ExhID=@p0", exh));
         }
     }
 }

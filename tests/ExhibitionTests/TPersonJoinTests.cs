@@ -4,6 +4,7 @@ using System.Reflection;
 using CommonBasic.Data;
 using RenroRen.Business.Person;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 
 namespace ExhibitionTests
 {
@@ -17,8 +18,7 @@ namespace ExhibitionTests
 
         public static string NewExhibition(string card = null)
         {
-            return SqlHelper.ExecuteScalar("insert into Exhibition(ExhName,ExhSName,ExhCode,ExhBTime,ExhETime,ExhProject,ExhMaxCurrentCard) values ('展会','展','" + Mark()
-                + "','2014-05-01','2014-05-03','2'," + (card == null ? "null" : "'" + card + "'") + ") select @@identity");
+            return Sql("insert into Exhibition(ExhName,ExhSName,ExhCode,ExhBTime,ExhETime,ExhProject,ExhMaxCurrentCard) values ('展会','展',@p0,'2014-05-01','2014-05-03','2',@p1) select @@identity", Mark(), card);
         }
 
         /// <summary>A registration saved through TPersonJoin.Insert; returns its PsjID.</summary>
@@ -44,7 +44,7 @@ namespace ExhibitionTests
 
         static void Setting(string exh, string type, string key, string value)
         {
-            SqlHelper.ExecuteSQL("insert into Setting(ExhID,SetType,SetKey,SetValue) values (" + exh + ",'" + type + "','" + key + "','" + value + "')");
+            Sql("insert into Setting(ExhID,SetType,SetKey,SetValue) values (@p0,@p1,@p2,@p3)", exh, type, key, value);
         }
 
         [Fact]
@@ -66,7 +66,7 @@ namespace ExhibitionTests
             byPerson.PsjPreExhID = exh;
             byPerson.GetOneByPsnIDExhiCode();
             Assert.Equal(psj, byPerson.PsjID);
-            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVoucherID=@p0 where PsjID=@p1", new object[] { psn, int.Parse(psj) }, "");
+            Sql("update PersonJoin set PsjVoucherID=@p0 where PsjID=@p1", psn, psj);
             TPersonJoin voucher = new TPersonJoin();
             voucher.PsnID = psn;
             Assert.Equal(psj, voucher.GetListByPerson().Tables[0].Rows[0]["PsjID"].ToString());   // the text voucher id meets the number
@@ -79,7 +79,7 @@ namespace ExhibitionTests
             Assert.Equal(p.PsnComName, copy.PsjComName);
             Assert.Equal("QQ 12345", copy.PsjOtherLinkInfo);
             Assert.Equal(1, j.AllDelRegistor(psj, "3"));
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + psj));
+            Assert.Equal("0", Sql("select count(*) from PersonJoin where PsjID=@p0", psj));
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace ExhibitionTests
             Assert.Equal("2", TPersonJoin.GetExhPersonCount(exh));
             Assert.Equal("g1", TPersonJoin.GetPersonGroups(psn));
             Assert.True(TPersonJoin.CheckPerson(exh, psn, ""));
-            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjSource='网站',PsjName=@p0 where PsjGroup='g2' and PsjPreExhID=@p1", new object[] { "李四", int.Parse(exh) }, "");
+            Sql("update PersonJoin set PsjSource='网站',PsjName='李四' where PsjGroup='g2' and PsjPreExhID=@p0", exh);
             DataTable groups = TPersonJoin.GetImportGroupDetailList(exh, "", "").Tables[0];
             Assert.Equal("2014/03/01", groups.Select("PsjGroup='g2'")[0]["CreateTime"]);
             filter.Mode = "姓名";
@@ -118,8 +118,8 @@ namespace ExhibitionTests
             NewJoin(onSite, exh2, "现场观众");
             DataSet ds = TPersonJoin.GetVisitorListByGroup(exh, "", "u", user, "");   // the on-site visitors of the exhibition
             Assert.Equal(1, ds.Tables[0].Rows.Count);
-            Assert.Equal("现场观众", SqlHelper.ExecuteScalar("select PsjJoinType from PersonJoin where PsjID=" + ds.Tables[0].Rows[0]["PsjID"]));
-            DbAutoUtil.ExecuteSQL("update PersonJoin set PsjName='' where PsjID=@p0", new object[] { int.Parse(pre) }, "");
+            Assert.Equal("现场观众", Sql("select PsjJoinType from PersonJoin where PsjID=@p0", ds.Tables[0].Rows[0]["PsjID"]));
+            Sql("update PersonJoin set PsjName='' where PsjID=@p0", pre);
             Assert.Equal(pre, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh, "or", false, user, "u", "预登记", "", "").Tables[0].Rows[0]["PsjID"].ToString());
             Assert.Equal(2, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh + "," + exh2, "and", false, user, "u", "", "", "").Tables[0].Rows.Count);
             Assert.Single(TPersonJoin.GetPersonListByUnitKey("PsjMobile", "0", new[] { "1390000" }, exh, "or", "", "", user, "u", "0").Tables[0].Rows);
@@ -141,21 +141,21 @@ namespace ExhibitionTests
             try
             {
                 Assert.Equal(-1, TPersonJoin.DeletePerson(b, true, exh, "", false));
-                Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + b));
+                Assert.Equal("1", Sql("select count(*) from PersonJoin where PsjID=@p0", b));
             }
             finally { SqlHelper.ExecuteSQL("alter table PersonjoinProject rename column PsnIDx to PsnID"); }
             string c = TPersonTests.NewPerson(Mark());
             TPersonJoinProject.Add(int.Parse(exh), int.Parse(c), 3);
             Assert.Equal(1, TPersonJoin.DeletePerson(NewJoin(c, exh), true, exh, "", false));
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoinProject where PsnID=" + c));
+            Assert.Equal("0", Sql("select count(*) from PersonJoinProject where PsnID=@p0", c));
 
             string d = TPersonTests.NewPerson(Mark()), e = TPersonTests.NewPerson(Mark()), exh2 = NewExhibition();
-            DbAutoUtil.ExecuteSQL("update Person set PsnSysState='失效' where PsnID in (@p0,@p1)", new object[] { int.Parse(d), int.Parse(e) }, "");
+            Sql("update Person set PsnSysState='失效' where PsnID in (@p0,@p1)", d, e);
             string gone = NewJoin(d, exh, "预登记", "失效"), kept = NewJoin(d, exh2);
             NewJoin(e, exh, "预登记", "失效");
             Assert.True(filter.DeletePersonInfo(d, false, "失效", "0", exh, "1", "u", "", ""));
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + gone));
-            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoin where PsjID=" + kept));   // the other exhibition's registration stays
+            Assert.Equal("0", Sql("select count(*) from PersonJoin where PsjID=@p0", gone));
+            Assert.Equal("1", Sql("select count(*) from PersonJoin where PsjID=@p0", kept));   // the other exhibition's registration stays
             Assert.Equal(1, filter.SetPersonAvailable(e, "失效", "0", exh, "1", "u", "", ""));
             Assert.Equal("正常", TPerson.GetVisitorFieldByID("PsnSysState", e));
         }
@@ -164,9 +164,7 @@ namespace ExhibitionTests
         public void DuplicateCheckOfOneRegistration()
         {
             string mark = Mark();
-            SqlHelper.ExecuteSQL("delete from RepeatSet where RpsType='v'");
-            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','Rate','50')");
-            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','PsnComName','60')");
+            Sql("delete from RepeatSet where RpsType='v' insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','Rate','50'),('v','PsnComName','60')");
             string psn = TPersonTests.NewPerson(mark, "钱七" + mark);
             string psj = NewJoin("0", NewExhibition(), "预登记", "0");
             TPersonJoin j = new TPersonJoin();
@@ -196,12 +194,12 @@ namespace ExhibitionTests
         {
             string exh = NewExhibition("000500");
             string a = TPersonTests.NewPerson(Mark()), b = TPersonTests.NewPerson(Mark());
-            SqlHelper.ExecuteSQL("insert into PotentialVisitor(ExhID,PsnID,PtvVisitorCard,PtvSysState) values (" + exh + "," + a + ",'A77','潜在观众')");
+            Sql("insert into PotentialVisitor(ExhID,PsnID,PtvVisitorCard,PtvSysState) values (@p0,@p1,'A77','潜在观众')", exh, a);
             Assert.True(new TPersonJoin().AutoPreRegistByPerson(exh, a, "网站", "观众", "", "预登记", "", ""));
             Assert.True(new TPersonJoin().AutoPreRegistByPerson(exh, b, "网站", "观众", "", "预登记", "", DataLayerTests.Conn));
-            Assert.Equal("A77", SqlHelper.ExecuteScalar("select PsjVisitorCard from PersonJoin where PsnID=" + a));
-            Assert.Equal("000500", SqlHelper.ExecuteScalar("select PsjVisitorCard from PersonJoin where PsnID=" + b));
-            Assert.Equal("预登记", SqlHelper.ExecuteScalar("select PtvSysState from PotentialVisitor where PsnID=" + a));
+            Assert.Equal("A77", Sql("select PsjVisitorCard from PersonJoin where PsnID=@p0", a));
+            Assert.Equal("000500", Sql("select PsjVisitorCard from PersonJoin where PsnID=@p0", b));
+            Assert.Equal("预登记", Sql("select PtvSysState from PotentialVisitor where PsnID=@p0", a));
             Assert.Contains(exh, TPerson.GetVisitorFieldByID("PsnExhIDs", b));
         }
 
@@ -211,19 +209,19 @@ namespace ExhibitionTests
             string exh = NewExhibition();
             string template = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confirm.html");
             System.IO.File.WriteAllText(template, "$姓名$，欢迎参观！$Email$", System.Text.Encoding.GetEncoding("gb2312"));
-            string task = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('确认函" + Mark() + "','确认函','" + template + "','EMAIL','0','正常') select @@identity");
+            string task = Sql("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values (@p0,'确认函',@p1,'EMAIL','0','正常') select @@identity", "确认函" + Mark(), template);
             Setting(exh, "预登记设置", "默认中文确认函发送任务", task);
-            string sms = SqlHelper.ExecuteScalar("insert into Task(TskName,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('短信','$姓名$，欢迎！','短信','0','正常') select @@identity");
+            string sms = Sql("insert into Task(TskName,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('短信','$姓名$，欢迎！','短信','0','正常') select @@identity");
             Setting(exh, "预登记设置", "默认中文确认函短信发送任务", sms);
             string psj = NewJoin(TPersonTests.NewPerson(Mark()), exh);
 
             string url = TPersonJoin.SendMailToPreRegistPerson(psj, false, "exhibition", false);
             Assert.StartsWith("/files/DataFile/SendFile/", url);
-            string file = SqlHelper.ExecuteScalar("select Content from FaxInfo.dbo.MailTask where TargetMail='z@test.cn' order by TaskID desc");
+            string file = Sql("select Content from FaxInfo.dbo.MailTask where TargetMail='z@test.cn' order by TaskID desc");
             Assert.Equal("张三，欢迎参观！z@test.cn", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
 
             Assert.Equal("成功", TPersonJoin.SendMessageToPreRegistPerson(psj, false, "exhibition", "127.0.0.1", ""));
-            Assert.Equal("张三，欢迎！", SqlHelper.ExecuteScalar("select content from MessageTask where Mobile='13900000000' order by TID desc"));
+            Assert.Equal("张三，欢迎！", Sql("select content from MessageTask where Mobile='13900000000' order by TID desc"));
         }
 
         [Fact]
@@ -249,8 +247,8 @@ namespace ExhibitionTests
             int psn = int.Parse(TPersonTests.NewPerson(Mark()));
             TPersonJoinProject.Add(int.Parse(exh), psn, 3);
             TPersonJoinProject.Add(int.Parse(exh), psn, 3);
-            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonJoinProject where ExhID=" + exh + " and PsnID=" + psn));
-            Assert.Equal("2014", SqlHelper.ExecuteScalar("select PjpYear from PersonJoinProject where ExhID=" + exh));
+            Assert.Equal("1", Sql("select count(*) from PersonJoinProject where ExhID=@p0 and PsnID=@p1", exh, psn));
+            Assert.Equal("2014", Sql("select PjpYear from PersonJoinProject where ExhID=@p0", exh));
             TPersonJoinProject p = new TPersonJoinProject();
             p.ExhID = exh;
             Assert.Equal(1, p.GetList().Tables[0].Rows.Count);
@@ -272,7 +270,7 @@ namespace ExhibitionTests
             list.SchLinkMan = mark;
             Assert.Equal(1, list.GetList().Tables[0].Rows.Count);
             Assert.Equal(1, s.AddToMailTask());
-            DataRow mail = SqlHelper.ExecuteDataset("select Content, Subject, EmailType from MailTask where TargetName='" + mark + "'").Tables[0].Rows[0];
+            DataRow mail = Table("select Content, Subject, EmailType from MailTask where TargetName=@p0", mark).Rows[0];
             Assert.Equal("明天见|约见|text", mail["Content"] + "|" + mail["Subject"] + "|" + mail["EmailType"]);
             Assert.Equal(1, TSchedule.DeleteSchedule(id.ToString()));
         }
@@ -284,12 +282,12 @@ namespace ExhibitionTests
             string user = new Random().Next(100000, 999999).ToString();
             string a = TPersonTests.NewPerson(Mark()), b = TPersonTests.NewPerson(Mark());
             foreach (string id in new[] { a, b })
-                SqlHelper.ExecuteSQL("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID) values ('v','u'," + user + "," + id + ")");
+                Sql("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID) values ('v','u',@p0,@p1)", user, id);
             Assert.Equal(2, TPotentialVisitor.AppendToUserDataBox(user, exh, DateTime.Now, "v", "u", ""));
             Assert.Equal("2", TPotentialVisitor.GetRecordCount(user, exh, true));
             Assert.Equal("2", TPotentialVisitor.GetTableResult("s", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());
-            Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from SearchTable where SrtSource='c' and SrtUserType='s' and SrtUserID=" + user));
-            DbAutoUtil.ExecuteSQL("update PotentialVisitor set PtvVisitorCard=(case PsnID when @p0 then '105' else '' end) where ExhID=@p1", new object[] { int.Parse(a), int.Parse(exh) }, "");
+            Assert.Equal("2", Sql("select count(*) from SearchTable where SrtSource='c' and SrtUserType='s' and SrtUserID=@p0", user));
+            Sql("update PotentialVisitor set PtvVisitorCard=(case PsnID when @p0 then '105' else '' end) where ExhID=@p1", a, exh);
             Assert.Equal("1", TPotentialVisitor.GetTableResult("u", user, exh, "", "", "", "", "", "", "", "", "100", "110").Tables[0].Rows[0][0].ToString());
             Assert.Equal(1, TPotentialVisitor.LogicDelete(a, exh, user));
             Assert.Equal("1", TPotentialVisitor.GetRecordCount(user, exh, true));
@@ -301,14 +299,14 @@ namespace ExhibitionTests
             SqlHelper.ExecuteSQL("if not exists (select * from ZipTel where ZptCity='杭州') begin insert into ZipTel(ZptProvince,ZptCity,ZptArea,ZptCityCode,ZptZipCode) values ('浙江','杭州','华东','0571','310000') end");
             string exh = NewExhibition();
             string psn = TPersonTests.NewPerson(Mark());
-            SqlHelper.ExecuteSQL("update Person set PsnCity='杭州',PsnCityCode='',PsnZipCode='' where PsnID=" + psn);
+            Sql("update Person set PsnCity='杭州',PsnCityCode='',PsnZipCode='' where PsnID=@p0", psn);
             NewJoin(psn, exh);
             string where = " and PsjPreExhID=" + exh;
             Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "TELCODE", true));
             Assert.Equal("0571", TPerson.GetVisitorFieldByID("PsnCityCode", psn));
             Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "ZIPCODE", true));
             Assert.Equal("310000", TPerson.GetVisitorFieldByID("PsnZipCode", psn));
-            SqlHelper.ExecuteSQL("update Person set PsnSysState='0' where PsnID=" + psn);
+            Sql("update Person set PsnSysState='0' where PsnID=@p0", psn);
             Assert.True(TVisSetAvailable.DeleteUnAvailableVisitor("1", " and PsnID=" + psn) >= 1);
             Assert.Equal("删除", TPerson.GetVisitorFieldByID("PsnSysState", psn));
         }

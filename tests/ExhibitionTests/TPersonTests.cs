@@ -31,7 +31,7 @@ namespace ExhibitionTests
             p.PsnType = "主联系人";
             p.PsnCity = "上海";
             p.PsnCreateTime = "2014-03-01 09:00:00";
-            p.ComID = SqlHelper.ExecuteScalar("insert into Company(ComName,ComSysState) values ('" + com + "','正常') select @@identity");
+            p.ComID = Sql("insert into Company(ComName,ComSysState) values (@p0,'正常') select @@identity", com);
             int id = p.Insert();
             Assert.True(id > 0);
             return id.ToString();
@@ -49,16 +49,24 @@ namespace ExhibitionTests
 
         public static TPerson BlankFilter() { return Blank<TPerson>(); }
 
-        static string NewExhibition()
+        /// <summary>Fixture SQL with its values bound as @p0, @p1, ...: the first cell of its result, "" if none.</summary>
+        public static string Sql(string sql, params object[] values)
         {
-            return SqlHelper.ExecuteScalar("insert into Exhibition(ExhName,ExhSName,ExhCode,ExhBTime,ExhETime) values ('展会','展','" + Mark() + "','2014-05-01','2014-05-03') select @@identity");
+            DataTable t = Table(sql, values);
+            return t == null || t.Rows.Count == 0 ? "" : t.Rows[0][0].ToString();
         }
 
-        static string NewJoin(string psnID, string exhID, string joinType = "预登记")
+        /// <summary>Fixture SQL with its values bound as @p0, @p1, ...: its first result (null if it has none).</summary>
+        public static DataTable Table(string sql, params object[] values)
         {
-            return SqlHelper.ExecuteScalar("insert into PersonJoin(PsnID,PsjName,PsjPreExhID,PsjJoinType,PsjSysState,PsjCreateTime,PsjVisitorCard) values ("
-                + psnID + ",'张三'," + exhID + ",'" + joinType + "','正常',getdate(),'0001') select @@identity");
+            DataSet ds = DbAutoUtil.ExecuteDataSet(sql, values, "");
+            Assert.NotNull(ds);
+            return ds.Tables.Count == 0 ? null : ds.Tables[0];
         }
+
+        static string NewExhibition() { return TPersonJoinTests.NewExhibition(); }
+
+        static string NewJoin(string psnID, string exhID, string joinType = "预登记") { return TPersonJoinTests.NewJoin(psnID, exhID, joinType); }
 
         static string UserID() { return random.Next(100000, 999999).ToString(); }
 
@@ -112,11 +120,11 @@ namespace ExhibitionTests
             Assert.Equal(0, new TPerson().CheckLogin("loginname", login, "loginpwd", "pwd"));
             Assert.Equal(1, new TPerson().CheckLogin("loginname", login + "x", "loginpwd", "pwd"));
             Assert.Equal(2, new TPerson().CheckLogin("loginname", login, "loginpwd", "bad"));
-            SqlHelper.ExecuteSQL("update Person set PsnSysState='删除' where PsnID=" + id);
+            Sql("update Person set PsnSysState='删除' where PsnID=@p0", id);
             Assert.Equal(3, new TPerson().CheckLogin("loginname", login, "loginpwd", "pwd"));
-            SqlHelper.ExecuteSQL("update Person set PsnSysState='正常' where PsnID=" + id);
+            Sql("update Person set PsnSysState='正常' where PsnID=@p0", id);
             string twin = NewPerson(mark);
-            SqlHelper.ExecuteSQL("update Person set PsnLoginName='" + login + "' where PsnID=" + twin);
+            Sql("update Person set PsnLoginName=@p0 where PsnID=@p1", login, twin);
             Assert.Equal(4, new TPerson().CheckLogin("loginname", login, "loginpwd", "pwd"));
 
             Assert.Equal(2, TPerson.UpdateLoginPwd(login, "new"));
@@ -128,8 +136,8 @@ namespace ExhibitionTests
             again = new TPerson();
             again.PsnLoginName = login;
             again.PsnLoginPwd = "new";
-            again.ExhID = TPersonJoinTests.NewExhibition();
-            TPersonJoinTests.NewJoin(id, again.ExhID);
+            again.ExhID = NewExhibition();
+            NewJoin(id, again.ExhID);
             again.GetOneByPsnLoginNameAndPwdAndExhID();
             Assert.Equal(id, again.PsnID);
         }
@@ -169,7 +177,7 @@ namespace ExhibitionTests
             Assert.Equal("华为", p.PsnComNameKey);
 
             string rank = Mark();
-            DbAutoUtil.ExecuteSQL("insert into UnifyDict(UfdKey,UfdUnifyRank) values (@p0,'经理')", new object[] { rank }, "");
+            Sql("insert into UnifyDict(UfdKey,UfdUnifyRank) values (@p0,'经理')", rank);
             Assert.Equal(";经理;", TPerson.GetUnifyInfo(rank, "", "", "", "职位"));
         }
 
@@ -180,7 +188,7 @@ namespace ExhibitionTests
             string user = UserID();
             NewPerson(mark);
             string noTel = NewPerson(mark);
-            SqlHelper.ExecuteSQL("update Person set PsnTel1='' where PsnID=" + noTel);
+            Sql("update Person set PsnTel1='' where PsnID=@p0", noTel);
             string scope = " and PsnRemark='" + mark + "'";
             TPerson filter = BlankFilter();
             filter.PsnTel = "空白";
@@ -192,7 +200,7 @@ namespace ExhibitionTests
             Assert.Equal("2", TPerson.GetPersonListByInfo(filter, "", user, "u", "", "", "", scope).Tables[0].Rows[0][0].ToString());
             Assert.Equal("2", TPerson.GetSearchPersonCount(user, "u"));
             Assert.Equal("2", TPerson.GetPersonListByUnitKey("PsnEmail", "0", new[] { mark }, "", user, "u", scope, "").Tables[0].Rows[0][0].ToString());
-            DbAutoUtil.ExecuteSQL("update Person set PsnRank='经理' where PsnID=@p0", new object[] { int.Parse(noTel) }, "");
+            Sql("update Person set PsnRank='经理' where PsnID=@p0", noTel);
             Assert.Equal("1", TPerson.GetVisitorListByRankDept("PsnRank,PsnDept", new[] { "经理" }, "", user, "u", "Potential", scope).Tables[0].Rows[0][0].ToString());
         }
 
@@ -205,18 +213,19 @@ namespace ExhibitionTests
             NewJoin(NewPerson(mark), exh);
             NewPerson(mark);
             Assert.Equal("1", TPerson.GetPersonListFromReg(exh, "", user, "u").Tables[0].Rows[0][0].ToString());
-            SqlHelper.ExecuteSQL("update PersonJoin set PsjAddress='人民路1号' where PsjPreExhID=" + exh);
+            Sql("update PersonJoin set PsjAddress='人民路1号' where PsjPreExhID=@p0", exh);
             TPersonJoin psj = TPersonJoinTests.BlankFilter();
             psj.PsjAddress = "人民路%";
             Assert.Equal("1", TPerson.GetSearchDataSetPerjoin("", user, "s", psj, " and PsjPreExhID=" + exh).Tables[0].Rows[0][0].ToString());
-            string exh2 = TPersonJoinTests.NewExhibition(), spotted = NewPerson(mark);
+            string exh2 = NewExhibition(), spotted = NewPerson(mark);
             foreach (string e in new[] { exh, exh2 })
-                DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1 insert into SpotArrival(SalVisitorCard,SalPosition,PsnExhIDs) values (@p0,'经理',@p2)",
-                    new object[] { mark, int.Parse(TPersonJoinTests.NewJoin(spotted, e)), e }, "");
+                Sql("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1 insert into SpotArrival(SalVisitorCard,SalPosition,PsnExhIDs) values (@p0,'经理',@p2)", mark, NewJoin(spotted, e), e);
             Assert.Equal("1", TPerson.GetVisitorListBySpot("经理", "", exh + "," + exh2, "and", "", "", false, user, "u").Tables[0].Rows[0][0].ToString());
+            string contact = NewPerson(mark);
             TActor actor = new TActor();
-            actor.AtrID = "";
-            Assert.NotNull(TPerson.GetPersonListFromAtrJoin(exh, "", user, actor, "u"));
+            actor.AtrID = Sql("insert into Actor(ExhID,ComID) values (@p0,@p1) select @@identity", exh, TPerson.GetVisitorFieldByID("ComID", contact));
+            Sql("update PersonJoin set PsjType='联系人' where PsjID=@p0", NewJoin(contact, exh, "展商"));
+            Assert.Equal("1", TPerson.GetPersonListFromAtrJoin(exh, "", user, actor, "u").Tables[0].Rows[0][0].ToString());   // the exhibitor's contact
         }
 
         [Fact]
@@ -226,7 +235,7 @@ namespace ExhibitionTests
             string user = UserID();
             string id = NewPerson(mark);
             NewPerson(mark);
-            SqlHelper.ExecuteSQL("insert into LinkRecord(PsnID,TskID,LrdLinkState,LrdSysState) values (" + id + ",1,'已联络','正常')");
+            Sql("insert into LinkRecord(PsnID,TskID,LrdLinkState,LrdSysState) values (@p0,0,'已联络','正常')", id);
             Assert.Equal("1", TPerson.GetVisitorListByLink(" and LrdLinkState='已联络' and a.PsnID in (select PsnID from Person where PsnRemark='" + mark + "')", "", user, "u", "").Tables[0].Rows[0][0].ToString());
         }
 
@@ -236,12 +245,12 @@ namespace ExhibitionTests
             string mark = Mark();
             string user = UserID();
             string id = NewPerson(mark);
-            SqlHelper.ExecuteSQL("insert into UserDataBox(UdbUserID,UdbUserType,UdbSource,UdbSourceID) values (" + user + ",'u','v'," + id + ")");
+            Sql("insert into UserDataBox(UdbUserID,UdbUserType,UdbSource,UdbSourceID) values (@p0,'u','v',@p1)", user, id);
             string scope = TPerson.GetUserDataScopeCondition(user, "u", "1", false, "", "", "", "");
             Assert.Equal(1, TPerson.GetPersonSearchResult("select PsnID from Person where 1=1 " + scope, "u", user));
             Assert.Equal("1", TPerson.GetSearchDataSet("", user, "u").Tables[0].Rows[0][0].ToString());
-            string exh = TPersonJoinTests.NewExhibition();
-            TPersonJoinTests.NewJoin(id, exh);
+            string exh = NewExhibition();
+            NewJoin(id, exh);
             Assert.Equal(TPerson.GetVisitorFieldByID("ComID", id), TPerson.GenerateUnitListAndGetFirst(exh, "2014-02-01", "2014-04-01", "", "or", "", "ComID", user, "u"));
             Assert.Equal("PsnName like '%张%'", TPerson.PareSql("PsnName", "张", "0"));
         }
@@ -256,16 +265,14 @@ namespace ExhibitionTests
             DataSet ds = TPerson.GetStatListByKey("City", false, false, "u", user, "", "", "Export", " and PsnRemark='" + mark + "'");
             Assert.Equal("上海", ds.Tables[0].Rows[0]["charkey"]);
             Assert.StartsWith("2", ds.Tables[0].Rows[0]["StatCount"].ToString());
-            Assert.NotEqual("0", SqlHelper.ExecuteScalar("select count(*) from OperationLog where OplUserID=" + user));
+            Assert.NotEqual("0", Sql("select count(*) from OperationLog where OplUserID=@p0", user));
         }
 
         [Fact]
         public void FindDuplicatesAndMergeAllOrNothing()
         {
             string mark = Mark();
-            SqlHelper.ExecuteSQL("delete from RepeatSet where RpsType='v'");
-            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','Rate','50')");
-            SqlHelper.ExecuteSQL("insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','PsnComName','60')");
+            Sql("delete from RepeatSet where RpsType='v' insert into RepeatSet(RpsType,RpsFieldName,RpsPercent) values ('v','Rate','50'),('v','PsnComName','60')");
             string first = NewPerson(mark, "赵六" + mark);
             TPerson twin = BlankFilter();
             twin.PsnID = "0";
@@ -284,9 +291,9 @@ namespace ExhibitionTests
             keep.PsnID = first;
             keep.GetOne();
             Assert.Equal(first, keep.MergePerson(second));
-            Assert.Equal(first, SqlHelper.ExecuteScalar("select PsnID from PersonJoin where PsjPreExhID=" + exh));
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select count(*) from Person where PsnID=" + second));
-            Assert.Equal("正常", SqlHelper.ExecuteScalar("select PsjSysState from PersonJoin where PsjID=" + otherPre));
+            Assert.Equal(first, Sql("select PsnID from PersonJoin where PsjPreExhID=@p0", exh));
+            Assert.Equal("0", Sql("select count(*) from Person where PsnID=@p0", second));
+            Assert.Equal("正常", Sql("select PsjSysState from PersonJoin where PsjID=@p0", otherPre));
 
             // a failing statement leaves everything as it was
             SqlHelper.ExecuteSQL("alter table TelHistory rename column PsnID to PsnIDx");
@@ -295,8 +302,8 @@ namespace ExhibitionTests
                 string third = NewPerson(mark, "赵六" + mark);
                 NewJoin(third, exh);
                 Assert.Equal("", keep.MergePerson(third));
-                Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from Person where PsnID=" + third));
-                Assert.Equal(third, SqlHelper.ExecuteScalar("select max(PsnID) from PersonJoin where PsjPreExhID=" + exh));
+                Assert.Equal("1", Sql("select count(*) from Person where PsnID=@p0", third));
+                Assert.Equal(third, Sql("select max(PsnID) from PersonJoin where PsjPreExhID=@p0", exh));
             }
             finally { SqlHelper.ExecuteSQL("alter table TelHistory rename column PsnIDx to PsnID"); }
         }
@@ -306,7 +313,7 @@ namespace ExhibitionTests
         {
             string mark = Mark();
             string a = NewPerson(mark), b = NewPerson(mark);
-            SqlHelper.ExecuteSQL("insert into LinkRecord(PsnID,TskID) values (" + b + ",1)");
+            Sql("insert into LinkRecord(PsnID,TskID) values (@p0,0)", b);
             Assert.Equal(1, TPerson.LogicDelete(a + "," + b, "7"));
             Assert.Equal("删除", TPerson.GetVisitorFieldByID("PsnSysState", a));
             Assert.Equal("正常", TPerson.GetVisitorFieldByID("PsnSysState", b));
@@ -325,11 +332,13 @@ namespace ExhibitionTests
             string user = UserID();
             string a = NewPerson(mark), b = NewPerson(mark);
             foreach (string id in new[] { a, b })
-                SqlHelper.ExecuteSQL("insert into UserDataBox(UdbUserID,UdbUserType,UdbSource,UdbSourceID) values (" + user + ",'u','v'," + id + ")");
+                Sql("insert into UserDataBox(UdbUserID,UdbUserType,UdbSource,UdbSourceID) values (@p0,'u','v',@p1)", user, id);
             Assert.Equal(2, TPerson.GetPersonListInBox(user, "u", "v").Tables[0].Rows.Count);
-            DbAutoUtil.ExecuteSQL("update Person set PsnComName='别的公司' where PsnID=@p0", new object[] { int.Parse(b) }, "");
+            Sql("update Person set PsnComName='别的公司' where PsnID=@p0", b);
             Assert.Equal("2", TPerson.GetVisitorListByMid("PsnComName", "0", "", "", "", user, "u").Tables[0].Rows[0][0].ToString());
-            Assert.True(TPerson.ClearPersonColumns("PsnRank", user, "u", "v") >= 0);
+            Sql("update Person set PsnRank='经理' where PsnID=@p0", a);
+            TPerson.ClearPersonColumns("PsnRank", user, "u", "v");
+            Assert.Equal("", TPerson.GetVisitorFieldByID("PsnRank", a));
             Assert.Equal(2, TPerson.GetExportDataFromBox("", user, "u", "v").Tables[0].Rows.Count);
             Assert.Equal(1, TPerson.ClearPersonInBox(a, user, "u", "v"));
             Assert.Equal(1, TPerson.GetPersonListInBox(user, "u", "v").Tables[0].Rows.Count);
@@ -356,14 +365,13 @@ namespace ExhibitionTests
             string exh = NewExhibition();
             NewJoin(id, exh);
             Assert.Equal(1, TPerson.GetJoinHis(id).Rows.Count);
-            SqlHelper.ExecuteSQL("insert into DataChangeHistory(DchSource,DchSourceID,DchFieldDes) values ('person'," + id + ",'电话')");
-            SqlHelper.ExecuteSQL("insert into DataChangeHistory(DchSource,DchSourceID,DchFieldDes) values ('person'," + id + ",'地址')");
+            Sql("insert into DataChangeHistory(DchSource,DchSourceID,DchFieldDes) values ('person',@p0,'电话'),('person',@p0,'地址')", id);
             Assert.Equal("地址,电话", TPerson.GetChangedFiled(id));
             Assert.Equal(0, TPerson.GetTelHistory(id).Rows.Count);
-            DbAutoUtil.ExecuteSQL("insert into Questionnaires(QsnID,QsnName) values (@p0,'问卷') insert into PersonAnswers(PsnID,QsnID,PasTime,PasSource) values (@p0,@p0,getdate(),'网站')"
+            Sql("insert into Questionnaires(QsnID,QsnName) values (@p0,'问卷') insert into PersonAnswers(PsnID,QsnID,PasTime,PasSource) values (@p0,@p0,getdate(),'网站')"
                 + " insert into TelHistory(PsnID,LrdID,ThyLinkNum,ThyResult,ThyReason,ThyLinkTime,StfName) values (@p0,0,@p1,'已联络','会来','2014-05-01','王')"
                 + " insert into Activity(AtyDate,AtyBTime,AtyETime,AtySource) values ('2014-05-01','09:00','11:00','主办') insert into ActivityApply(AtyID,AtaSource,AtaSourceID) values (@@identity,'观众',@p0)",
-                new object[] { int.Parse(id), mark }, "");
+                id, mark);
             Assert.Equal("网站", TPerson.GetAnserInfo(id).Rows[0]["PasSource"]);
             Assert.Equal("王_已联络_会来_2014-05-01 00:00:00.000", TPerson.GetRecentLinkInfoByNum("-1", "", mark, "").Tables[0].Rows[0]["LinkResult"]);
             Assert.Equal("2014-05-01(09:00-11:00)", TPerson.GetActivityJoinHistory(id).Rows[0]["AtyTime"]);
@@ -379,7 +387,7 @@ namespace ExhibitionTests
             NewJoin(id, e2);
             Assert.True(TPerson.GeneratePersonJoinExhiInfo(id));
             Assert.Equal(2, TPerson.GetVisitorFieldByID("PsnExhIDs", id).Split(',').Length);
-            string code = SqlHelper.ExecuteScalar("select ExhCode from Exhibition where ExhID=" + e1);
+            string code = Sql("select ExhCode from Exhibition where ExhID=@p0", e1);
             Assert.True(TPerson.CheckIsVisitorInExhi(id, code));
             TPerson p = new TPerson();
             p.PsnID = id;
@@ -397,12 +405,9 @@ namespace ExhibitionTests
             string exh = NewExhibition();
             Assert.Equal(1, TPerson.SetMaxCardNo(exh, "000100"));
             Assert.Equal("000100", TPerson.GetExhiMaxCardNo(exh));
-            NewJoin(NewPerson(Mark()), exh);
-            string code = SqlHelper.ExecuteScalar("select ExhCode from Exhibition where ExhID=" + exh);
-            Assert.Equal("0001", TPerson.GetVisitorCurrentCardNo(code));
-            foreach (string card in new[] { "9", "10" })
-                DbAutoUtil.ExecuteSQL("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1", new object[] { card, int.Parse(NewJoin(NewPerson(Mark()), exh)) }, "");
-            Assert.Equal("10", TPerson.GetVisitorCurrentCardNo(code));
+            foreach (string card in new[] { "0001", "9", "10" })
+                Sql("update PersonJoin set PsjVisitorCard=@p0 where PsjID=@p1", card, NewJoin(NewPerson(Mark()), exh));
+            Assert.Equal("10", TPerson.GetVisitorCurrentCardNo(Sql("select ExhCode from Exhibition where ExhID=@p0", exh)));
         }
 
         [Fact]
@@ -410,7 +415,7 @@ namespace ExhibitionTests
         {
             string mark = Mark();
             string a = NewPerson(mark), b = NewPerson(mark, "李四");
-            DbAutoUtil.ExecuteSQL("update Person set PsnZipCode=@p0,PsnCity=@p0 where PsnRemark=@p0", new object[] { mark }, "");
+            Sql("update Person set PsnZipCode=@p0,PsnCity=@p0 where PsnRemark=@p0", mark);
             TPerson p = new TPerson();
             p.PsnID = a;
             p.PsnZipCode = mark;

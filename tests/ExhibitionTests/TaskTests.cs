@@ -3,6 +3,7 @@ using System.Data;
 using CommonBasic.Data;
 using RenroRen.Business.Person;
 using Xunit;
+using static ExhibitionTests.TPersonTests;
 
 namespace ExhibitionTests
 {
@@ -45,7 +46,7 @@ namespace ExhibitionTests
         static string Person(string mark, string email = null, string email1 = null)
         {
             string id = TPersonTests.NewPerson(mark);
-            if (email != null) SqlHelper.ExecuteSQL("update Person set PsnEmail='" + email + "',PsnEmail1=" + (email1 == null ? "null" : "'" + email1 + "'") + " where PsnID=" + id);
+            if (email != null) Sql("update Person set PsnEmail=@p0,PsnEmail1=@p1 where PsnID=@p2", email, email1, id);
             return id;
         }
 
@@ -66,7 +67,7 @@ namespace ExhibitionTests
             Assert.Equal("1", TTask.GetExhiTaskCount(exh));
             Assert.Equal(task, TTask.GetTaskIDList(exh, "电话").Trim(','));
             Assert.Equal("1", TObjectActive.GetTaskCount(oja));
-            Assert.Equal("备注", SqlHelper.ExecuteScalar("select OjaRemark from ObjectActive where OjaID=" + oja));
+            Assert.Equal("备注", Sql("select OjaRemark from ObjectActive where OjaID=@p0", oja));
         }
 
         [Fact]
@@ -82,7 +83,7 @@ namespace ExhibitionTests
             Assert.Equal(5, TTask.AddPersonToTask2(paged, ids, 5, 1, "", "", "", "me", "1", "11,12", "127.0.0.1", false, 0, 5));
             foreach (string t in new[] { task, paged })
             {
-                DataTable split = SqlHelper.ExecuteDataset("select LrdOwnerID, count(*) as n from LinkRecord where TskID=" + t + " group by LrdOwnerID order by LrdOwnerID").Tables[0];
+                DataTable split = Table("select LrdOwnerID, count(*) as n from LinkRecord where TskID=@p0 group by LrdOwnerID order by LrdOwnerID", t);
                 Assert.Equal(2, split.Rows.Count);
                 Assert.Equal("2", split.Rows[0]["n"].ToString());
                 Assert.Equal("3", split.Rows[1]["n"].ToString());
@@ -100,19 +101,19 @@ namespace ExhibitionTests
             string task = NewTask(exh, NewCampaign(exh), "EMAIL", template, "1");
             string a = Person(mark, mark + "a@test.cn"), b = Person(mark, mark + "b@test.cn", mark + "b1@test.cn"), gone = Person(mark, mark + "x@test.cn");
             TPersonJoinTests.NewJoin(a, exh);
-            SqlHelper.ExecuteSQL("insert into EmailUnSubscribe(EusEmail) values ('" + mark + "x@test.cn')");
+            Sql("insert into EmailUnSubscribe(EusEmail) values (@p0)", mark + "x@test.cn");
             Assert.Equal(2, TTask.AddPersonToTask(task, a + "," + b + "," + gone, "", "files", "", "me", "1", "", "127.0.0.1", true));
-            DataTable mails = SqlHelper.ExecuteDataset("select TargetMail, Subject, Content from FaxInfo.dbo.MailTask where TargetMail like '" + mark + "%' order by TargetMail").Tables[0];
+            DataTable mails = Table("select TargetMail, Subject, Content from FaxInfo.dbo.MailTask where TargetMail like @p0 order by TargetMail", mark + "%");
             Assert.Equal(2, mails.Rows.Count);
             Assert.Equal("张三您好", mails.Rows[0]["Subject"]);
             Assert.Equal("张三: 欢迎", System.IO.File.ReadAllText(mails.Rows[0]["Content"].ToString(), System.Text.Encoding.GetEncoding("gb2312")));
-            Assert.Equal("2", SqlHelper.ExecuteScalar("select count(*) from LinkRecord where TskID=" + task + " and LrdLinkState='已联络' and LrdSysState='正常'"));
+            Assert.Equal("2", Sql("select count(*) from LinkRecord where TskID=@p0 and LrdLinkState='已联络' and LrdSysState='正常'", task));
             Assert.Equal("100.00%", TTask.GetMailResultStat(exh, "1").Tables[0].Rows[0]["PreRegistPercent"]);   // pre-registered of the exhibition's pre-registrations
 
             string shared = NewTask(exh, NewCampaign(exh), "EMAIL", template);   // one file for every mail
-            SqlHelper.ExecuteSQL("update Task set TskIfShare=true where TskID=" + shared);
+            Sql("update Task set TskIfShare=true where TskID=@p0", shared);
             Assert.Equal(1, TTask.AddPersonToTask(shared, a, "", "files", "", "me", "1", "", "127.0.0.1", true));
-            string file = SqlHelper.ExecuteScalar("select Content from FaxInfo.dbo.MailTask where ContactID in (select LrdID from LinkRecord where TskID=" + shared + ")");
+            string file = Sql("select Content from FaxInfo.dbo.MailTask where ContactID in (select LrdID from LinkRecord where TskID=@p0)", shared);
             Assert.Equal("$姓名$: 欢迎", System.IO.File.ReadAllText(file, System.Text.Encoding.GetEncoding("gb2312")));
         }
 
@@ -123,17 +124,17 @@ namespace ExhibitionTests
             string exh = TPersonJoinTests.NewExhibition();
             string task = NewTask(exh, NewCampaign(exh), "传真", "c:/fax/invite.doc");
             string a = Person(mark), noFax = Person(mark);
-            SqlHelper.ExecuteSQL("update Person set PsnFax1='021-6666' where PsnID=" + a);
+            Sql("update Person set PsnFax1=@p0 where PsnID=@p1", mark + "-1", a);
             Assert.Equal(1, TTask.AddPersonToTask(task, a + "," + noFax, "", "", "", "me", "1", "", "127.0.0.1", false));
-            Assert.Equal(System.IO.Path.Combine("files", "Fax", "exhibition", task, "invite.doc"), SqlHelper.ExecuteScalar("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax like '021-6666%'  order by TaskID desc"));
+            Assert.Equal(System.IO.Path.Combine("files", "Fax", "exhibition", task, "invite.doc"), Sql("select FaxFile from FaxInfo.dbo.FaxTask where TargetFax=@p0", mark + "-1"));
             DataSet ds = new DataSet();                  // a list of the page: the row without a fax gives no record, the next one still does
             ds.Tables.Add().Columns.AddRange(new[] { new DataColumn("PsnID"), new DataColumn("姓名"), new DataColumn("传真") });
             string c = Person(mark);
-            DbAutoUtil.ExecuteSQL("update Person set PsnFax1=@p0 where PsnID=@p1 insert into PersonLink(PsnID,OjaID) values (@p1,@p2)", new object[] { mark, int.Parse(c), int.Parse(NewCampaign(exh)) }, "");
+            Sql("update Person set PsnFax1=@p0 where PsnID=@p1 insert into PersonLink(PsnID,OjaID) values (@p1,@p2)", mark, c, NewCampaign(exh));
             ds.Tables[0].Rows.Add(Person(mark), "李四", "");
             ds.Tables[0].Rows.Add(c, "王五", mark);
             Assert.Equal(1, TTask.AddPersonToTask(task, ds, "", "", "", "me", "1", "", "127.0.0.1"));
-            Assert.Equal("王五", SqlHelper.ExecuteScalar("select TargetName from FaxInfo.dbo.FaxTask where TargetFax='" + mark + "'"));
+            Assert.Equal("王五", Sql("select TargetName from FaxInfo.dbo.FaxTask where TargetFax=@p0", mark));
         }
 
         [Fact]
@@ -144,10 +145,10 @@ namespace ExhibitionTests
             string task = NewTask(exh, NewCampaign(exh), "短信", "$姓名$，请来展会");
             string psn = Person(mark);
             string com = TPerson.GetVisitorFieldByID("ComID", psn);
-            SqlHelper.ExecuteSQL("insert into PersonLink(PsnID,ComID,OjaID) select PsnID,ComID,OjaID from Person, Task where PsnID=" + psn + " and TskID=" + task);
+            Sql("insert into PersonLink(PsnID,ComID,OjaID) select PsnID,ComID,OjaID from Person, Task where PsnID=@p0 and TskID=@p1", psn, task);
             Assert.True(TTask.AddComPersonToTask(task, com, "", "", "", "me", "1", "127.0.0.1") > 0);
             string mobile = TPerson.GetVisitorFieldByID("PsnMobile", psn);
-            Assert.Equal("张三，请来展会", SqlHelper.ExecuteScalar("select content from MessageTask where Mobile='" + mobile + "'"));
+            Assert.Equal("张三，请来展会", Sql("select content from MessageTask where Mobile=@p0", mobile));
         }
 
         [Fact]
@@ -158,12 +159,12 @@ namespace ExhibitionTests
             string task = NewTask(exh, oja, "电话");
             string psn = Person(Mark());
             string com = TPerson.GetVisitorFieldByID("ComID", psn);
-            SqlHelper.ExecuteSQL("insert into PersonJoin(PsnID,ComID,PsjType,PsjSysState,PsjPreExhID) values (" + psn + "," + com + ",'主联系人','正常'," + exh + ")");
+            Sql("insert into PersonJoin(PsnID,ComID,PsjType,PsjSysState,PsjPreExhID) values (@p0,@p1,'主联系人','正常',@p2)", psn, com, exh);
             string[] info = TTask.GetComLinkRecordByOja(oja, com, "", "1", "me", exh);
             Assert.Equal(task, info[0]);
             Assert.Equal(psn, info[1]);
             Assert.Equal(info[2], TTask.GetComLinkRecordByTask(oja, task, com, "", "1", "me", exh)[2]);
-            Assert.Equal("1", SqlHelper.ExecuteScalar("select count(*) from PersonLink where ComID=" + com + " and OjaID=" + oja));
+            Assert.Equal("1", Sql("select count(*) from PersonLink where ComID=@p0 and OjaID=@p1", com, oja));
             string chosen = Person(Mark());
             Assert.NotNull(TTask.GetComLinkRecordByOja(oja, TPerson.GetVisitorFieldByID("ComID", chosen), chosen, "1", "me", exh)[2]);
         }
@@ -174,7 +175,7 @@ namespace ExhibitionTests
             string exh = TPersonJoinTests.NewExhibition();
             string task = NewTask(exh, NewCampaign(exh), "电话");
             string psn = Person(Mark());
-            for (int i = 0; i < 2; i++) SqlHelper.ExecuteSQL("insert into LinkRecord(TskID,PsnID,ExhID,TskType,LrdResult) values (" + task + "," + psn + "," + exh + ",'电话','已联络')");
+            for (int i = 0; i < 2; i++) Sql("insert into LinkRecord(TskID,PsnID,ExhID,TskType,LrdResult) values (@p0,@p1,@p2,'电话','已联络')", task, psn, exh);
             Assert.Equal(1, TTask.DeleteRepeateRecordFromTask(task, "", "电话", ""));
             Assert.Equal(1, TTask.GetTelResultStat(exh).Tables[0].Rows.Count);
         }
@@ -189,7 +190,7 @@ namespace ExhibitionTests
             Assert.Equal(lrd, TLinkRecord.AddVisitorToTask("电话", psn, task, exh, "info", "me", "1"));
             Assert.True(TLinkRecord.CheckIsVisiotrInTask(psn, task));
             string solo = Person(Mark());
-            SqlHelper.ExecuteSQL("update Person set ComID=null where PsnID=" + solo);
+            Sql("update Person set ComID=null where PsnID=@p0", solo);
             Assert.NotEqual("", TLinkRecord.AddVisitorToTask("电话", solo, task, exh, "info", "me", "1"));
             Assert.Equal("未联络", TLinkRecord.GetLinkResult(psn, task));
             Assert.Equal(1, TLinkRecord.SetLinkResult(lrd, "已联络", "同意"));
@@ -207,18 +208,18 @@ namespace ExhibitionTests
             string task = NewTask(exh, NewCampaign(exh), "电话");
             string psn = Person(Mark());
             string lrd = TLinkRecord.AddVisitorToTask("电话", psn, task, exh, "", "me", "1");
-            SqlHelper.ExecuteSQL("update LinkRecord set LrdPlanTime='2014-01-01 08:00:00' where LrdID=" + lrd);
+            Sql("update LinkRecord set LrdPlanTime='2014-01-01 08:00:00' where LrdID=@p0", lrd);
             TLinkRecord r = new TLinkRecord();
             r.LrdID = lrd;
             r.GetOne();
             r.Skip();
-            Assert.StartsWith("2014-01-02", SqlHelper.ExecuteScalar("select convert(varchar(10),LrdPlanTime,120) from LinkRecord where LrdID=" + lrd));
-            SqlHelper.ExecuteSQL("insert into PotentialVisitor(ExhID,PsnID,PtvOwnerID) values (" + exh + "," + psn + ",77)");
+            Assert.StartsWith("2014-01-02", Sql("select convert(varchar(10),LrdPlanTime,120) from LinkRecord where LrdID=@p0", lrd));
+            Sql("insert into PotentialVisitor(ExhID,PsnID,PtvOwnerID) values (@p0,@p1,77)", exh, psn);
             Assert.Equal(1, TLinkRecord.SetLinkRecordOwnerByPotential(task, psn));
-            Assert.Equal("77", SqlHelper.ExecuteScalar("select LrdOwnerID from LinkRecord where LrdID=" + lrd));
-            SqlHelper.ExecuteSQL("update LinkRecord set LrdLinkState='1',LrdLastLinkTime=dateadd(mi,-40,getdate()) where LrdID=" + lrd);
+            Assert.Equal("77", Sql("select LrdOwnerID from LinkRecord where LrdID=@p0", lrd));
+            Sql("update LinkRecord set LrdLinkState='1',LrdLastLinkTime=dateadd(mi,-40,getdate()) where LrdID=@p0", lrd);
             TLinkRecord.UnlockLinkRecord();
-            Assert.Equal("0", SqlHelper.ExecuteScalar("select LrdLinkState from LinkRecord where LrdID=" + lrd));
+            Assert.Equal("0", Sql("select LrdLinkState from LinkRecord where LrdID=@p0", lrd));
         }
 
         [Fact]
@@ -233,7 +234,7 @@ namespace ExhibitionTests
             filter.OjaID = oja;
             Assert.Equal(2, filter.GetList().Tables[0].Rows.Count);
             Assert.Equal(0, filter.GetLinkRecordCount());
-            string plk = SqlHelper.ExecuteScalar("select PlkID from PersonLink where OjaID=" + oja + " and PsnID=" + a);
+            string plk = Sql("select PlkID from PersonLink where OjaID=@p0 and PsnID=@p1", oja, a);
             Assert.Equal(1, TPersonLink.DeleteRecords(plk));
             Assert.Equal(1, filter.GetList().Tables[0].Rows.Count);
         }
@@ -243,8 +244,8 @@ namespace ExhibitionTests
         {
             string exh = TPersonJoinTests.NewExhibition();
             Assert.Equal(1, TObjectActive.GenerateOjbectActiveForActor(exh, "1", "2030-01-01", "展", "21"));
-            string invite = SqlHelper.ExecuteScalar("select ExhInviteActorOjaID from Exhibition where ExhID=" + exh);
-            Assert.Equal("展招展", SqlHelper.ExecuteScalar("select OjaName from ObjectActive where OjaID=" + invite));
+            string invite = Sql("select ExhInviteActorOjaID from Exhibition where ExhID=@p0", exh);
+            Assert.Equal("展招展", Sql("select OjaName from ObjectActive where OjaID=@p0", invite));
             Assert.Equal("1", TObjectActive.GetTaskCount(invite));
             TObjectActive list = new TObjectActive();
             list.ExhID = exh;
@@ -255,14 +256,14 @@ namespace ExhibitionTests
         public void TagsSetInBulkAndSingleChoiceTypesReplace()
         {
             string psn = Person(Mark());
-            string type = SqlHelper.ExecuteScalar("insert into SortType(StpName,StpIfMulti,StpIfPublic,StpType) values ('级别',0,1,'人员') select @@identity");
-            string gold = SqlHelper.ExecuteScalar("insert into Sort(StpID,SorName) values (" + type + ",'金') select @@identity");
-            string silver = SqlHelper.ExecuteScalar("insert into Sort(StpID,SorName) values (" + type + ",'银') select @@identity");
+            string type = Sql("insert into SortType(StpName,StpIfMulti,StpIfPublic,StpType) values ('级别',0,1,'人员') select @@identity");
+            string gold = Sql("insert into Sort(StpID,SorName) values (@p0,'金') select @@identity", type);
+            string silver = Sql("insert into Sort(StpID,SorName) values (@p0,'银') select @@identity", type);
             Assert.True(TObjectSort.SetSort("p", "1", psn, gold));
             Assert.True(TObjectSort.SetSort("p", "1", psn, silver));
-            Assert.Equal(silver, SqlHelper.ExecuteScalar("select SorID from ObjectSort where OjsSource='p' and OjsSourceID=" + psn));
+            Assert.Equal(silver, Sql("select SorID from ObjectSort where OjsSource='p' and OjsSourceID=@p0", psn));
             Assert.Equal(psn, TObjectSort.GetSort("p", psn, "1", "系统管理员").Select("SorID=" + silver)[0]["OjsSourceID"].ToString());
-            string company = SqlHelper.ExecuteScalar("insert into SortType(StpName,StpType) values ('规模','公司') insert into Sort(StpID,SorName) values (@@identity,'大') select @@identity");
+            string company = Sql("insert into SortType(StpName,StpType) values ('规模','公司') insert into Sort(StpID,SorName) values (@@identity,'大') select @@identity");
             Assert.Empty(TObjectSort.GetSort("p", psn, "1", "").Select("SorID=" + company));
             Assert.Equal(1, TObjectSort.DeleteSort("p", "1", psn, silver));
             Assert.Empty(TObjectSort.GetSort("p", psn, "1", "系统管理员").Select("OjsSourceID=" + psn));
@@ -271,9 +272,8 @@ namespace ExhibitionTests
         [Fact]
         public void PermissionCheck()
         {
-            string right = SqlHelper.ExecuteScalar("insert into SystemRight(StrCode) values ('" + Mark() + "') select @@identity");
-            string code = SqlHelper.ExecuteScalar("select StrCode from SystemRight where StrID=" + right);
-            SqlHelper.ExecuteSQL("insert into SystemRightAssign(StrID,SraTargetID) values (" + right + ",31)");
+            string code = Mark();
+            Sql("insert into SystemRight(StrCode) values (@p0) insert into SystemRightAssign(StrID,SraTargetID) values (@@identity,31)", code);
             Assert.True(TObjectSort.CheckRightNew("31", code + "(x)"));
             Assert.False(TObjectSort.CheckAuthByNewTB("32", code));
         }
@@ -295,32 +295,16 @@ namespace ExhibitionTests
             link.TskID = NewTask("0", "0", "EMAIL");
             link.LrdLastLinkStfID = "1";
             Assert.Equal(2, mail.Insert(mail, link));
-            string id = SqlHelper.ExecuteScalar("select max(TaskID) from FaxInfo.dbo.MailTask where TargetName='" + mark + "'");
+            string id = Sql("select max(TaskID) from FaxInfo.dbo.MailTask where TargetName=@p0", mark);
             Assert.Equal(id, mail.GetList(link.TskID).Tables[0].Rows[0]["TaskID"].ToString());
-            string lrd = SqlHelper.ExecuteScalar("select ContactID from FaxInfo.dbo.MailTask where TaskID=" + id);
-            Assert.Equal(link.PsnID, SqlHelper.ExecuteScalar("select PsnID from LinkRecord where LrdID=" + lrd));
+            string lrd = Sql("select ContactID from FaxInfo.dbo.MailTask where TaskID=@p0", id);
+            Assert.Equal(link.PsnID, Sql("select PsnID from LinkRecord where LrdID=@p0", lrd));
             TMailTask one = new TMailTask();
             one.TaskID = id;
             one.GetOne();
             Assert.Equal(mark, one.TargetName);
             Assert.Equal(2, new TMailTask().Delete(id));
-            Assert.Equal("", SqlHelper.ExecuteScalar("select PsnID from LinkRecord where LrdID=" + lrd));
-        }
-
-        [Fact]
-        public void SmsQueueReads()
-        {
-            TMessageTask sms = new TMessageTask();
-            sms.Mobile = "13700000001";
-            sms.content = Mark();
-            int id = sms.Insert();
-            TMessageTask one = new TMessageTask();
-            one.TID = id.ToString();
-            one.GetOne();
-            Assert.Equal(sms.content, one.content);
-            TMessageTask filter = new TMessageTask();
-            filter.content = sms.content;
-            Assert.Equal(1, filter.GetList().Tables[0].Rows.Count);
+            Assert.Equal("", Sql("select PsnID from LinkRecord where LrdID=@p0", lrd));
         }
 
         [Fact]
@@ -328,7 +312,8 @@ namespace ExhibitionTests
         {
             string exh = TPersonJoinTests.NewExhibition();
             string booker = TPersonJoinTests.NewJoin(Person(Mark()), exh), other = TPersonJoinTests.NewJoin(Person(Mark()), exh);
-            Assert.True(TMatchMakingInfo.CheckIfCanBook(booker, 2));
+            int limit = 2 + int.Parse(Sql("select count(*) from MatchMakingInfo where MmiPersonID=@p0", booker));   // other tests' rows may carry that number
+            Assert.True(TMatchMakingInfo.CheckIfCanBook(booker, limit));
             for (int i = 0; i < 2; i++)
             {
                 TMatchMakingInfo m = new TMatchMakingInfo();
@@ -340,9 +325,10 @@ namespace ExhibitionTests
                 m.MmiSysState = "已确认";
                 Assert.True(m.Insert() > 0);
             }
-            Assert.False(TMatchMakingInfo.CheckIfCanBook(booker, 2));
+            Assert.False(TMatchMakingInfo.CheckIfCanBook(booker, limit));
             Assert.Equal("2", TMatchMakingInfo.GetInviteCountByState("已确认", other, "被预约"));
             TMatchMakingInfo list = new TMatchMakingInfo();
+            list.ExhID = exh;
             list.MmiPersonID = booker;
             Assert.Equal(2, list.GetList().Tables[0].Rows.Count);
             Assert.Equal("展会", TMatchMakingInfo.GetExhiNameByExhID(exh));
@@ -369,11 +355,11 @@ namespace ExhibitionTests
             after.PsnTel1 = "021-2";
             Assert.True(history.CompVisitor(history, before, after));
             history.DchSource = "person";
-            history.DchSourceID = "1";
+            history.DchSourceID = Person(Mark());
             history.DchFieldDes = "电话";
             history.DchCreateTime = "2014-05-01 10:00:00";
             int id = history.Insert();
-            Assert.Equal("2014-05-01 10:00:00", SqlHelper.ExecuteScalar("select convert(varchar(19),DchCreateTime,120) from DataChangeHistory where DchID=" + id));
+            Assert.Equal("2014-05-01 10:00:00", Sql("select convert(varchar(19),DchCreateTime,120) from DataChangeHistory where DchID=@p0", id));
         }
 
         [Fact]
