@@ -5,6 +5,7 @@ using BusinessWorkBench;
 using CommonBasic.Data;
 using RenroRen.Business.Person;
 using Xunit;
+using static ExhibitionTests.TPersonJoinTests;
 
 namespace ExhibitionTests
 {
@@ -63,10 +64,6 @@ namespace ExhibitionTests
             Assert.NotNull(ds);
             return ds.Tables.Count == 0 ? null : ds.Tables[0];
         }
-
-        static string NewExhibition() { return TPersonJoinTests.NewExhibition(); }
-
-        static string NewJoin(string psnID, string exhID, string joinType = "预登记") { return TPersonJoinTests.NewJoin(psnID, exhID, joinType); }
 
         static string UserID() { return random.Next(100000, 999999).ToString(); }
 
