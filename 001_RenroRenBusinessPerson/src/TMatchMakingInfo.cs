@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using CommonBasic.Common; 
+using CommonBasic.Data;
 
 namespace RenroRen.Business.Person
 {
@@ -112,13 +114,14 @@ namespace RenroRen.Business.Person
 			strSql =  strSql +  "	MmiID,MmiPersonID,MmiInvitePersonID,ExhID, Convert(Char(20),MmiBTime,120) as MmiBTime,MmiDuringMinute,MmiInvitePerson,MmiReson,MmiContect, Convert(Char(20),MmiCreateTime,120) as MmiCreateTime,MmiReply,MmiSysState,MmiInviteArea,MmiPreviewID";
 			strSql =  strSql +  " from MatchMakingInfo";
 			strSql = strSql + " where  1=1 ";
+			List<object> values = new List<object>();
 			
 			if(this.MmiID !=null)
 			{
-				strSql = strSql + "	and MmiID = '"+MmiID+"'	";
+				strSql = strSql + "	and MmiID = "+DbAutoUtil.Param(values, MmiID)+"	";
 			}
 
-		   	DataSet ds=CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);
+		   	DataSet ds=DbAutoUtil.ExecuteDataSet(strSql, values, "");
 			if(ds==null || ds.Tables[0].Rows.Count<1)
 				return;
 			
@@ -150,79 +153,80 @@ namespace RenroRen.Business.Person
 			strSql =  strSql +  "	MmiID,MmiPersonID,MmiInvitePersonID,ExhID, Convert(Char(20),MmiBTime,120) as MmiBTime,MmiDuringMinute,MmiInvitePerson,MmiReson,MmiContect, Convert(Char(20),MmiCreateTime,120) as MmiCreateTime,MmiReply,MmiSysState,MmiInviteArea,MmiPreviewID";
 			strSql =  strSql +  " from MatchMakingInfo";
 			strSql = strSql + " where  1=1 ";
+			List<object> values = new List<object>();
 			
 		
 			if(this.MmiID !=null)
 			{
-				strSql = strSql + "	and MmiID = '"+MmiID+"'	";
+				strSql = strSql + "	and MmiID = "+DbAutoUtil.Param(values, MmiID)+"	";
 			}
 			
 			
 			if(this.MmiPersonID !=null && this.MmiInvitePersonID !=null)
 			{
-				strSql = strSql + "	and (MmiPersonID in ("+MmiPersonID+") or MmiInvitePersonID in ("+this.MmiInvitePersonID+"))";
+				strSql = strSql + "	and (MmiPersonID in ("+DbAutoUtil.ParamList(values, MmiPersonID)+") or MmiInvitePersonID in ("+DbAutoUtil.ParamList(values, this.MmiInvitePersonID)+"))";
 			}
 			else if(this.MmiPersonID !=null)
 			{
-				strSql = strSql + "	and MmiPersonID in ("+MmiPersonID+")	";
+				strSql = strSql + "	and MmiPersonID in ("+DbAutoUtil.ParamList(values, MmiPersonID)+")	";
 			}
 			else if(this.MmiInvitePersonID !=null)
 			{
-				strSql = strSql + "	and MmiInvitePersonID in ("+MmiInvitePersonID+") ";
+				strSql = strSql + "	and MmiInvitePersonID in ("+DbAutoUtil.ParamList(values, MmiInvitePersonID)+") ";
 			}
 			
 			
 			if(this.ExhID !=null)
 			{
-				strSql = strSql + "	and ExhID = '"+ExhID+"'	";
+				strSql = strSql + "	and ExhID = "+DbAutoUtil.Param(values, ExhID)+"	";
 			}
 			
 			
 			if(this.MmiBTime !=null)
 			{
-				strSql = strSql + "	and MmiBTime = '"+MmiBTime+"'	";
+				strSql = strSql + "	and MmiBTime = "+DbAutoUtil.Param(values, MmiBTime)+"	";
 			}
 			
 			
 			if(this.MmiDuringMinute !=null)
 			{
-				strSql = strSql + "	and MmiDuringMinute = '"+MmiDuringMinute+"'	";
+				strSql = strSql + "	and MmiDuringMinute = "+DbAutoUtil.Param(values, MmiDuringMinute)+"	";
 			}
 			
 			
 			if(this.MmiInvitePerson !=null)
 			{
-				strSql = strSql + "	and MmiInvitePerson = '"+MmiInvitePerson+"'	";
+				strSql = strSql + "	and MmiInvitePerson = "+DbAutoUtil.Param(values, MmiInvitePerson)+"	";
 			}
 			
 			
 			if(this.MmiReson !=null)
 			{
-				strSql = strSql + "	and MmiReson = '"+MmiReson+"'	";
+				strSql = strSql + "	and MmiReson = "+DbAutoUtil.Param(values, MmiReson)+"	";
 			}
 			
 			
 			if(this.MmiContect !=null)
 			{
-				strSql = strSql + "	and MmiContect = '"+MmiContect+"'	";
+				strSql = strSql + "	and MmiContect = "+DbAutoUtil.Param(values, MmiContect)+"	";
 			}
 			
 			
 			if(this.MmiCreateTime !=null)
 			{
-				strSql = strSql + "	and MmiCreateTime = '"+MmiCreateTime+"'	";
+				strSql = strSql + "	and MmiCreateTime = "+DbAutoUtil.Param(values, MmiCreateTime)+"	";
 			}
 			
 			
 			if(this.MmiReply !=null)
 			{
-				strSql = strSql + "	and MmiReply = '"+MmiReply+"'	";
+				strSql = strSql + "	and MmiReply = "+DbAutoUtil.Param(values, MmiReply)+"	";
 			}
 			
 			
 			if(this.MmiSysState !=null  &&  this.MmiSysState!="全部")
 			{
-				strSql = strSql + "	and MmiSysState = '"+MmiSysState+"'	";
+				strSql = strSql + "	and MmiSysState = "+DbAutoUtil.Param(values, MmiSysState)+"	";
 			}
 			else
 			{
@@ -232,10 +236,10 @@ namespace RenroRen.Business.Person
 			
 			if(this.MmiInviteArea !=null)
 			{
-				strSql = strSql + "	and MmiInviteArea = '"+MmiInviteArea+"'	";
+				strSql = strSql + "	and MmiInviteArea = "+DbAutoUtil.Param(values, MmiInviteArea)+"	";
 			}
 
-		   	return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql); 
+		   	return DbAutoUtil.ExecuteDataSet(strSql, values, ""); 
 		}
 		/// <summary>
 		/// 获取参观者的预约数量，不算已拒绝的预约
@@ -243,18 +247,19 @@ namespace RenroRen.Business.Person
 		/// <returns></returns>
 		public string GetPersonBookCount()
 		{
-			string strSql="select count(1) from MatchMakingInfo where (MmiPersonID="+this.MmiPersonID+
-			" or MmiInvitePersonID="+this.MmiInvitePersonID+") and ExhID='"+this.ExhID+
-			"' and MmiBTime<>'"+this.MmiBTime+"' and MmiSysState<>'拒绝'";
+			List<object> values = new List<object>();
+			string strSql="select count(1) from MatchMakingInfo where (MmiPersonID="+DbAutoUtil.Param(values, this.MmiPersonID)+
+			" or MmiInvitePersonID="+DbAutoUtil.Param(values, this.MmiInvitePersonID)+") and ExhID="+DbAutoUtil.Param(values, this.ExhID)+
+			" and MmiBTime<>"+DbAutoUtil.Param(values, this.MmiBTime)+" and MmiSysState<>'拒绝'";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, values, "");
 			return Result;
 		}
 		public string GetPerSonCompanyNameByID(string PersonID)
 		{
-			string strSql="select PsnComName from Person where PsnID="+PersonID;
+			string strSql="select PsnComName from Person where PsnID=@p0";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { PersonID }, "");
 			return Result;
 		}
 		/// <summary>
@@ -264,8 +269,8 @@ namespace RenroRen.Business.Person
 		public DataSet GetVisBookInfoList(string ExhID)
 		{
 			string strSql;
-            strSql = "SELECT  MatchMakingInfo.MmiID, PersonJoin.psjname,PersonJoin.PsjComName, Actor.AtrName,MatchMakingInfo.MmiBTime,MatchMakingInfo.MmiReply,Actor.AtrCode FROM MatchMakingInfo INNER JOIN PersonJoin ON MatchMakingInfo.MmiInvitePersonID = PersonJoin.PsjID INNER JOIN Actor ON MatchMakingInfo.MmiPersonID = Actor.AtrID where MatchMakingInfo.MmiReson<>'Busy' AND MatchMakingInfo.ExhID='"+ExhID+"' ORDER BY MatchMakingInfo.MmiBTime DESC";
-			return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql); 
+            strSql = "SELECT  MatchMakingInfo.MmiID, PersonJoin.psjname,PersonJoin.PsjComName, Actor.AtrName,MatchMakingInfo.MmiBTime,MatchMakingInfo.MmiReply,Actor.AtrCode FROM MatchMakingInfo INNER JOIN PersonJoin ON MatchMakingInfo.MmiInvitePersonID = PersonJoin.PsjID INNER JOIN Actor ON MatchMakingInfo.MmiPersonID = Actor.AtrID where MatchMakingInfo.MmiReson<>'Busy' AND MatchMakingInfo.ExhID=@p0 ORDER BY MatchMakingInfo.MmiBTime DESC";
+			return DbAutoUtil.ExecuteDataSet(strSql, new object[] { ExhID }, ""); 
 			
 		}
         /// <summary>
@@ -275,8 +280,8 @@ namespace RenroRen.Business.Person
         public DataSet GetVisBookInfoListCN(string ExhID)
         {
             string strSql;
-            strSql = "SELECT  MatchMakingInfo.MmiID AS 预约ID, PersonJoin.psjname AS 观众姓名,PersonJoin.PsjComName AS 公司名称, Actor.AtrName AS 展商名称,CONVERT(CHAR(19), (MatchMakingInfo.MmiBTime), 25) AS 预约时间,MatchMakingInfo.MmiReply AS 回复信息  FROM MatchMakingInfo INNER JOIN PersonJoin ON MatchMakingInfo.MmiInvitePersonID = PersonJoin.PsjID INNER JOIN Actor ON MatchMakingInfo.MmiPersonID = Actor.AtrID where MatchMakingInfo.MmiReson<>'Busy' AND MatchMakingInfo.ExhID='" + ExhID + "' ORDER BY MatchMakingInfo.MmiBTime DESC";
-            return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);
+            strSql = "SELECT  MatchMakingInfo.MmiID AS 预约ID, PersonJoin.psjname AS 观众姓名,PersonJoin.PsjComName AS 公司名称, Actor.AtrName AS 展商名称,CONVERT(CHAR(19), (MatchMakingInfo.MmiBTime), 25) AS 预约时间,MatchMakingInfo.MmiReply AS 回复信息  FROM MatchMakingInfo INNER JOIN PersonJoin ON MatchMakingInfo.MmiInvitePersonID = PersonJoin.PsjID INNER JOIN Actor ON MatchMakingInfo.MmiPersonID = Actor.AtrID where MatchMakingInfo.MmiReson<>'Busy' AND MatchMakingInfo.ExhID=@p0 ORDER BY MatchMakingInfo.MmiBTime DESC";
+            return DbAutoUtil.ExecuteDataSet(strSql, new object[] { ExhID }, "");
 
         }
 
@@ -284,8 +289,8 @@ namespace RenroRen.Business.Person
         {
                string strSql = string.Empty;
                strSql = "SELECT MatchMakingInfo.MmiID AS BookID,PersonJoin.PsjName AS PsnName ,MatchMakingInfo.MmiInvitePerson AS InvitePersonName, Actor.AtrSName AS ActorSName,MatchMakingInfo.MmiCreateTime AS CreateTime,MatchMakingInfo.MmiReson AS InviteReson,MatchMakingInfo.MmiReply AS Reply,MatchMakingInfo.MmiSysState AS SysStatus,PersonJoin.PsjComName AS PsnComName FROM Actor INNER JOIN PersonJoin ON Actor.AtrCode = PersonJoin.ActorCode INNER JOIN MatchMakingInfo ON PersonJoin.PsnID = MatchMakingInfo.MmiPersonID " +
-                        "WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = '" + ExhID + "') AND (Actor.ExhID = '" + ExhID + "') ORDER BY MatchMakingInfo.MmiID DESC";
-               return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);
+                        "WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = @p0) AND (Actor.ExhID = @p0) ORDER BY MatchMakingInfo.MmiID DESC";
+               return DbAutoUtil.ExecuteDataSet(strSql, new object[] { ExhID }, "");
 
         }
 
@@ -293,10 +298,10 @@ namespace RenroRen.Business.Person
         {
             string strSql = string.Empty;
                 strSql = "SELECT MatchMakingInfo.MmiID AS BookID,PersonJoin.PsjName AS PsnName,MatchMakingInfo.MmiInvitePerson AS InvitePersonName,MatchMakingInfo.MmiCreateTime AS CreateTime,MatchMakingInfo.MmiReson AS InviteReson,MatchMakingInfo.MmiReply AS Reply,MatchMakingInfo.MmiSysState AS SysStatus,PersonJoin.PsjComName AS PsnComName FROM PersonJoin INNER JOIN   " +
-                        "MatchMakingInfo ON PersonJoin.PsnID = MatchMakingInfo.MmiInvitePersonID AND PersonJoin.PsjPreExhID = MatchMakingInfo.ExhID WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = '" + ExhID + "') " +
+                        "MatchMakingInfo ON PersonJoin.PsnID = MatchMakingInfo.MmiInvitePersonID AND PersonJoin.PsjPreExhID = MatchMakingInfo.ExhID WHERE (MatchMakingInfo.MmiReson <> 'Busy') AND (MatchMakingInfo.ExhID = @p0) " +
                         "AND (PersonJoin.ActorCode is null OR PersonJoin.ActorCode='') ORDER BY MatchMakingInfo.MmiID DESC";
 
-                return CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);
+                return DbAutoUtil.ExecuteDataSet(strSql, new object[] { ExhID }, "");
           
 
         }
@@ -307,33 +312,33 @@ namespace RenroRen.Business.Person
 		public static string GetVisitorPsjIDByPsnID(string PsnID,string ExhID)
 		{
 			string strSql;
-			strSql="select PsjID from PersonJoin where PsnID="+PsnID+" and PsjPreExhID='"+ExhID+"'";
+			strSql="select PsjID from PersonJoin where PsnID=@p0 and PsjPreExhID=@p1";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { PsnID, ExhID }, "");
 			return Result;
 		}
 		public static string GetVisitorPsnIDByPsjID(string PsjID)
 		{
 			string strSql;
-			strSql="select PsnID from PersonJoin where PsjID="+PsjID;
+			strSql="select PsnID from PersonJoin where PsjID=@p0";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { PsjID }, "");
 			return Result;
 		}
 		public static string GetVisitorPsjNameByPsjID(string PsjID)
 		{
 			string strSql;
-			strSql="select PsjName from PersonJoin where PsjID="+PsjID;
+			strSql="select PsjName from PersonJoin where PsjID=@p0";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { PsjID }, "");
 			return Result;
 		}
 		public static string GetVisitorPsnNameByPsnID(string PsnID)
 		{
 			string strSql;
-			strSql="select PsnName from Person where PsnID="+PsnID;
+			strSql="select PsnName from Person where PsnID=@p0";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { PsnID }, "");
 			return Result;
 		}
 		/// <summary>
@@ -346,28 +351,29 @@ namespace RenroRen.Business.Person
 		public static string GetInviteCountByState(string SysState,string PsjID,string Type)
 		{
 			string strWhere="";
+			List<object> values = new List<object>();
 			if(Type=="预约")
 			{
-				strWhere=" and MmiPersonID in ("+PsjID+")";
+				strWhere=" and MmiPersonID in ("+DbAutoUtil.ParamList(values, PsjID)+")";
 			}
 			else if(Type=="被预约")
 			{
-				strWhere=" and MmiInvitePersonID in ("+PsjID+")";
+				strWhere=" and MmiInvitePersonID in ("+DbAutoUtil.ParamList(values, PsjID)+")";
 			}
 			else
 			{
-				strWhere=" and (MmiInvitePersonID in ("+PsjID+") or MmiPersonID in ("+PsjID+"))";
+				strWhere=" and (MmiInvitePersonID in ("+DbAutoUtil.ParamList(values, PsjID)+") or MmiPersonID in ("+DbAutoUtil.ParamList(values, PsjID)+"))";
 			}
 			if(SysState!="")
-				strWhere=strWhere+" and MmiSysState='"+SysState+"'";
+				strWhere=strWhere+" and MmiSysState="+DbAutoUtil.Param(values, SysState);
 			string strSql="select count(1) from MatchMakingInfo where 1=1"+strWhere;
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, values, "");
 			return Result;
 		}
 		public static bool CheckIfCanBook(string PsjID,int Count)
 		{
-			string strSql=CommonBasic.Data.SqlHelper.ExecuteScalar("select count(1) from MatchMakingInfo where MmiPersonID='"+PsjID+"'");
+			string strSql=DbAutoUtil.ExecuteScalar("select count(1) from MatchMakingInfo where MmiPersonID=@p0", new object[] { PsjID }, "");
 			if(Convert.ToInt32(strSql)<Count)
 				return true;
 			else
@@ -378,8 +384,8 @@ namespace RenroRen.Business.Person
 		public static string GetComPersonList(string PsnID)
 		{
 			string strSql="select PsnID from Person where PsnID in (select PsnID from PersonJoin where PsjVoucherID="+
-			PsnID+")";
-			DataSet ds=CommonBasic.Data.SqlHelper.ExecuteDataset(strSql);
+			"@p0)";
+			DataSet ds=DbAutoUtil.ExecuteDataSet(strSql, new object[] { PsnID }, "");
 			string Result=PsnID;
 			foreach(DataRow dr in ds.Tables[0].Rows)
 			{
@@ -396,28 +402,28 @@ namespace RenroRen.Business.Person
 			string strSql="select Top 1 PsnID from Person where 1=1";
 			if(Type=="Invite")
 			{
-				strSql=strSql+" and PsnId in (select psnid from PersonJoin where \r\n                            PsjPreExhID="+ExhID+" and PsjVoucherID=(select top 1 PsnID from Person where ComID="+
-			ComID+" order by PsnID) \r\n                            and PsjType='接待人' and PsjJoinType='证件展商')";
+				strSql=strSql+" and PsnId in (select psnid from PersonJoin where \r\n                            PsjPreExhID=@p1 and PsjVoucherID=(select top 1 PsnID from Person where ComID="+
+			"@p0 order by PsnID) \r\n                            and PsjType='接待人' and PsjJoinType='证件展商')";
 			}
 			else
-				strSql=strSql+" and ComID="+ComID+" order by PsnID";
+				strSql=strSql+" and ComID=@p0 order by PsnID";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { ComID, ExhID }, "");
 			return Result;
 		}
 		public static int GetLastingCount(DateTime CurTime,string CurrentPsnID,string InviteState)
 		{
-			string strSql="select MmiDuringMinute from MatchMakingInfo where (MmiPersonID='"+CurrentPsnID+"' or MmiInvitePersonID='"+
-				CurrentPsnID+"') and MmiBTime='"+CurTime.ToString()+"' and MmiSysState='"+InviteState+"'";
+			string strSql="select MmiDuringMinute from MatchMakingInfo where (MmiPersonID=@p0 or MmiInvitePersonID="+
+				"@p0) and MmiBTime=@p1 and MmiSysState=@p2";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { CurrentPsnID, CurTime.ToString(), InviteState }, "");
 			return Convert.ToInt32(Result)/15;
 		}
 		public static string GetExhiNameByExhID(string ExhID)
 		{
-			string strSql="select exhName from Exhibition where ExhID='"+ExhID+"'";
+			string strSql="select exhName from Exhibition where ExhID=@p0";
 			string Result;
-			Result=CommonBasic.Data.SqlHelper.ExecuteScalar(strSql);
+			Result=DbAutoUtil.ExecuteScalar(strSql, new object[] { ExhID }, "");
 			return Result;		}
 		#endregion
 		#endregion

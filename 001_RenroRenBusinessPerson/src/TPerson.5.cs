@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
@@ -185,6 +186,7 @@ namespace RenroRen.Business.Person
         public static DataSet GetVisitorListByFull(string[] Items,string strOrder, string UserID, string UserType, string strDataScope)
         {
             StringBuilder strSqlPsj = new StringBuilder();
+            List<object> values = new List<object>();
 
             string strLength = "";
             for (int i = 0; i < Items.Length; i++)
@@ -193,7 +195,7 @@ namespace RenroRen.Business.Person
                 {
                     string field = Items[i].Split(",".ToCharArray())[0];
                     string length = Items[i].Split(",".ToCharArray())[1];
-                    strLength += " len(" + field + ")>" + length + " or";
+                    strLength += " len(" + CheckColumnName(field) + ")>" + DbAutoUtil.Param(values, length) + " or";
 
                 }
             }
@@ -206,7 +208,7 @@ namespace RenroRen.Business.Person
             strSQL.Append(strDataScope);
             CommonBasic.Data.SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID="
                 + UserID + " and SrtUserType='" + UserType + "'");
-            CommonBasic.Data.SqlHelper.ExecuteSQL(strSQL.ToString());
+            DbAutoUtil.ExecuteSQL(strSQL.ToString(), values, "");
 
             AddPersonComToSearchTable(UserType, UserID);
             return GetSearchDataSet(strOrder, UserID, UserType);
@@ -245,6 +247,7 @@ namespace RenroRen.Business.Person
 
             string qus = "";
             StringBuilder strSqlPsj = new StringBuilder();
+            List<object> values = new List<object>();
             for (int i = 0; i < Anss.Length; i++)
             {
                 string[] va = Anss[i].Split(':');
@@ -255,12 +258,12 @@ namespace RenroRen.Business.Person
                         strSqlPsj.Append(" ))");
                     }
                     strSqlPsj.Append(" and PsnID in ( select PsnID from PersonAnswers p left join AnswerAndQuestion a on a.PasID=p.PasID ");
-                    strSqlPsj.Append(" where  QusID=" + va[0] + " and (( AnsID=" + va[1]);
+                    strSqlPsj.Append(" where  QusID=" + DbAutoUtil.Param(values, va[0]) + " and (( AnsID=" + DbAutoUtil.Param(values, va[1]));
                     qus = va[0];
                 }
                 else
                 {
-                    strSqlPsj.Append(" or ( AnsID=" + va[1]);
+                    strSqlPsj.Append(" or ( AnsID=" + DbAutoUtil.Param(values, va[1]));
                 }
                 if (va[2] != "")
                 {
@@ -269,7 +272,7 @@ namespace RenroRen.Business.Person
                 strSqlPsj.Append(")");
             }
             strSqlPsj.Append(" ))");
-            strSqlPsj.AppendFormat(" and PsnID in (select PsnID from LinkRecord where TskID in (select TskID from Task where QtrID={0} and TskID in({1}))) ",QuesID,TskID);
+            strSqlPsj.AppendFormat(" and PsnID in (select PsnID from LinkRecord where TskID in (select TskID from Task where QtrID={0} and TskID in({1}))) ",DbAutoUtil.Param(values, QuesID),DbAutoUtil.ParamList(values, TskID));
             StringBuilder strSQL = new StringBuilder();
             strSQL.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
             strSQL.Append(" select distinct 'v','" + UserType + "'," + UserID + ",PsnID");
@@ -278,7 +281,7 @@ namespace RenroRen.Business.Person
             strSQL.Append(strDataScope);
             CommonBasic.Data.SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID="
                 + UserID + " and SrtUserType='" + UserType + "'");
-            CommonBasic.Data.SqlHelper.ExecuteSQL(strSQL.ToString());
+            DbAutoUtil.ExecuteSQL(strSQL.ToString(), values, "");
             AddPersonComToSearchTable(UserType, UserID);
             return GetSearchDataSet(strOrder, UserID,UserType);
         }
@@ -369,6 +372,7 @@ namespace RenroRen.Business.Person
 
             string qus = "";
             StringBuilder strSqlPsj = new StringBuilder();
+            List<object> values = new List<object>();
             for (int i = 0; i < Anss.Length; i++)
             {
 
@@ -380,12 +384,12 @@ namespace RenroRen.Business.Person
                         strSqlPsj.Append(" ))");
                     }
                     strSqlPsj.Append(" and PsnID in ( select PsnID from PersonAnswers p left join AnswerAndQuestion a on a.PasID=p.PasID ");
-                    strSqlPsj.Append(" where  QusID=" + va[0] + " and (( AnsID=" + va[1]);
+                    strSqlPsj.Append(" where  QusID=" + DbAutoUtil.Param(values, va[0]) + " and (( AnsID=" + DbAutoUtil.Param(values, va[1]));
                     qus = va[0];
                 }
                 else
                 {
-                    strSqlPsj.Append(" or ( AnsID=" + va[1]);
+                    strSqlPsj.Append(" or ( AnsID=" + DbAutoUtil.Param(values, va[1]));
                 }
                 if (va[2] != "")
                 {
@@ -403,7 +407,7 @@ namespace RenroRen.Business.Person
             strSQL.Append(strDataScope);
             CommonBasic.Data.SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID="
                 + UserID + " and SrtUserType='" + UserType + "'");
-            CommonBasic.Data.SqlHelper.ExecuteSQL(strSQL.ToString());
+            DbAutoUtil.ExecuteSQL(strSQL.ToString(), values, "");
 
             AddPersonComToSearchTable(UserType, UserID);
             return GetSearchDataSet(strOrder, UserID, UserType);

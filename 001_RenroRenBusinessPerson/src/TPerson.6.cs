@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CommonBasic.Data;
 using System.Data;
 using System.Text;
@@ -744,6 +745,7 @@ namespace RenroRen.Business.Person
         {
             StringBuilder sb =new StringBuilder();
             StringBuilder sbWhere = new StringBuilder();
+            List<object> values = new List<object>();
 
 
             sb.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
@@ -764,14 +766,14 @@ namespace RenroRen.Business.Person
 			    }
 			    else
 			    {
-                    sb.Append(QueryField + " = '" + array[i] + "' ");
+                    sb.Append(QueryField + " = " + DbAutoUtil.Param(values, array[i]) + " ");
 		        }
             }
             sb.Append(") ");
             sb.Append(strDataScope);
 
             CommonBasic.Data.SqlHelper.ExecuteSQL("delete from  SearchTable where SrtSource='v' and SrtUserID=" + UserID + " and SrtUserType='" + UserType + "'");
-            CommonBasic.Data.SqlHelper.ExecuteSQL(sb.ToString());
+            DbAutoUtil.ExecuteSQL(sb.ToString(), values, "");
             AddPersonComToSearchTable(UserType, UserID); 
             return GetSearchDataSet(strOrder, UserID,UserType);
         }

@@ -50,19 +50,19 @@ namespace RenroRen.Business.Person
                             string strR = mch.Value.ToString();
                             if (dsSource.Tables[0].Columns.Contains(strR))
                             {
-                                strNN = strNN.Replace("($" + strR + "$)", dr[strR].ToString());
+                                strNN = strNN.Replace("($" + strR + "$)", Uri.EscapeDataString(dr[strR].ToString()));
                             }
                             else
                             {
                                 strNN = strNN.Replace("($" + strR + "$)", "");
                             }
                         }
-                        strT = strT.Replace(("$" + strON + "$"), "<a href=\"" + strNN + "\" target=\"_blank\">" + dr[strON].ToString() + "</a>");
+                        strT = strT.Replace(("$" + strON + "$"), "<a href=\"" + strNN + "\" target=\"_blank\">" + System.Security.SecurityElement.Escape(dr[strON].ToString()) + "</a>");
                     }
                 }
                 foreach (DataColumn dc in dsSource.Tables[0].Columns)
                 {
-                    strT = strT.Replace(("$" + dc.ColumnName + "$"), dr[dc.ColumnName].ToString());
+                    strT = strT.Replace(("$" + dc.ColumnName + "$"), System.Security.SecurityElement.Escape(dr[dc.ColumnName].ToString()));
                 }
                 dr["ReturnInfo"] = strT;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
@@ -30,6 +31,7 @@ namespace RenroRen.Business.Person
             sb.Append("	p.PsnName,pj.PsjID,pj.PsnID,pj.PsjName,pj.PsjFirstEName,pj.PsjLastEName,pj.PsjGender,pj.PsjComName,pj.PsjComEName,pj.PsjTrade,pj.PsjLevel,pj.PsjType,pj.PsjCountryCode,pj.PsjCityCode,pj.PsjContinent,pj.PsjCountry,pj.PsjArea,pj.PsjProvince,pj.PsjCity,pj.PsjDistrict,pj.PsjWebUrl,pj.PsjEmail,pj.PsjEmail1,pj.PsjAddress,pj.PsjEAddress,pj.PsjMobile,pj.PsjMobile1,pj.PsjTel,pj.PsjTel1,pj.PsjTel2,pj.PsjFax,pj.PsjFax1,pj.PsjFax2,pj.PsjJoinType,pj.PsjZipCode,pj.PsjRank,pj.PsjERank,pj.PsjDept,pj.PsjEDept,pj.PsjUnifyRank,pj.PsjUnifyDept,pj.PsjIDCard,pj.PsjRemark,pj.PsjExtField1,pj.PsjExtField2,pj.CreatorID,pj.ModifierID,pj.DeleterID,pj.PsjGroup,pj.PsjQuality,pj.PsjSource,pj.PsjPreExhID,pj.PsjRestDay,pj.PsjRestTime,pj.PsjVisibility,pj.PsjVisitorCard,pj.PsjAnswer,pj.PsjComTradeKey1,pj.PsjComTradeKey2,pj.PsjComNameKey,pj.PsjComCityKey,pj.PsjComModelKey,pj.PsjSysState, Convert(Char(10),pj.PsjCreateTime,120) as PsjCreateTime,pj.PsjIfTreatKey,pj.PsjIfTreatRepeat,pj.PsjIfTreatCom,pj.ComID,pj.AtrID,pj.PsjVoucherType,pj.PsjVoucherID,PsjFlag");
             sb.Append(" FROM PersonJoin pj INNER JOIN Person p ON pj.PsjVoucherID = p.PsnID");
             sb.Append(" where  1=1 ");
+            List<object> values = new List<object>();
 
             if (this.PsjID != null)
             {
@@ -37,7 +39,7 @@ namespace RenroRen.Business.Person
             }
             if (this.PsnID != null)
             {
-                sb.Append(" and pj.PsnID = " + this.PsnID);
+                sb.Append(" and pj.PsnID = " + DbAutoUtil.Param(values, this.PsnID));
             }
             if (this.PsjName != null)
             {
@@ -69,7 +71,7 @@ namespace RenroRen.Business.Person
             }
             if (this.PsjLevel != null)
             {
-                sb.Append("	and pj.PsjLevel in('" + this.PsjLevel + "')	");
+                sb.Append("	and pj.PsjLevel in(" + DbAutoUtil.Param(values, this.PsjLevel) + ")	");
             }
             if (this.PsjType != null)
             {
@@ -93,15 +95,15 @@ namespace RenroRen.Business.Person
             }
             if (this.PsjArea != null)
             {
-                sb.Append("	and pj.PsjArea in(" + this.PsjArea + ")	");
+                sb.Append("	and pj.PsjArea in(" + DbAutoUtil.ParamList(values, this.PsjArea) + ")	");
             }
             if (this.PsjProvince != null)
             {
-                sb.Append("	and pj.PsjProvince in(" + this.PsjProvince + ")	");
+                sb.Append("	and pj.PsjProvince in(" + DbAutoUtil.ParamList(values, this.PsjProvince) + ")	");
             }
             if (this.PsjCity != null)
             {
-                sb.Append("	and pj.PsjCity in(" + this.PsjCity + ")	");
+                sb.Append("	and pj.PsjCity in(" + DbAutoUtil.ParamList(values, this.PsjCity) + ")	");
             }
             if (this.PsjDistrict != null)
             {
@@ -316,7 +318,7 @@ namespace RenroRen.Business.Person
                 sb.Append(" and pj.PsjVoucherID = '" + EscapeSql(this.PsjVoucherID) + "'");
             }
             
-            return SqlHelper.ExecuteDataset(sb.ToString());
+            return DbAutoUtil.ExecuteDataSet(sb.ToString(), values, "");
         }
         #endregion
         #region 取观众(主要用于BusinessPerson.listtable.aspx)
@@ -334,6 +336,7 @@ namespace RenroRen.Business.Person
             sb.Append("	aj.AtrID, aj.AtrName, aj.AtrCode AS ActorActorCode, pj.PsjID,pj.PsnID,pj.PsjName,pj.PsjFirstEName,pj.PsjLastEName,pj.PsjGender,pj.PsjComName,pj.PsjComEName,pj.PsjTrade,pj.PsjLevel,pj.PsjType,pj.PsjCountryCode,pj.PsjCityCode,pj.PsjContinent,pj.PsjCountry,pj.PsjArea,pj.PsjProvince,pj.PsjCity,pj.PsjDistrict,pj.PsjWebUrl,pj.PsjEmail,pj.PsjEmail1,pj.PsjAddress,pj.PsjEAddress,pj.PsjMobile,pj.PsjMobile1,pj.PsjTel,pj.PsjTel1,pj.PsjTel2,pj.PsjFax,pj.PsjFax1,pj.PsjFax2,pj.PsjJoinType,pj.PsjZipCode,pj.PsjRank,pj.PsjERank,pj.PsjDept,pj.PsjEDept,pj.PsjUnifyRank,pj.PsjUnifyDept,pj.PsjIDCard,pj.PsjRemark,pj.PsjExtField1,pj.PsjExtField2,pj.CreatorID,pj.ModifierID,pj.DeleterID,pj.PsjGroup,pj.PsjQuality,pj.PsjSource,pj.PsjPreExhID,pj.PsjRestDay,pj.PsjRestTime,pj.PsjVisibility,pj.PsjVisitorCard,pj.PsjAnswer,pj.PsjComTradeKey1,pj.PsjComTradeKey2,pj.PsjComNameKey,pj.PsjComCityKey,pj.PsjComModelKey,pj.PsjSysState, Convert(Char(10),pj.PsjCreateTime,120) as PsjCreateTime,pj.PsjIfTreatKey,pj.PsjIfTreatRepeat,pj.PsjIfTreatCom,pj.ComID,pj.AtrID,pj.PsjVoucherType,pj.PsjVoucherID,PsjFlag");
             sb.Append(" FROM PersonJoin pj INNER JOIN Actor aj ON pj.PsjVoucherID = aj.AtrCode");
             sb.Append(" where  1=1 ");
+            List<object> values = new List<object>();
 
             if (this.PsjID != null)
             {
@@ -341,7 +344,7 @@ namespace RenroRen.Business.Person
             }
             if (this.PsnID != null)
             {
-                sb.Append(" and pj.PsnID = " + this.PsnID);
+                sb.Append(" and pj.PsnID = " + DbAutoUtil.Param(values, this.PsnID));
             }
             if (this.PsjName != null)
             {
@@ -373,7 +376,7 @@ namespace RenroRen.Business.Person
             }
             if (this.PsjLevel != null)
             {
-                sb.Append("	and pj.PsjLevel in('" + this.PsjLevel + "')	");
+                sb.Append("	and pj.PsjLevel in(" + DbAutoUtil.Param(values, this.PsjLevel) + ")	");
             }
             if (this.PsjType != null)
             {
@@ -397,15 +400,15 @@ namespace RenroRen.Business.Person
             }
             if (this.PsjArea != null)
             {
-                sb.Append("	and pj.PsjArea in(" + this.PsjArea + ")	");
+                sb.Append("	and pj.PsjArea in(" + DbAutoUtil.ParamList(values, this.PsjArea) + ")	");
             }
             if (this.PsjProvince != null)
             {
-                sb.Append("	and pj.PsjProvince in(" + this.PsjProvince + ")	");
+                sb.Append("	and pj.PsjProvince in(" + DbAutoUtil.ParamList(values, this.PsjProvince) + ")	");
             }
             if (this.PsjCity != null)
             {
-                sb.Append("	and pj.PsjCity in(" + this.PsjCity + ")	");
+                sb.Append("	and pj.PsjCity in(" + DbAutoUtil.ParamList(values, this.PsjCity) + ")	");
             }
             if (this.PsjDistrict != null)
             {
@@ -621,7 +624,7 @@ namespace RenroRen.Business.Person
                 sb.Append(" and pj.PsjVoucherID = '" + EscapeSql(this.PsjVoucherID) + "'");
             }
 
-            return SqlHelper.ExecuteDataset(sb.ToString());
+            return DbAutoUtil.ExecuteDataSet(sb.ToString(), values, "");
         }
         #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Globalization;
@@ -206,27 +207,27 @@ namespace RenroRen.Business.Person
             //批次
             if (PsjGroup != "")
             {
-                strsql.Append(" and PsjGroup in (" + PsjGroup + ")");
+                strsql.Append(" and PsjGroup in (" + QuoteSqlList(PsjGroup) + ")");
             }
             //地区
             if (PsjArea != "")
             {
-                strsql.Append(" and PsjArea in(" + PsjArea + ")");
+                strsql.Append(" and PsjArea in(" + QuoteSqlList(PsjArea) + ")");
             }
             //省
             if (PsjProvince != "")
             {
-                strsql.Append(" and PsjProvince in(" + PsjProvince + ")");
+                strsql.Append(" and PsjProvince in(" + QuoteSqlList(PsjProvince) + ")");
             }
             //城市
             if (PsjCity != "")
             {
-                strsql.Append(" and PsjCity in(" + PsjCity + ")");
+                strsql.Append(" and PsjCity in(" + QuoteSqlList(PsjCity) + ")");
             }
             //信用等级
             if (PsjLevel != "")
             {
-                strsql.Append(" and PsjLevel in('" + PsjLevel + "')");
+                strsql.Append(" and PsjLevel in('" + EscapeSqlValue(PsjLevel) + "')");
             }
             return strsql.ToString();
         }
@@ -409,12 +410,13 @@ namespace RenroRen.Business.Person
             sbSql.Append("	PsjID,PsnID,PsjName,PsjFirstEName,PsjLastEName,PsjGender,PsjComName,PsjComEName,PsjTrade,PsjLevel,PsjType,PsjCountryCode,PsjCityCode,PsjContinent,PsjCountry,PsjArea,PsjProvince,PsjCity,PsjDistrict,PsjWebUrl,PsjEmail,PsjEmail1,PsjAddress,PsjEAddress,PsjMobile,PsjMobile1,PsjTel,PsjTel1,PsjTel2,PsjFax,PsjFax1,PsjFax2,PsjJoinType,PsjZipCode,PsjRank,PsjERank,PsjDept,PsjEDept,PsjUnifyRank,PsjUnifyDept,PsjIDCard,PsjRemark,PsjExtField1,PsjExtField2,CreatorID,ModifierID,DeleterID,PsjGroup,PsjQuality,PsjSource,PsjPreExhID,PsjRestDay,PsjRestTime,PsjVisibility,PsjVisitorCard,PsjAnswer,PsjComTradeKey1,PsjComTradeKey2,PsjComNameKey,PsjComCityKey,PsjComModelKey,PsjSysState, Convert(Char(10),PsjCreateTime,120) as PsjCreateTime,PsjIfTreatKey,PsjIfTreatRepeat,PsjIfTreatCom,ComID,AtrID");
             sbSql.Append(" from PersonJoin pj");
             sbSql.Append(" where  1=1 ");
+            List<object> values = new List<object>();
             if(PsjName != null){
 			sbSql.Append("	and PsjName = '" + EscapeSqlValue(PsjName) + "'	");
 			}
             //城市
             if(PsjCity != null){
-			sbSql.Append("	and PsjCity in(" + PsjCity + ")	");
+			sbSql.Append("	and PsjCity in(" + DbAutoUtil.ParamList(values, PsjCity) + ")	");
 			}
             if(PsjPreExhID != null){
 			sbSql.Append("	and PsjPreExhID = '" + EscapeSqlValue(PsjPreExhID) + "'	");
@@ -427,7 +429,7 @@ namespace RenroRen.Business.Person
             sbSql.Append(" and isnull(AtrID,'')='' and exists (select PsnID from Person P where isnull(PsnLoginPwd,'')<>'' and pj.PsnID=P.PsnID)");
             sbSql.Append(ElseString);
 
-            return SqlHelper.ExecuteDataset(sbSql.ToString());
+            return DbAutoUtil.ExecuteDataSet(sbSql.ToString(), values, "");
         }
         public DataSet GetResgorVisitorCount()
         {
@@ -437,6 +439,7 @@ namespace RenroRen.Business.Person
             sbSql.Append("	count(1)");
             sbSql.Append(" from PersonJoin pj");
             sbSql.Append(" where  1=1 ");
+            List<object> values = new List<object>();
             if (PsjName != null)
             {
                 sbSql.Append("	and PsjName = '" + EscapeSqlValue(PsjName) + "'	");
@@ -444,7 +447,7 @@ namespace RenroRen.Business.Person
             //城市
             if (PsjCity != null)
             {
-                sbSql.Append("	and PsjCity in(" + PsjCity + ")	");
+                sbSql.Append("	and PsjCity in(" + DbAutoUtil.ParamList(values, PsjCity) + ")	");
             }
             if (PsjPreExhID != null)
             {
@@ -457,7 +460,7 @@ namespace RenroRen.Business.Person
 
             sbSql.Append(" and isnull(AtrID,'')='' and exists (select PsnID from Person P where isnull(PsnLoginPwd,'')<>'' and pj.PsnID=P.PsnID)");
 
-            return SqlHelper.ExecuteDataset(sbSql.ToString());
+            return DbAutoUtil.ExecuteDataSet(sbSql.ToString(), values, "");
         }
 
         public static string GetPersonActorCode(string PersonID, string ExhiID)

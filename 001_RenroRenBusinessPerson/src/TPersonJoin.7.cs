@@ -124,12 +124,12 @@ namespace RenroRen.Business.Person
             oStrBuilder = new StringBuilder();
             oStrBuilder.Append(" insert into FaxInfo.dbo.MailTask (Subject,[TargetName],[TargetMail],[EmailLevel],[SysState]");
             oStrBuilder.Append(" ,[Content],[EmailType],[CreatorName],[SendSource],[SendSourceIP],FailReason,ContactID,CreatorID,SenderName,ReceiveMail,MtkUsableSource) ");
-            oStrBuilder.Append(" values( '" + strTitle.Replace("'", "''") + "','" + oTPersonJoin.PsjName.Replace("'", "''") + "','" + EscapeSqlValue(oTPersonJoin.PsjEmail) 
-                + "','9','待发送'" + ",'" + strTargetPath + "','file','" + oTPersonJoin.PsjName.Replace("'","''")
-                +"','" + strDbName + "'" + ",'','',"+strLrdID+",1,'"+ oTask.TskMailSender+"','" +oTask.TskRxMail + "','" + strMailTo + "')");
+            oStrBuilder.Append(" values( @p0,@p1,@p2"
+                + ",'9','待发送'" + ",@p3,'file',@p1"
+                +",@p4" + ",'','',@p5,1,@p6,@p7,@p8)");
             #endregion
             #region 执行插入
-            int iResult = SqlHelper.ExecuteSQL(oStrBuilder.ToString());
+            int iResult = DbAutoUtil.ExecuteSQL(oStrBuilder.ToString(), new object[] { strTitle, oTPersonJoin.PsjName, oTPersonJoin.PsjEmail, strTargetPath, strDbName, strLrdID, oTask.TskMailSender ?? "", oTask.TskRxMail ?? "", strMailTo }, "");
             if (iResult > 0)
             {
                 return System.Configuration.ConfigurationManager.AppSettings["vRoot"].ToString() + strFilePath.Replace("\\", "/") + "/" + strTargetFileName;

@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Text;
 using CommonBasic.Common;
@@ -89,16 +90,17 @@ namespace RenroRen.Business.Person {
             strSql.Append("\tPtvID,ExhID,PsnID,PtvCreatorID,PtvOwnerID,PtvIfScence,PtvSysState,PtvVisitorCard,Convert(Char(10),PtvCreateTime,120) as PtvCreateTime");
             strSql.Append(" from PotentialVisitor");
             strSql.Append(" where  1=1 ");
+            var values = new List<object>();
             if (PtvID != null) {
-                strSql.Append("\tand PtvID = '" + PtvID + "'\t");
+                strSql.Append("\tand PtvID = " + DbAutoUtil.Param(values, PtvID) + "\t");
             }
             if (PsnID != null) {
-                strSql.Append("\tand PsnID =" + PsnID);
+                strSql.Append("\tand PsnID =" + DbAutoUtil.Param(values, PsnID));
             }
             if (ExhID != null) {
-                strSql.Append("\tand ExhID = " + ExhID);
+                strSql.Append("\tand ExhID = " + DbAutoUtil.Param(values, ExhID));
             }
-            DataSet ds = SqlHelper.ExecuteDataset(strSql.ToString());
+            DataSet ds = DbAutoUtil.ExecuteDataSet(strSql.ToString(), values, "");
             if (ds == null || ds.Tables[0].Rows.Count < 1) {
                 return;
             }
@@ -128,13 +130,14 @@ namespace RenroRen.Business.Person {
         public static string GetSelectedNewRecordCount(string UserID, string ExhID, string DataSource,
                                                        string UserType, string SourceIDList) {
             var strSql = new StringBuilder();
+            var values = new List<object>();
             strSql.Append(" select count(*) from SearchTable where SrtSource='" + EscapeSqlText(DataSource) + "' ");
-            strSql.Append(" and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
+            strSql.Append(" and SrtUserID=" + DbAutoUtil.Param(values, UserID) + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
             if (SourceIDList != "") {
                 strSql.Append(" and SrtSourceID in (" + ToSqlIdList(SourceIDList) + ")");
             }
-            strSql.Append(" and  SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + ExhID + ")");
-            return SqlHelper.ExecuteScalar(strSql.ToString());
+            strSql.Append(" and  SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + DbAutoUtil.Param(values, ExhID) + ")");
+            return DbAutoUtil.ExecuteScalar(strSql.ToString(), values, "");
         }
 
         /// <summary>
@@ -148,12 +151,13 @@ namespace RenroRen.Business.Person {
         public static string GetSelectedCheckCount(string UserID, string DataSource, string UserType,
                                                    string SourceIDList) {
             var strSql = new StringBuilder();
+            var values = new List<object>();
             strSql.Append(" select count(*) from SearchTable where SrtSource='" + EscapeSqlText(DataSource) + "' ");
-            strSql.Append(" and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
+            strSql.Append(" and SrtUserID=" + DbAutoUtil.Param(values, UserID) + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
             if (SourceIDList != "") {
                 strSql.Append(" and SrtSourceID in (" + ToSqlIdList(SourceIDList) + ")");
             }
-            return SqlHelper.ExecuteScalar(strSql.ToString());
+            return DbAutoUtil.ExecuteScalar(strSql.ToString(), values, "");
         }
 
         /// <summary>
@@ -171,33 +175,35 @@ namespace RenroRen.Business.Person {
                                               string DataSource, string UserType, string SourceIDList,
                                               int PtvOwnerID) {
             var strSql = new StringBuilder();
+            var values = new List<object>();
             strSql.Append(" insert into PotentialVisitor(ExhID,PsnID,PtvCreatorID,PtvCreateTime,PtvSysState,PtvIfScence,PtvOwnerID)");
-            strSql.Append(" select " + ExhID + ",SrtSourceID ," + UserID + ",'" + PtvCreateTime +
+            strSql.Append(" select " + DbAutoUtil.Param(values, ExhID) + ",SrtSourceID ," + DbAutoUtil.Param(values, UserID) + ",'" + PtvCreateTime +
                           "','潜在观众','0'," + PtvOwnerID);
             strSql.Append(" from SearchTable where SrtSource='" + EscapeSqlText(DataSource) + "' ");
-            strSql.Append(" and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
+            strSql.Append(" and SrtUserID=" + DbAutoUtil.Param(values, UserID) + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
             if (SourceIDList != "") {
                 strSql.Append(" and SrtSourceID in (" + ToSqlIdList(SourceIDList) + ")");
             }
-            strSql.Append(" and SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + ExhID + ")");
-            return SqlHelper.ExecuteSQL(strSql.ToString());
+            strSql.Append(" and SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + DbAutoUtil.Param(values, ExhID) + ")");
+            return DbAutoUtil.ExecuteSQL(strSql.ToString(), values, "");
         }
 
         public static int AppendToUserDataBox(string UserID, string ExhID, DateTime PtvCreateTime,
                                              string DataSource, string UserType, string SourceIDList)
         {
             var strSql = new StringBuilder();
+            var values = new List<object>();
             strSql.Append(" insert into PotentialVisitor(ExhID,PsnID,PtvCreatorID,PtvCreateTime,PtvSysState,PtvIfScence)");
-            strSql.Append(" select " + ExhID + ",SrtSourceID ," + UserID + ",'" + PtvCreateTime +
+            strSql.Append(" select " + DbAutoUtil.Param(values, ExhID) + ",SrtSourceID ," + DbAutoUtil.Param(values, UserID) + ",'" + PtvCreateTime +
                           "','潜在观众','0'");
             strSql.Append(" from SearchTable where SrtSource='" + EscapeSqlText(DataSource) + "' ");
-            strSql.Append(" and SrtUserID=" + UserID + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
+            strSql.Append(" and SrtUserID=" + DbAutoUtil.Param(values, UserID) + " and SrtUserType='" + EscapeSqlText(UserType) + "'");
             if (SourceIDList != "")
             {
                 strSql.Append(" and SrtSourceID in (" + ToSqlIdList(SourceIDList) + ")");
             }
-            strSql.Append(" and SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + ExhID + ")");
-            return SqlHelper.ExecuteSQL(strSql.ToString());
+            strSql.Append(" and SrtSourceID not in (select PsnID from PotentialVisitor where ExhID=" + DbAutoUtil.Param(values, ExhID) + ")");
+            return DbAutoUtil.ExecuteSQL(strSql.ToString(), values, "");
         }
         #endregion
 
@@ -216,8 +222,8 @@ namespace RenroRen.Business.Person {
                 strDistinct = " distinct ";
             }
             var strSql = new StringBuilder();
-            strSql.Append(" select count(" + strDistinct + "PsnID) from PotentialVisitor where ExhID=" + ExhID);
-            return SqlHelper.ExecuteScalar(strSql.ToString());
+            strSql.Append(" select count(" + strDistinct + "PsnID) from PotentialVisitor where ExhID=@p0");
+            return DbAutoUtil.ExecuteScalar(strSql.ToString(), new object[] { ExhID }, "");
         }
 
         /// <summary>
@@ -230,27 +236,28 @@ namespace RenroRen.Business.Person {
             strSql.Append("\tPtvID,ExhID,PsnID,PtvCreatorID, Convert(Char(10),PtvCreateTime,120) as PtvCreateTime,PtvSysState,PtvVisitorCard,PtvIfScence");
             strSql.Append(" from PotentialVisitor");
             strSql.Append(" where  1=1 ");
+            var values = new List<object>();
             if (PtvID != null) {
-                strSql.Append("\tand PtvID = '" + PtvID + "'\t");
+                strSql.Append("\tand PtvID = " + DbAutoUtil.Param(values, PtvID) + "\t");
             }
 
             //展会
             if (ExhID != null) {
-                strSql.Append("\tand ExhID = '" + ExhID + "'\t");
+                strSql.Append("\tand ExhID = " + DbAutoUtil.Param(values, ExhID) + "\t");
             }
             //人员
             if (PsnID != null) {
-                strSql.Append("\tand PsnID = '" + PsnID + "'\t");
+                strSql.Append("\tand PsnID = " + DbAutoUtil.Param(values, PsnID) + "\t");
             }
             //添加人员
             if (PtvCreatorID != null) {
-                strSql.Append("\tand PtvCreatorID = '" + PtvCreatorID + "'\t");
+                strSql.Append("\tand PtvCreatorID = " + DbAutoUtil.Param(values, PtvCreatorID) + "\t");
             }
             //添加时间
             if (PtvCreateTime != null) {
-                strSql.Append("\tand PtvCreateTime = '" + PtvCreateTime + "'\t");
+                strSql.Append("\tand PtvCreateTime = " + DbAutoUtil.Param(values, PtvCreateTime) + "\t");
             }
-            return SqlHelper.ExecuteDataset(strSql.ToString());
+            return DbAutoUtil.ExecuteDataSet(strSql.ToString(), values, "");
         }
         /// <summary>
         /// 查询潜在观众

@@ -49,6 +49,43 @@ namespace CommonBasic.Data
 			return (DataSet)Execute(sql, values, connString, cmd => FillDataset(GetDataAdapter(cmd), 0, 0));
 		}
 
+		/// <summary>
+		/// 在指定连接上（为空时用默认连接）执行带参数@p0、@p1…的查询
+		/// </summary>
+		/// <returns>第一行第一列的文本，无结果或出错时为""</returns>
+		public static string ExecuteScalar(string sql, IList<object> values, string connString)
+		{
+			object obj = Execute(sql, values, connString, cmd => cmd.ExecuteScalar());
+			return obj == null ? "" : obj.ToString();
+		}
+
+		/// <summary>
+		/// 把值加入参数表
+		/// </summary>
+		/// <returns>它的参数名@pN</returns>
+		public static string Param(IList<object> values, object value)
+		{
+			values.Add(value);
+			return "@p" + (values.Count - 1);
+		}
+
+		/// <summary>
+		/// 把逗号分隔的各值（可带单引号，如'a','b'）逐个加入参数表，供in(…)使用
+		/// </summary>
+		/// <returns>参数名串"@pN,@pN+1…"</returns>
+		public static string ParamList(IList<object> values, string list)
+		{
+			List<string> names = new List<string>();
+			foreach (string value in list.Split(','))
+			{
+				string item = value.Trim();
+				if (item.Length >= 2 && item.StartsWith("'") && item.EndsWith("'"))
+					item = item.Substring(1, item.Length - 2).Replace("''", "'");
+				names.Add(Param(values, item));
+			}
+			return string.Join(",", names.ToArray());
+		}
+
 		private static object Execute(string sql, IList<object> values, string connString, Func<IDbCommand, object> run)
 		{
 			if (DbBaseUtil.IsDevelopModal == "1")

@@ -74,6 +74,10 @@ namespace SqlServerStandIn
                 inner.CommandText = TSqlRewriter.RewriteProcedureCall(CommandText, inner.Parameters);
                 return null;
             }
+            // a text value is sent untyped, as a literal would be: PostgreSQL reads it as the type it meets, as SQL Server
+            // converts it; '' stays text, which db/compat.sql compares with a number as 0
+            foreach (NpgsqlParameter p in inner.Parameters)
+                if (p.Value is string && (string)p.Value != "") p.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
             Dictionary<string, string> numeric = EmptyValues(inner.Connection);
             TSqlRewriter.Batch batch = TSqlRewriter.Parse(CommandText, numeric);
             Names = batch.Names;

@@ -69,7 +69,12 @@ namespace ExhibitionTests
             Sql("update PersonJoin set PsjVoucherID=@p0 where PsjID=@p1", psn, psj);
             TPersonJoin voucher = new TPersonJoin();
             voucher.PsnID = psn;
+            voucher.PsjCity = "上海";   // a list of one, unquoted
             Assert.Equal(psj, voucher.GetListByPerson().Tables[0].Rows[0]["PsjID"].ToString());   // the text voucher id meets the number
+            TPersonJoin onSite = new TPersonJoin();
+            onSite.PsjCity = "上海";
+            onSite.PsjPreExhID = exh;
+            Assert.Equal("1", onSite.GetResgorVisitorCount().Tables[0].Rows[0][0].ToString());
             TPerson p = new TPerson();
             p.PsnID = psn;
             p.GetOne();
@@ -132,6 +137,7 @@ namespace ExhibitionTests
             string exh = NewExhibition();
             string a = NewJoin("0", exh, "预登记", "0"), b = NewJoin("0", exh, "预登记", "0");
             TPersonJoin filter = BlankFilter();
+            filter.PsjCity = "上海";
             DataTable untreated = filter.GetUnTreatList(exh, "1", "u", "", "").Tables[0];
             Assert.Single(untreated.Select("PsjID=" + a));
             Assert.Single(untreated.Select("PsjID=" + b));
@@ -209,7 +215,7 @@ namespace ExhibitionTests
             string exh = NewExhibition();
             string template = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confirm.html");
             System.IO.File.WriteAllText(template, "$姓名$，欢迎参观！$Email$", System.Text.Encoding.GetEncoding("gb2312"));
-            string task = Sql("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values (@p0,'确认函',@p1,'EMAIL','0','正常') select @@identity", "确认函" + Mark(), template);
+            string task = Sql("insert into Task(TskName,TskTitle,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values (@p0,'确认函',@p1,'EMAIL','0','正常') select @@identity", "Bob's 确认函" + Mark(), template);
             Setting(exh, "预登记设置", "默认中文确认函发送任务", task);
             string sms = Sql("insert into Task(TskName,TskTempPath,TskType,TskIfAllowSkip,TskSysState) values ('短信','$姓名$，欢迎！','短信','0','正常') select @@identity");
             Setting(exh, "预登记设置", "默认中文确认函短信发送任务", sms);
@@ -283,6 +289,8 @@ namespace ExhibitionTests
             string a = TPersonTests.NewPerson(Mark()), b = TPersonTests.NewPerson(Mark());
             foreach (string id in new[] { a, b })
                 Sql("insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID) values ('v','u',@p0,@p1)", user, id);
+            Assert.Equal("2", TPotentialVisitor.GetSelectedNewRecordCount(user, exh, "v", "u", ""));
+            Assert.Equal("2", TPotentialVisitor.GetSelectedCheckCount(user, "v", "u", ""));
             Assert.Equal(2, TPotentialVisitor.AppendToUserDataBox(user, exh, DateTime.Now, "v", "u", ""));
             Assert.Equal("2", TPotentialVisitor.GetRecordCount(user, exh, true));
             Assert.Equal("2", TPotentialVisitor.GetTableResult("s", user, exh, "", "", "", "", "", "", "", "").Tables[0].Rows[0][0].ToString());

@@ -199,6 +199,10 @@ namespace ExhibitionTests
             Assert.Equal("2", TPerson.GetPersonListByUnitKey("PsnEmail", "0", new[] { mark }, "", user, "u", scope, "").Tables[0].Rows[0][0].ToString());
             Sql("update Person set PsnRank='经理' where PsnID=@p0", noTel);
             Assert.Equal("1", TPerson.GetVisitorListByRankDept("PsnRank,PsnDept", new[] { "经理" }, "", user, "u", "Potential", scope).Tables[0].Rows[0][0].ToString());
+            Assert.Equal("2", TPerson.GetVisitorListByFilter("PsnComName", "O'Brien Ltd,上海华为电子科技有限公司", "", user, "u", scope).Tables[0].Rows[0][0].ToString());   // a name with a quote
+            Assert.Equal("2", TPerson.GetVisitorListByFull(new[] { "PsnRemark,5" }, "", user, "u", scope).Tables[0].Rows[0][0].ToString());
+            Sql("insert into PersonAnswers(PasID,PsnID) values (@p0,@p0) insert into AnswerAndQuestion(PasID,QusID,AnsID) values (@p0,7,8)", noTel);
+            Assert.Equal("1", TPerson.GetVisitorListByExhiQa(";7:8:;", "", "", user, "u", scope).Tables[0].Rows[0][0].ToString());
         }
 
         [Fact]
@@ -439,9 +443,9 @@ namespace ExhibitionTests
             t.Columns.Add("ID");
             t.Columns.Add("姓名");
             t.Columns.Add("网址");
-            t.Rows.Add("5", "张三", "主页");
+            t.Rows.Add("5", "Smith & Sons", "主页");
             Assert.True(TPerson.MergeTemplate(ds, "$姓名$您好 $网址$", ""));
-            Assert.Equal("张三您好 <a href=\"http://x.cn/?id=5\" target=\"_blank\">主页</a>", t.Rows[0]["ReturnInfo"]);
+            Assert.Equal("Smith &amp; Sons您好 <a href=\"http://x.cn/?id=5\" target=\"_blank\">主页</a>", t.Rows[0]["ReturnInfo"]);
         }
     }
 }

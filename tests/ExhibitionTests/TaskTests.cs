@@ -338,9 +338,14 @@ namespace ExhibitionTests
             TMatchMakingInfo invite = new TMatchMakingInfo();
             invite.ExhID = exh;
             invite.MmiInvitePersonID = visitor;
-            invite.MmiReson = "洽谈";
+            invite.MmiReson = "Tom's 洽谈";
+            invite.MmiSysState = "申请";
             Assert.True(invite.Insert() > 0);
             Assert.Single(new TMatchMakingInfo().GetPersonInviteList(exh).Tables[0].Rows);
+            TMatchMakingInfo byReason = new TMatchMakingInfo();
+            byReason.ExhID = exh;
+            byReason.MmiReson = invite.MmiReson;
+            Assert.Single(byReason.GetList().Tables[0].Rows);   // a reason with a quote
         }
 
         [Fact]
