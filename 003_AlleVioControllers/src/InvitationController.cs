@@ -30,22 +30,22 @@ namespace AlleVio.Controllers
             string SearchImeName = "";
             ViewData["SendStatus"] = "-1";
             string message="";
+            string listImeID = string.Join(",", (fc.Get("ImeIDs") ?? "").Split(',').Select(s => s.Trim()).Where(s => { int v; return int.TryParse(s, out v); }));
 
             if (Type == "Edit")
             {
                 string ImeID = fc.Get("ImeID");
                 return RedirectToAction("EmailInvitationEdit", new { Type, ImeID });
             }
-            else if (Type == "Send" && (fc.Get("ImeIDs") ?? "") != "")
+            else if (Type == "Send" && listImeID != "")
             {
-                string listImeID = string.Join(",", (fc.Get("ImeIDs") ?? "").Split(',').Select(s => s.Trim()).Where(s => { int v; return int.TryParse(s, out v); }));
-                DataSet dsInvite = CommonBasic.Data.SqlHelper.ExecuteDataset("select ImeID, ImeName,ImeEmail from InviteMessage where ImeID in ("+listImeID+")");
+                DataSet dsInvite = CommonBasic.Data.SqlHelper.ExecuteDataset("select ImeID, ImeName,ImeEmail from InviteMessage where ImeSourceID=" + atrID + " and ImeSource='Actor' and ImeID in ("+listImeID+")");
                 for (int i = 0; i < dsInvite.Tables[0].Rows.Count; i++)
                 {
                     DataRow dr = dsInvite.Tables[0].Rows[i];
                     Models.Helper.SendInviteEmail(dr["ImeEmail"].ToString(),AtrName,AtrEName,IatEmail,exhID,atrID,IatAddress,dr["ImeName"].ToString());
                 }
-                SqlHelper.ExecuteSQL("update InviteMessage set ImeSendCount=ImeSendCount+1,ImeLastSendTime=getdate() where ImeID in (" + listImeID + ")");
+                SqlHelper.ExecuteSQL("update InviteMessage set ImeSendCount=ImeSendCount+1,ImeLastSendTime=getdate() where ImeSourceID=" + atrID + " and ImeSource='Actor' and ImeID in (" + listImeID + ")");
                 message="成功发送电子邀请函！";
             }
 
@@ -205,9 +205,10 @@ namespace AlleVio.Controllers
                 int ImeID = Convert.ToInt32(Request["ImeID"]);
                 StringBuilder sbsql = new StringBuilder();
                 sbsql.Append("select ImeID, ImeName,ImeComName,ImeEmail,ImeGender,ImeTel");
-                sbsql.Append(" from InviteMessage where ImeID={0}");
-                string sql = string.Format(sbsql.ToString(), ImeID);
+                sbsql.Append(" from InviteMessage where ImeID={0} and ImeSourceID={1} and ImeSource='Actor'");
+                string sql = string.Format(sbsql.ToString(), ImeID, atrID);
                 DataSet ds = SqlHelper.ExecuteDataset(sql);
+                if (ds.Tables[0].Rows.Count == 0) return RedirectToAction("EmailInvitation");
                 DataRow dr = ds.Tables[0].Rows[0];
                 ViewData["DataRow"] = dr;
                 ViewData["ImeID"] = ImeID;
@@ -257,7 +258,7 @@ namespace AlleVio.Controllers
             if (Type == "Edit")
             {
                 ImeID = Convert.ToInt32(fc.Get("ImeID"));
-                string sqlexe = string.Format(@"update InviteMessage set ImeName=N'" + ImeName.Replace("'", "''") + "',ImeComName=N'" + ImeComName.Replace("'", "''") + "',ImeEmail=N'" + ImeEmail.Replace("'", "''") + "',ImeGender=N'" + ImeGender.Replace("'", "''") + "',ImeTel=N'" + ImeTel.Replace("'", "''") + "',ImeCreateTime=getdate() where ImeID={0}", ImeID);
+                string sqlexe = string.Format(@"update InviteMessage set ImeName=N'" + ImeName.Replace("'", "''") + "',ImeComName=N'" + ImeComName.Replace("'", "''") + "',ImeEmail=N'" + ImeEmail.Replace("'", "''") + "',ImeGender=N'" + ImeGender.Replace("'", "''") + "',ImeTel=N'" + ImeTel.Replace("'", "''") + "',ImeCreateTime=getdate() where ImeID={0} and ImeSourceID={1} and ImeSource='Actor'", ImeID, atrID);
                 sqlresult = SqlHelper.ExecuteSQL(sqlexe);
             }
 
@@ -389,11 +390,7 @@ namespace AlleVio.Controllers
             }
             catch (Exception exc)
             {
-                using (StreamWriter sw = new StreamWriter("C:\\1.txt", true))
-                {
-                    sw.Write(exc.ToString());
-                    sw.WriteLine(exc.ToString());
-                }
+                CommonBasic.File.FileLog.WriteLog("导入请柬Excel", exc.ToString());
                 retStr = "Excel表名不正确，应为“Sheet1”。";
             }
             return retStr;

@@ -50,7 +50,7 @@ namespace AlleVio.Controllers
             aa.ExhID = ExhID;
 
             string vC = fc.Get("VC").Trim().ToLower();
-            if (vC == Session["ValidateCode"].ToString().ToLower())
+            if (Session["ValidateCode"] != null && vC == Session["ValidateCode"].ToString().ToLower())
             {
                 string sql = string.Format("insert into ActorApply(ExhID,AlyComName,AlyComEName,AlyPsnName,AlyTel,AlyFax,AlyEmail,AlyWebUrl,AlyAddress,AlyZipCode,AlyCountry,AlyPdtType,AlyCreateTime)" +
                     "values({0},'{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}','{10}','{11}',GetDate())",

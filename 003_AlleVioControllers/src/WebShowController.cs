@@ -245,7 +245,7 @@ namespace AlleVio.Controllers
                     exhID);
             sql +=
                 string.Format(
-                    " and TypID not in (select distinct TypParentID from TypeInfo where  TypType='展品' and TypSysState='正常' and ExhID={0})",
+                    " and TypID not in (select distinct TypParentID from TypeInfo where  TypType='展品' and TypSysState='正常' and ExhID={0} and TypParentID is not null)",
                     exhID);
             DataTable dt = SqlHelper.ExecuteDataset(sql).Tables[0];
             ViewData["TypeList"] = dt;

@@ -40,7 +40,7 @@ namespace ExhibitionTests
             Assert.Contains("预定了 1 个 金牌赞助，2 个 胸卡赞助。", Sql("select MsgContent from Message where AtrID=@p0", atr));
             b.Get("/Exhibitor/ServiceBookAdvertisement1", SiteTests.Form("OrderStr", badge + ":3:900;"));
             Assert.Equal("1", Orders(exh, atr));
-            Assert.Equal("3", Sql("select OddNum from OrderDetail where OddSourceID=@p0", badge));
+            Assert.Equal("3|900", Sql("select cast(OddNum as varchar)+'|'+OddTotalPrice from OrderDetail where OddSourceID=@p0", badge));
 
             Sql("update Setting set SetValue=@p0 where ExhID=@p1 and SetType='服务截止日期'", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), exh);
             Assert.Contains("这个服务的截止日期已过", b.Get("/Exhibitor/ServiceBookAdvertisement1", SiteTests.Form("OrderStr", gold + ":1:1000;")));

@@ -66,6 +66,12 @@ namespace ExhibitionTests
             Assert.Equal("/Invitation/EmailInvitation", b.Redirect("/Invitation/EmailInvitationEdit",
                 SiteTests.Form("Type", "Edit", "ImeID", id, "ImeName", "孙先生", "ImeGender", "Mr.", "ImeComName", "", "ImeTel", "", "ImeEmail", "sun@test.cn")));
             Assert.Equal("先生", Sql("select ImeGender from InviteMessage where ImeID=@p0", id));
+            string exh2, atr2;
+            Browser other = SiteTests.LoggedIn(SiteTests.AlleVio, out exh2, out atr2);     // another exhibitor meets none of it
+            Assert.Equal("/Invitation/EmailInvitation", other.Redirect("/Invitation/EmailInvitationEdit?Type=Edit&ImeID=" + id));
+            other.Redirect("/Invitation/EmailInvitationEdit", SiteTests.Form("Type", "Edit", "ImeID", id, "ImeName", "钱", "ImeGender", "", "ImeComName", "", "ImeTel", "", "ImeEmail", ""));
+            other.Get("/Invitation/EmailInvitation", SiteTests.Form("Type", "Send", "ImeIDs", id));
+            Assert.Equal("孙先生|0", Sql("select ImeName+'|'+cast(ImeSendCount as varchar) from InviteMessage where ImeID=@p0", id));
             Assert.Contains("FileExhibitorBadges", b.Get("/Invitation/EmailInvitationImport"));
             MultipartFormDataContent upload = new MultipartFormDataContent();
             upload.Add(new ByteArrayContent(new byte[512]), "FileExhibitorBadges", "invitees.xls");
@@ -134,6 +140,7 @@ namespace ExhibitionTests
             string list = b.Get("/WebShow/ActorList/" + exh);
             Assert.Contains("甲公司关键字", list);
             Assert.Contains("乙公司", list);
+            Assert.Contains(">食品</option>", list);     // a type of no parent
             string found = b.Get("/WebShow/ActorList", SiteTests.Form("page", "1", "ExhID", exh, "Code", "A", "Name", "", "TypeList", food, "Key", "关键"));
             Assert.Contains("甲公司", found);
             Assert.DoesNotContain("乙公司", found);

@@ -155,6 +155,7 @@ namespace ExhibitionTests
                 "Fax", "", "Email", "", "WebUrl", "", "Address", "", "ZipCode", "", "TypID", "1", "VC", "WRONG"));
             Assert.Contains("验证码错误！", page);
             Assert.Contains("value=\"申请公司\"", page);
+            Assert.Contains("验证码错误！", new Browser(AlleVio).Get("/Regist/Regist", Form("ExhID", exh, "VC", "abcd")));   // no code image loaded
             Assert.Equal("0", Sql("select count(*) from ActorApply where ExhID=@p0", exh));
         }
     }
