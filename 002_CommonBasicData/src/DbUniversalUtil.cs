@@ -499,7 +499,7 @@ namespace CommonBasic.Data
 						if (sqlArray[ix].ToLower().IndexOf("<script")>-1||sqlArray[ix].ToLower().IndexOf("=0x")>-1)
 						{
 							FileLog.WriteLog("可疑的SQL注入：",sqlArray[ix]);
-							return false;
+							return QueryNum > 0 ? null : (object)false;
 						}
 
                         //输出SQL语句到SQLLog.txt文件，提供出错跟踪

@@ -50,10 +50,11 @@ namespace CommonBasic.Data
 		public static string GetDictionaryNamesByCodeValue(string Code,string Text,string TableName,string CodeValue)
 		{
 			string result="";
-			string strSql="select "+Text+" from "+TableName+" where "+Code+" in ("+CodeValue+")";
+			System.Collections.Generic.List<object> values=new System.Collections.Generic.List<object>();
+			string strSql="select "+Text+" from "+TableName+" where "+Code+" in ("+DbAutoUtil.ParamList(values,CodeValue)+")";
 			try
 			{
-				DataSet ds=SqlHelper.ExecuteDataset(strSql);
+				DataSet ds=DbAutoUtil.ExecuteDataSet(strSql,values,"");
 				foreach(DataRow dr in ds.Tables[0].Rows)
 				{
 					result=result+dr[0].ToString()+",";

@@ -47,7 +47,7 @@ namespace CommonBasic.Data
 				fldTmp=(FieldMapDbCol)oArrList[ix];
 				//获得这一属性对应的配置性的获得的值
 				string fldValue=Convert.ToString(oType.GetField(fldTmp.FieldName).GetValue(ObjInput));
-				sb.Append(" "+fldTmp.DbColName+"=\""+fldValue+"\" ");
+				sb.Append(" "+fldTmp.DbColName+"=\""+System.Security.SecurityElement.Escape(fldValue)+"\" ");
 			}
             sb.Append("/>");
 			return sb.ToString();

@@ -95,6 +95,7 @@ namespace ExhibitionTests
             AddDict(type, type + "2", "上海");
             Assert.Equal("上海", DbUtil.GetDictionaryNameByCode("DctCode", "DctName", "Dict", type + "2"));
             Assert.Equal("北京,上海", DbUtil.GetDictionaryNamesByCodeValue("DctCode", "DctName", "Dict", "'" + type + "1','" + type + "2'"));
+            Assert.Equal("北京,上海", DbUtil.GetDictionaryNamesByCodeValue("DctCode", "DctName", "Dict", type + "1," + type + "2"));
             DataSet ds = DbUtil.GetSqlDataSet("select DctName from Dict where DctType='" + type + "'", "dict", "");
             Assert.Equal(2, ds.Tables["dict"].Rows.Count);
             ds = DbUtil.GetSqlDataSet("select DctName from Dict where DctType='" + type + "'", "", Conn);

@@ -55,6 +55,7 @@ namespace ExhibitionTests
         {
             ObjectUtil util = new ObjectUtil();
             TMessageTask sms = NewSms("13900000003");
+            sms.charRemark = "Tom & Jerry";
             string xml = util.ObjectToXML(sms);
             Assert.Equal(20, System.Text.RegularExpressions.Regex.Matches(xml, "=\"").Count);   // every mapped column, the last too
             Assert.Contains("dtPlanTime=\"\"", xml);
