@@ -404,8 +404,8 @@ namespace RenroRen.Business.Person
             sbHql.Append(" select ");
             sbHql.Append(" PsnID='" + EscapeSql(ObjRecord.PsnID) + "' ");
             sbHql.Append(",LrdName='" + EscapeSql(ObjRecord.LrdName) + "' ");
-            sbHql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime.ToString()) + "' ");
-            sbHql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime.ToString()) + "' ");
+            sbHql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime) + "' ");
+            sbHql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime) + "' ");
             sbHql.Append(",TskType='" + EscapeSql(ObjRecord.TskType) + "' ");
             sbHql.Append(",LrdCreator='" + EscapeSql(ObjRecord.LrdCreator) + "' ");
             sbHql.Append(",AtrID='" + EscapeSql(ObjRecord.AtrID) + "' ");

@@ -465,6 +465,8 @@ namespace RenroRen.Business.Person
             }
             if (DquotationMemberIDs.Trim() != "")
                 strSql.Append(" and PsnID in (" + DquotationMemberIDs.TrimEnd(',') + ") ");
+            else
+                strSql.Append(" and 1=0 ");
            
             return (CommonBasic.Data.SqlHelper.ExecuteDataset(strSql.ToString()).Tables[0]); 
         }//GetVisitorListFromVisitorIDs

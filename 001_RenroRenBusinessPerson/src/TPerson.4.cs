@@ -316,7 +316,7 @@ namespace RenroRen.Business.Person
             {
                 if (objPerson.PsnContinent.Replace("'", "") == "空白")
                 {
-                    stbCondition.Append(" and isnull(PsnContinent,'')='' ");
+                    stbCondition.Append(" and isnull(PsjContinent,'')='' ");
                 }
                 else
                 {

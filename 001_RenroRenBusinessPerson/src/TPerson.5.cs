@@ -499,8 +499,8 @@ namespace RenroRen.Business.Person
                     whereSql += " and (" + ParserSql(ExhiIDList, "or", "PsnExhIDs", true, false) + ")";
                     string strExhiIDListPsj = ExhiParser(ExhiIDList);
                     if (strExhiIDListPsj != "") strSqlPsj += " and (" + strExhiIDListPsj + ") ";
-                    strSqlPsj += " and PsjVisitorCard in (select SalVisitorCard from SpotArrival where 1=1 " + whereSql + ")";
                 }
+                strSqlPsj += " and PsjVisitorCard in (select SalVisitorCard from SpotArrival where 1=1 " + whereSql + ")";
 
                 if (oExhi == "and" && ExhiIDList.Split(',').Length > 1)
                 {

@@ -247,10 +247,8 @@ namespace RenroRen.Business.Person
             sql = sql + " from Person";
             sql = sql + " where  1=1 ";
 
-            if ((PsnLoginName != null) && (PsnLoginName.Trim() != ""))
-            {
-                sql = sql + "\tand PsnLoginName = '" + SqlText(PsnLoginName.Trim()) + "'\t";
-            }
+            if ((PsnLoginName == null) || (PsnLoginName.Trim() == "")) return;
+            sql = sql + "\tand PsnLoginName = '" + SqlText(PsnLoginName.Trim()) + "'\t";
 
             DataSet ds = CommonBasic.Data.SqlHelper.ExecuteDataset(sql);
             if (ds == null || ds.Tables[0].Rows.Count < 1) return;

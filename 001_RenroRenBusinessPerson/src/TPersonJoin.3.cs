@@ -87,10 +87,9 @@ namespace RenroRen.Business.Person
                 // sStart is "100" and sEnd is "250", because the end skips the comma plus three
                 // prefix characters.
                 int loc = objPsnJoin.PsjVisitorCard.IndexOf(",");
-				// A comma at position 0 or no comma at all falls through to a plain substring
-				// match. Otherwise a first part shorter than three characters makes Substring
-				// throw.
-				if (loc > 0)
+				// No comma, or a part shorter than three characters, falls through to a plain
+				// substring match.
+				if (loc >= 3 && objPsnJoin.PsjVisitorCard.Length >= loc + 4)
 				{
 					string sStart=objPsnJoin.PsjVisitorCard.Substring(3, loc-3);
 					string sEnd =objPsnJoin.PsjVisitorCard.Substring(loc+4);

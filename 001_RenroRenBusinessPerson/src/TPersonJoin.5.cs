@@ -387,8 +387,8 @@ namespace RenroRen.Business.Person
             strsql.Append(Condition);
             strsql.Append(")");
             Sqls[1] = strsql.ToString();
-            SqlHelper.ExecuteSQL(Sqls[0]);
-            return SqlHelper.ExecuteSQL(strsql.ToString());
+            string PersonCount = SqlHelper.ExecuteScalar(" select count(*) from PersonJoin where PsnID in ( select PsnID from PersonJoin j " + Condition + ")");
+            return SqlHelper.ExecuteTransaction(Sqls) ? int.Parse(PersonCount) : -1;
         }
 
 

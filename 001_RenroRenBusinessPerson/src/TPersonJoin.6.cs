@@ -153,8 +153,8 @@ namespace RenroRen.Business.Person
 				sbSql.Append(" and PsnID in (" + TUserDataBox.GetUserDataBoxRecordSql(UserID,UserType,"v") + ")");
 			}
 			// With "and" over two or more exhibitions, a person is kept only if they have a row in
-			// every listed exhibition: having count(*) must equal the list length, e.g. list "3,7"
-			// requires exactly 2 matching rows.
+			// every listed exhibition: the count of distinct exhibitions must equal the list length,
+			// e.g. list "3,7" requires both exhibitions.
 			if(oExhi=="and" && CurrentExhiID.Split(new Char[]{','}).Length>1)
 			{
 				sbSql.Append(" and exists ( ");
@@ -162,9 +162,7 @@ namespace RenroRen.Business.Person
 				sbSql.Append(" where s.PsnID=j.PsnID and PsjSysState!='删除' ");
 				sbSql.Append(" and PsjPreExhID in (" + CurrentExhiID + ")");
 				sbSql.Append(" group by PsnID ");
-				// Counts rows, not distinct exhibitions, so two non-deleted rows for the same
-				// person in one listed exhibition can make count(*) differ from the list length.
-				sbSql.Append(" having count(*)=" + CurrentExhiID.Split(new Char[]{','}).Length + "))");
+				sbSql.Append(" having count(distinct PsjPreExhID)=" + CurrentExhiID.Split(new Char[]{','}).Length + ")");
 			}
 			else
 			{
@@ -314,9 +312,7 @@ namespace RenroRen.Business.Person
 			sbSql.Append("','"+EscapeSqlValue(PsjFirstEName));
 			sbSql.Append("','" + EscapeSqlValue(PsjLastEName));
 			sbSql.Append("','" + EscapeSqlValue(PsjComName));
-			// This line escapes quotes directly, so a null PsjComEName throws a
-			// NullReferenceException instead of being passed through.
-			sbSql.Append("','" + PsjComEName.Replace("'","''") + "'");
+			sbSql.Append("','" + EscapeSqlValue(PsjComEName) + "'");
 			// GetValue turns null into empty text so these parameters are passed as '' rather than
 			// broken by a null concatenation.
 			sbSql.Append(",'" + EscapeSqlValue(GetValue(PsjComCityKey)) + "'");

@@ -398,6 +398,7 @@ namespace RenroRen.Business.Person
                     string[] strArrLinkType = strLinkType.Split(',');
                     string strMin = SqlIdListRequired(strLinkMinMax.Split(',')[0]);
                     string strMax = SqlIdListRequired(strLinkMinMax.Split(',')[1]);
+                    strLinkCon += " ( ";
                     for (int j = 0; j < strArrLinkType.Length; j++)
                     {
                         strArrLinkType[j] = SqlColumnName(strArrLinkType[j]);
@@ -434,6 +435,7 @@ namespace RenroRen.Business.Person
                             strLinkCon += " or ";
                         }
                     }
+                    strLinkCon += ")";
                     strLinkCon += " and ";
                 }
             }

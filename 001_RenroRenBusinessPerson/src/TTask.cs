@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Data;
 using System.Configuration;
@@ -156,9 +157,10 @@ namespace RenroRen.Business.Person
 			sb.Append(" TskID,TskName,ExhID,OjaID,TskTitle,TskIfAllowSkip,TskType,TskTempPath,TskCreatorID,TskCreateTime,TskBDate,TskGrade,TskStuffs,QtrID,TskIfShare,TskSource,TskSysState,TskRemark,TskFlag,TskRxMail,TskWizardFile,TskMailSender");
 			sb.Append(" from Task");
 			sb.Append(" where  1=1 ");
+			List<object> values = new List<object>();
 			if(this.TskID!=null) 
 			{
-				sb.Append(" and TskID = " + this.TskID);
+				sb.Append(" and TskID = " + DbAutoUtil.Param(values, this.TskID));
 			}
 			if(this.ExhID!=null)
 			{
@@ -166,7 +168,7 @@ namespace RenroRen.Business.Person
 			}
 			if(this.OjaID!=null)
 			{
-				sb.Append(" and OjaID=" + this.OjaID);
+				sb.Append(" and OjaID=" + DbAutoUtil.Param(values, this.OjaID));
 			}
 			if(this.TskType!=null)
 			{
@@ -174,15 +176,15 @@ namespace RenroRen.Business.Person
 			}
 			if(this.TskCreatorID!=null)
 			{
-				sb.Append(" and TskCreatorID = "+this.TskCreatorID);
+				sb.Append(" and TskCreatorID = "+DbAutoUtil.Param(values, this.TskCreatorID));
 			}	
 			if(this.TskStuffs!=null)
 			{
-				sb.Append(" and ','+TskStuffs like '%," + SqlSafe(this.TskStuffs) + "%'");
+				sb.Append(" and ','+TskStuffs+',' like '%," + SqlSafe(this.TskStuffs) + ",%'");
 			}
 			if(this.charCurUser!=null)
 			{
-				sb.Append(" and (TskCreatorID=" + charCurUser + " or ','+TskStuffs like '%," + SqlSafe(charCurUser) + "%')");
+				sb.Append(" and (TskCreatorID=" + DbAutoUtil.Param(values, charCurUser) + " or ','+TskStuffs+',' like '%," + SqlSafe(charCurUser) + ",%')");
 			}
 			if(this.TskFlag!=null)
 			{
@@ -193,7 +195,7 @@ namespace RenroRen.Business.Person
 				sb.Append(" and TskSysState='" + SqlSafe(this.TskSysState) + "'");
 			}
 			sb.Append(" order by TskCreateTime desc ");
-			return SqlHelper.ExecuteDataset(sb.ToString());
+			return DbAutoUtil.ExecuteDataSet(sb.ToString(), values, "");
 		}
 		public DataSet GetList(string TskSysState,string TskStuffs,string TskCreatorID,string TskType)
 		{
@@ -202,6 +204,7 @@ namespace RenroRen.Business.Person
 			sb.Append(" TskID,TskName,ExhID,OjaID,TskIfAllowSkip,TskTitle,TskType,TskTempPath,TskCreatorID,TskCreateTime,TskBDate,TskGrade,TskStuffs,QtrID,TskIfShare,TskSource,TskSysState,TskRemark,TskFlag,TskRxMail,TskWizardFile,TskMailSender");
 			sb.Append(" from Task");
 			sb.Append(" where  1=1 ");
+			List<object> values = new List<object>();
 			if(TskSysState!=null && TskSysState!="")
 			{
 				sb.Append(" and TskSysState = '"+SqlSafe(TskSysState.Trim())+"' ");
@@ -209,14 +212,14 @@ namespace RenroRen.Business.Person
 
 			if((TskStuffs!=null || TskCreatorID!=null) && (TskStuffs!="" || TskCreatorID!=""))
 				{
-				 sb.Append(" and ( TskStuffs like '%"+ SqlSafe(TskStuffs)+"%' OR TskCreatorID="+ TskCreatorID.Trim()+" )");
+				 sb.Append(" and ( TskStuffs like '%"+ SqlSafe(TskStuffs)+"%' OR TskCreatorID="+ DbAutoUtil.Param(values, (TskCreatorID ?? "").Trim())+" )");
 			}			
 			if(TskType!=null && TskType!="")
 			{
 				sb.Append(" and TskType = '" + SqlSafe(TskType.Trim()) + "' ");
 			}
 			sb.Append(" order by TskCreateTime desc ");
-			return SqlHelper.ExecuteDataset(sb.ToString());
+			return DbAutoUtil.ExecuteDataSet(sb.ToString(), values, "");
 		}
 
         //统计展会的任务数
@@ -228,7 +231,8 @@ namespace RenroRen.Business.Person
 			}
 			else
 			{
-				return SqlHelper.ExecuteScalar("select count(*) from Task where ExhID in (" + ExhiID + ")"); 
+				List<object> values = new List<object>();
+				return DbAutoUtil.ExecuteScalar("select count(*) from Task where ExhID in (" + DbAutoUtil.ParamList(values, ExhiID) + ")", values, ""); 
 			}			
 		}
 
@@ -1530,9 +1534,9 @@ namespace RenroRen.Business.Person
             sbSql.Append(" from (select t.ExhID,t.TskID,TskName ,count(*) as TskCount ");
             sbSql.Append(" from task t left join LinkRecord l on l.TskID=t.TskID ");
             sbSql.Append(" where t.tsktype='email' and t.exhid="+strExhID);
-            sbSql.Append(" and (TskCreatorID=" + strUserID + " or ','+TskStuffs+',' like '%," + SqlSafe(strUserID) + ",%')");
+            sbSql.Append(" and (TskCreatorID=@p0 or ','+TskStuffs+',' like '%," + SqlSafe(strUserID) + ",%')");
             sbSql.Append(" group by t.ExhID,t.TskID,TskName )x)y ");
-            return SqlHelper.ExecuteDataset(sbSql.ToString()); 
+            return DbAutoUtil.ExecuteDataSet(sbSql.ToString(), new object[] { strUserID }, ""); 
         }
         /// <summary>
         /// 短信任务执行结果统计
@@ -1565,11 +1569,11 @@ namespace RenroRen.Business.Person
             sbSql.Append(" select t.ExhID,t.TskID,TskName ,count(*) as TskCount ");
             sbSql.Append(" from task t left join LinkRecord l on l.TskID=t.TskID ");
             sbSql.Append(" where t.tsktype='短信' and t.exhid='" + SqlSafe(strExhID) + "' ");
-            sbSql.Append(" and (TskCreatorID=" + strUserID + " or ','+TskStuffs+',' like '%," + SqlSafe(strUserID) + ",%')");
+            sbSql.Append(" and (TskCreatorID=@p0 or ','+TskStuffs+',' like '%," + SqlSafe(strUserID) + ",%')");
             sbSql.Append(" group by t.ExhID,t.TskID,TskName  ");
             sbSql.Append(" )x ");
             sbSql.Append(" )y ");
-            return SqlHelper.ExecuteDataset(sbSql.ToString()); 
+            return DbAutoUtil.ExecuteDataSet(sbSql.ToString(), new object[] { strUserID }, ""); 
         }
 		#endregion
 	}

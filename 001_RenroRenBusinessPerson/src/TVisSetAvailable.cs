@@ -67,7 +67,7 @@ namespace RenroRen.Business.Person
 		{
 			int Counts=0;
 			DataSet ds=SqlHelper.ExecuteDataset("select * from Person where PsnID in (select PsnID from PersonJoin where PsjSysState<>'删除' "+
-				sqlWhere+")");
+				sqlWhere+")"+(Null?" and isnull(PsnCountryCode,'')='' and isnull(PsnCityCode,'')=''":""));
 		
 			string strCode="";
 			string strTelCode="";

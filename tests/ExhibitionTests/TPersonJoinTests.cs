@@ -128,7 +128,13 @@ namespace ExhibitionTests
             Assert.Equal(pre, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh, "or", false, user, "u", "预登记", "", "").Tables[0].Rows[0]["PsjID"].ToString());
             Assert.Equal(2, TPersonJoin.GetVisitorListByInfo("", "0", BlankFilter(), exh + "," + exh2, "and", false, user, "u", "", "", "").Tables[0].Rows.Count);
             Assert.Single(TPersonJoin.GetPersonListByUnitKey("PsjMobile", "0", new[] { "1390000" }, exh, "or", "", "", user, "u", "0").Tables[0].Rows);
+            TPersonJoin card = BlankFilter();
+            card.PsjVisitorCard = "A1,A5";
+            Assert.Empty(TPersonJoin.GetVisitorListByInfo("", "0", card, exh, "or", false, user, "u", "", "", "").Tables[0].Rows);
             Assert.Equal(2, TPersonJoin.GetVisitorListByLinkTy(new[] { "PsjMobile:1,20" }, "", user, "u", " and PsnID=" + onSite, "").Tables[0].Rows.Count);   // all exhibitions
+            Assert.Empty(TPersonJoin.GetVisitorListByLinkTy(new[] { "PsjMobile,PsjEmail:1,20", "PsjName,PsjTel:50,60" }, "", user, "u", " and PsnID=" + onSite, "").Tables[0].Rows);   // each link must hold
+            NewJoin(onSite, exh, "现场观众");   // a second registration in one exhibition
+            Assert.Equal(3, TPersonJoin.GetPersonListByUnitKey("PsjMobile", "0", new[] { "1390000" }, exh + "," + exh2, "and", "", "", user, "u", "0").Tables[0].Rows.Count);
         }
 
         [Fact]
@@ -177,6 +183,7 @@ namespace ExhibitionTests
             j.PsjID = psj;
             j.GetOne();
             j.PsjName = "钱七" + mark;
+            j.PsjComEName = null;
             Assert.True(j.TreatRepeat());
             j.GetOne();
             Assert.Equal(psn, j.PsnID);
@@ -312,6 +319,7 @@ namespace ExhibitionTests
             string where = " and PsjPreExhID=" + exh;
             Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "TELCODE", true));
             Assert.Equal("0571", TPerson.GetVisitorFieldByID("PsnCityCode", psn));
+            Assert.Equal(0, TVisSetAvailable.FillVisitorTelCodeFromTelOrFax(where, true));   // its codes are kept
             Assert.Equal(1, TVisSetAvailable.GetNullInfoVisitorList(where, "ZIPCODE", true));
             Assert.Equal("310000", TPerson.GetVisitorFieldByID("PsnZipCode", psn));
             Sql("update Person set PsnSysState='0' where PsnID=@p0", psn);

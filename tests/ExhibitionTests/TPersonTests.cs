@@ -103,6 +103,7 @@ namespace ExhibitionTests
             DataSet ds = filter.GetList();
             Assert.Equal(1, ds.Tables[0].Rows.Count);
             Assert.Equal("李四", ds.Tables[0].Rows[0]["PsnName"]);
+            Assert.Empty(TPerson.GetVisitorListFromVisitorIDs(new[] { " " }).Rows);   // no ids, no persons
         }
 
         [Fact]
@@ -123,6 +124,10 @@ namespace ExhibitionTests
             string twin = NewPerson(mark);
             Sql("update Person set PsnLoginName=@p0 where PsnID=@p1", login, twin);
             Assert.Equal(4, new TPerson().CheckLogin("loginname", login, "loginpwd", "pwd"));
+            TPerson nobody = new TPerson();
+            nobody.PsnLoginName = "";
+            nobody.GetOneByPsnLoginName();
+            Assert.Null(nobody.PsnID);
 
             Assert.Equal(2, TPerson.UpdateLoginPwd(login, "new"));
             TPerson again = new TPerson();
@@ -227,6 +232,11 @@ namespace ExhibitionTests
             actor.AtrID = Sql("insert into Actor(ExhID,ComID) values (@p0,@p1) select @@identity", exh, TPerson.GetVisitorFieldByID("ComID", contact));
             Sql("update PersonJoin set PsjType='联系人' where PsjID=@p0", NewJoin(contact, exh, "展商"));
             Assert.Equal("1", TPerson.GetPersonListFromAtrJoin(exh, "", user, actor, "u").Tables[0].Rows[0][0].ToString());   // the exhibitor's contact
+            Assert.Equal("1", TPerson.GetVisitorListBySpot("经理", " and SalVisitorCard='" + mark + "'", "", "", "", "", false, user, "u").Tables[0].Rows[0][0].ToString());   // no exhibition chosen
+            Sql("update Person set PsnContinent='亚洲' where PsnID in (select PsnID from PersonJoin where PsjPreExhID=@p0)", exh);
+            TPerson blankContinent = BlankFilter();
+            blankContinent.PsnContinent = "空白";     // of the registration, not of the person
+            Assert.Equal("3", TPerson.GetVisitorListByInfo(blankContinent, exh, "", user, "u", "", "", "").Tables[0].Rows[0][0].ToString());
         }
 
         [Fact]

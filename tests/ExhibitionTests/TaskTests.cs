@@ -55,7 +55,12 @@ namespace ExhibitionTests
         {
             string exh = TPersonJoinTests.NewExhibition();
             string oja = NewCampaign(exh);
-            string task = NewTask(exh, oja, "电话");
+            string task = NewTask(exh, oja, "电话", "", "15");
+            TTask staff = new TTask();
+            staff.ExhID = exh;
+            staff.TskStuffs = "1";
+            Assert.Empty(staff.GetList().Tables[0].Rows);   // staff 1 is not staff 15
+            Assert.Single(new TTask().GetList("", "15", null, "").Tables[0].Select("TskID=" + task));   // no creator given
             TTask t = new TTask();
             t.TskID = task;
             t.GetOne();
@@ -199,6 +204,10 @@ namespace ExhibitionTests
             r.LrdID = lrd;
             r.GetOne();
             Assert.Equal(psn, r.PsnID);
+            TLinkRecord note = new TLinkRecord();
+            note.PsnID = psn;
+            note.LrdName = "回访";
+            Assert.True(note.AddOneRecord(note));   // no plan or next time set
         }
 
         [Fact]
