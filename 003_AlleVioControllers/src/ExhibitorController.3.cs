@@ -66,6 +66,15 @@ namespace AlleVio.Controllers
             ViewData["SubmitDate"] = date == null ? "" : date.Value.ToString("yyyy-MM-dd");
             ViewData["CanSubmit"] = checkSubmitDate(typeName, false);
         }
+
+        /// <summary>
+        /// 服务订单的总价：服务的单价（为空时为0）乘以数量，不取页面提交的总价
+        /// </summary>
+        private int getServiceTotalPrice(int exhID, int srjID, int num)
+        {
+            string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+            return num * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+        }
         #endregion
 
         #region 展商证件

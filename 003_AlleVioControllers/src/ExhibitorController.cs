@@ -171,8 +171,7 @@ namespace AlleVio.Controllers
                         string[] itemInfo = item.Split(new char[] { ':' });
                         int serviceID = Convert.ToInt32(itemInfo[0]);
                         int serviceOrderNum = Convert.ToInt32(itemInfo[1]);
-                        string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                        int serviceTotalPrice = serviceOrderNum * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+                        int serviceTotalPrice = getServiceTotalPrice(exhID, serviceID, serviceOrderNum);
                         orderOddSourceIDs.Add(serviceID);
                         string sql = "";
                         if (!dtOddSourceIDs.Contains(serviceID))
@@ -495,8 +494,7 @@ namespace AlleVio.Controllers
                     string[] itemInfo = item.Split(new char[] { ':' });
                     int serviceID = Convert.ToInt32(itemInfo[0]);
                     int serviceOrderNum = Convert.ToInt32(itemInfo[1]);
-                    string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                    int serviceTotalPrice = serviceOrderNum * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+                    int serviceTotalPrice = getServiceTotalPrice(exhID, serviceID, serviceOrderNum);
                     DateTime serviceBDate = Convert.ToDateTime(itemInfo[3] + ":" + itemInfo[4] + ":" + itemInfo[5]);
                     DateTime serviceEDate = Convert.ToDateTime(itemInfo[6] + ":" + itemInfo[7] + ":" + itemInfo[8]);
                     string sql = "";
@@ -580,8 +578,7 @@ namespace AlleVio.Controllers
                         string[] itemInfo = item.Split(new char[] { ':' });
                         int serviceID = Convert.ToInt32(itemInfo[0]);
                         int serviceOrderNum = Convert.ToInt32(itemInfo[1]);
-                        string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                        int serviceTotalPrice = serviceOrderNum * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+                        int serviceTotalPrice = getServiceTotalPrice(exhID, serviceID, serviceOrderNum);
 
                         DateTime dateBegin = Convert.ToDateTime(itemInfo[3] + ":" + itemInfo[4] + ":" + itemInfo[5]);
                         DateTime dateEnd = Convert.ToDateTime(itemInfo[6] + ":" + itemInfo[7] + ":" + itemInfo[8]);

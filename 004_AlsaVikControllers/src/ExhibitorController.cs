@@ -134,8 +134,7 @@ namespace AlsaVik.Controllers
                         string[] detailArr = serverStr.Split(':');
                         int srjID = Convert.ToInt32(detailArr[0]);
                         int num = Convert.ToInt32(detailArr[1]);
-                        string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                        int totalPrice = num * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+                        int totalPrice = getServiceTotalPrice(exhID, srjID, num);
                         pageSrjIDs.Add(srjID);
 
                         string sql = "";
@@ -494,8 +493,7 @@ namespace AlsaVik.Controllers
                     string[] detailArr = serverStr.Split(':');
                     int srjID = Convert.ToInt32(detailArr[0]);
                     int num = Convert.ToInt32(detailArr[1]);
-                    string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                    int totalPrice = num * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));//实际价格
+                    int totalPrice = getServiceTotalPrice(exhID, srjID, num);//实际价格
                     DateTime workBDate = Convert.ToDateTime(detailArr[3] + ":" + detailArr[4] + ":" + detailArr[5]);
                     DateTime workEDate = Convert.ToDateTime(detailArr[6] + ":" + detailArr[7] + ":" + detailArr[8]);
 
@@ -582,8 +580,7 @@ namespace AlsaVik.Controllers
                         string[] detailArr = serverStr.Split(':');
                         int srjID = Convert.ToInt32(detailArr[0]);
                         int num = Convert.ToInt32(detailArr[1]);
-                        string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                        int totalPrice = num * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+                        int totalPrice = getServiceTotalPrice(exhID, srjID, num);
                         DateTime workBDate = Convert.ToDateTime(detailArr[3] + ":" + detailArr[4] + ":" + detailArr[5]);
                         DateTime workEDate = Convert.ToDateTime(detailArr[6] + ":" + detailArr[7] + ":" + detailArr[8]);
                         pageSrjIDs.Add(srjID);
