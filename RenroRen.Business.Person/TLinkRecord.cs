@@ -90,20 +90,20 @@ namespace RenroRen.Business.Person
 
         public void GetOne()
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("select  ");
-            sbHql.Append(" LrdID,TskID,PlkID,PsnID,ComID,ExhID,TskType,LrdOwnerID,LrdGrade,LrdCreator,LrdResult,LrdLinkState,LrdHistory,LrdReason,LrdPlanTime,LrdNextTime,LrdRecordpath,LrdTarget,LrdAnswer,LrdLastLinkTime,LrdLastLinkStfID,LrdIfBack,LrdTimes,LrdReplyTime,LrdRemark,LrdSource,LrdSysState");
-            sbHql.Append(" from LinkRecord");
-            sbHql.Append(" where  1=1 ");
-            if (LrdID != null) { sbHql.Append(" and LrdID = '" + EscapeSql(LrdID) + "' "); }
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("select  ");
+            sbSql.Append(" LrdID,TskID,PlkID,PsnID,ComID,ExhID,TskType,LrdOwnerID,LrdGrade,LrdCreator,LrdResult,LrdLinkState,LrdHistory,LrdReason,LrdPlanTime,LrdNextTime,LrdRecordpath,LrdTarget,LrdAnswer,LrdLastLinkTime,LrdLastLinkStfID,LrdIfBack,LrdTimes,LrdReplyTime,LrdRemark,LrdSource,LrdSysState");
+            sbSql.Append(" from LinkRecord");
+            sbSql.Append(" where  1=1 ");
+            if (LrdID != null) { sbSql.Append(" and LrdID = '" + EscapeSql(LrdID) + "' "); }
             else
             {
-                sbHql.Append(" and TskID = '" + EscapeSql(TskID) + "' ");
-                sbHql.Append(" and PsnID = '" + EscapeSql(PsnID) + "' ");
+                sbSql.Append(" and TskID = '" + EscapeSql(TskID) + "' ");
+                sbSql.Append(" and PsnID = '" + EscapeSql(PsnID) + "' ");
             }
-            sbHql.Append(" order by LrdReplyTime,LrdLastLinkTime desc");
+            sbSql.Append(" order by LrdReplyTime,LrdLastLinkTime desc");
 
-            DataSet DsOne = SqlHelper.ExecuteDataset(sbHql.ToString());
+            DataSet DsOne = SqlHelper.ExecuteDataset(sbSql.ToString());
             if (DsOne == null || DsOne.Tables[0].Rows.Count < 1) return;
 
             DataRow row;
@@ -137,23 +137,23 @@ namespace RenroRen.Business.Person
 
         public DataSet GetList()
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("select  ");
-            sbHql.Append(" LrdID,TskID,PsnID,PlkID,ComID,ExhID,LrdOwnerID,TskType,LrdGrade,LrdCreator,LrdResult,LrdLinkState,LrdHistory,LrdReason,LrdPlanTime,LrdNextTime,LrdRecordpath,LrdTarget,LrdAnswer,LrdLastLinkTime,LrdLastLinkStfID,LrdIfBack,LrdTimes,LrdReplyTime,LrdRemark,LrdSource,LrdSysState");
-            sbHql.Append(" from LinkRecord");
-            sbHql.Append(" where  1=1 ");
-            if (LrdID != null) { sbHql.Append(" and LrdID = '" + EscapeSql(LrdID) + "' "); }
-            if (TskID != null) { sbHql.Append(" and TskID = '" + EscapeSql(TskID) + "' "); }
-            if (PsnID != null) { sbHql.Append(" and PsnID = '" + EscapeSql(PsnID) + "' "); }
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("select  ");
+            sbSql.Append(" LrdID,TskID,PsnID,PlkID,ComID,ExhID,LrdOwnerID,TskType,LrdGrade,LrdCreator,LrdResult,LrdLinkState,LrdHistory,LrdReason,LrdPlanTime,LrdNextTime,LrdRecordpath,LrdTarget,LrdAnswer,LrdLastLinkTime,LrdLastLinkStfID,LrdIfBack,LrdTimes,LrdReplyTime,LrdRemark,LrdSource,LrdSysState");
+            sbSql.Append(" from LinkRecord");
+            sbSql.Append(" where  1=1 ");
+            if (LrdID != null) { sbSql.Append(" and LrdID = '" + EscapeSql(LrdID) + "' "); }
+            if (TskID != null) { sbSql.Append(" and TskID = '" + EscapeSql(TskID) + "' "); }
+            if (PsnID != null) { sbSql.Append(" and PsnID = '" + EscapeSql(PsnID) + "' "); }
             
-            if (LrdResult != null) { sbHql.Append(" and LrdResult = '" + EscapeSql(LrdResult) + "' "); }
-            if (LrdLinkState != null) { sbHql.Append(" and LrdLinkState = '" + EscapeSql(LrdLinkState) + "' "); }
-            if (LrdPlanTime != null) { sbHql.Append(" and LrdPlanTime < '" + EscapeSql(LrdPlanTime) + "' "); }
-            if (LrdOwnerID != null) { sbHql.Append(" and LrdOwnerID='" + EscapeSql(LrdOwnerID) + "' "); }
-            if (PlkID != null) { sbHql.Append(" and PlkID='" + EscapeSql(PlkID) + "' "); }
+            if (LrdResult != null) { sbSql.Append(" and LrdResult = '" + EscapeSql(LrdResult) + "' "); }
+            if (LrdLinkState != null) { sbSql.Append(" and LrdLinkState = '" + EscapeSql(LrdLinkState) + "' "); }
+            if (LrdPlanTime != null) { sbSql.Append(" and LrdPlanTime < '" + EscapeSql(LrdPlanTime) + "' "); }
+            if (LrdOwnerID != null) { sbSql.Append(" and LrdOwnerID='" + EscapeSql(LrdOwnerID) + "' "); }
+            if (PlkID != null) { sbSql.Append(" and PlkID='" + EscapeSql(PlkID) + "' "); }
             
-            sbHql.Append(" order by LrdPlanTime DESC");
-            return SqlHelper.ExecuteDataset(sbHql.ToString());
+            sbSql.Append(" order by LrdPlanTime DESC");
+            return SqlHelper.ExecuteDataset(sbSql.ToString());
         }
 
         /// <summary>
@@ -161,11 +161,11 @@ namespace RenroRen.Business.Person
         /// </summary>
         public static string GetRecordCountByPlkID(string strPlkID)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("select count(*) ");
-            sbHql.Append(" from LinkRecord");
-            sbHql.Append(" where  PlkID='" + EscapeSql(strPlkID) + "'");
-            return SqlHelper.ExecuteScalar(sbHql.ToString());
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("select count(*) ");
+            sbSql.Append(" from LinkRecord");
+            sbSql.Append(" where  PlkID='" + EscapeSql(strPlkID) + "'");
+            return SqlHelper.ExecuteScalar(sbSql.ToString());
         }
 
         /// <summary>
@@ -173,24 +173,24 @@ namespace RenroRen.Business.Person
         /// </summary>
         public static DataSet GetListByPlkID(string strPlkID,string strOjaType)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("select  ");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("select  ");
             if (strOjaType == "人员")
             {
-                sbHql.Append(" LrdID,r.TskID,TskName,PsnID,PlkID,ComID,r.ExhID,r.TskType,LrdResult,LrdReason,LrdPlanTime,LrdReply");
-                sbHql.Append(" from LinkRecord r inner join Task t on t.TskID=r.TskID");
-                sbHql.Append(" where r.TskType<>'其它' and PlkID='" + EscapeSql(strPlkID) + "'");
+                sbSql.Append(" LrdID,r.TskID,TskName,PsnID,PlkID,ComID,r.ExhID,r.TskType,LrdResult,LrdReason,LrdPlanTime,LrdReply");
+                sbSql.Append(" from LinkRecord r inner join Task t on t.TskID=r.TskID");
+                sbSql.Append(" where r.TskType<>'其它' and PlkID='" + EscapeSql(strPlkID) + "'");
             }
             else
             {
-                sbHql.Append(" LrdID,t.TskID,TskName,r.PsnID,l.PlkID,p.PsnName,l.ComID,r.ExhID,t.TskType,LrdResult,LrdReason,LrdPlanTime,LrdReply");
-                sbHql.Append(" from personlink l left join task t  on t.ojaid=l.ojaid ");
-                sbHql.Append(" left join LinkRecord r on r.PlkID=l.PlkID and r.TskID=t.TskID ");
-                sbHql.Append(" left join Person p on p.PsnID=r.PsnID ");
-                sbHql.Append(" where l.plkid='" + EscapeSql(strPlkID) + "' and t.TskType<>'其它' ");
+                sbSql.Append(" LrdID,t.TskID,TskName,r.PsnID,l.PlkID,p.PsnName,l.ComID,r.ExhID,t.TskType,LrdResult,LrdReason,LrdPlanTime,LrdReply");
+                sbSql.Append(" from personlink l left join task t  on t.ojaid=l.ojaid ");
+                sbSql.Append(" left join LinkRecord r on r.PlkID=l.PlkID and r.TskID=t.TskID ");
+                sbSql.Append(" left join Person p on p.PsnID=r.PsnID ");
+                sbSql.Append(" where l.plkid='" + EscapeSql(strPlkID) + "' and t.TskType<>'其它' ");
             }
-            sbHql.Append(" order by LrdCreateTime DESC");
-            return SqlHelper.ExecuteDataset(sbHql.ToString());
+            sbSql.Append(" order by LrdCreateTime DESC");
+            return SqlHelper.ExecuteDataset(sbSql.ToString());
         }
 
         /// <summary>
@@ -198,11 +198,11 @@ namespace RenroRen.Business.Person
         /// </summary>
         public static Boolean CheckIsVisiotrInTask(string VisitorID, string TaskID)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" select count(*) from LinkRecord ");
-            sbHql.Append(" where PsnID='" + EscapeSql(VisitorID) + "'");
-            sbHql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
-            String strCount = SqlHelper.ExecuteScalar(sbHql.ToString());
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" select count(*) from LinkRecord ");
+            sbSql.Append(" where PsnID='" + EscapeSql(VisitorID) + "'");
+            sbSql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
+            String strCount = SqlHelper.ExecuteScalar(sbSql.ToString());
             if (strCount == "0")
             {
                 return false;
@@ -226,11 +226,11 @@ namespace RenroRen.Business.Person
         /// </summary>
         public static int SetLinkRecordOwnerByPotential(string strTsk, string strPsnIDs)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" update LinkRecord set LrdOwnerID = ISNULL(p.ptvOwnerID,0) ");
-            sbHql.Append(" from LinkRecord l left join PotentialVisitor p on p.PsnID=l.PsnID and p.ExhID=l.ExhID");
-            sbHql.Append(" where TskID='" + EscapeSql(strTsk) + "' and l.PsnID in (" + QuoteSqlList(strPsnIDs) + ")");
-            return SqlHelper.ExecuteSQL(sbHql.ToString());
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" update LinkRecord set LrdOwnerID = ISNULL(p.ptvOwnerID,0) ");
+            sbSql.Append(" from LinkRecord l left join PotentialVisitor p on p.PsnID=l.PsnID and p.ExhID=l.ExhID");
+            sbSql.Append(" where TskID='" + EscapeSql(strTsk) + "' and l.PsnID in (" + QuoteSqlList(strPsnIDs) + ")");
+            return SqlHelper.ExecuteSQL(sbSql.ToString());
         }
 
         /// <summary>
@@ -246,22 +246,22 @@ namespace RenroRen.Business.Person
             //获取公司ID
             String strComID = SqlHelper.ExecuteScalar("select ComID from Person where PsnID='" + EscapeSql(PersonID) + "'");
             
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" insert into LinkRecord(LrdSysState,LrdCreator,LrdSource,LrdLastLinkStfID,LrdGrade,TskType,TskID");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" insert into LinkRecord(LrdSysState,LrdCreator,LrdSource,LrdLastLinkStfID,LrdGrade,TskType,TskID");
             if (ExhID != "")
             {
-                sbHql.Append(",ExhID");
+                sbSql.Append(",ExhID");
             }
-            sbHql.Append(",PsnID,LrdLinkState,LrdPlanTime,LrdIfNew,LrdTarget,ComID)");
-            sbHql.Append(" values ('正常','"+EscapeSql(UserName)+"','Person','"+EscapeSql(UserID)+"','优先','"+EscapeSql(TaskType)+"','"+EscapeSql(TaskID)+"'");
+            sbSql.Append(",PsnID,LrdLinkState,LrdPlanTime,LrdIfNew,LrdTarget,ComID)");
+            sbSql.Append(" values ('正常','"+EscapeSql(UserName)+"','Person','"+EscapeSql(UserID)+"','优先','"+EscapeSql(TaskType)+"','"+EscapeSql(TaskID)+"'");
             if (ExhID != "")
             {
-                sbHql.Append(",'" + EscapeSql(ExhID) + "'");
+                sbSql.Append(",'" + EscapeSql(ExhID) + "'");
             }
-            sbHql.Append(",'" + EscapeSql(PersonID) + "','1',getdate(),1,'" + EscapeSql(strInfo) + "','" + EscapeSql(strComID) + "')");
-            sbHql.Append(" select @@identity ");
+            sbSql.Append(",'" + EscapeSql(PersonID) + "','1',getdate(),1,'" + EscapeSql(strInfo) + "','" + EscapeSql(strComID) + "')");
+            sbSql.Append(" select @@identity ");
             
-            return SqlHelper.ExecuteScalar(sbHql.ToString());
+            return SqlHelper.ExecuteScalar(sbSql.ToString());
         }
 
         /// <summary>
@@ -269,14 +269,14 @@ namespace RenroRen.Business.Person
         /// </summary>
         public static DataSet GetReturnedTaskList(string TaskID)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" select LrdID,l.PsnID,LrdResult,LrdReason,LrdTarget,LrdReply,");
-            sbHql.Append("(case isnull(v.PsnName,'') when '' then v.PsnFirstEName+' '+ v.PsnLastEName else v.PsnName end) as PersonName ");
-            sbHql.Append(" from LinkRecord l left join Person v on v.PsnID=l.PsnID");
-            sbHql.Append(" where isnull(LrdReply,'')<>'' ");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" select LrdID,l.PsnID,LrdResult,LrdReason,LrdTarget,LrdReply,");
+            sbSql.Append("(case isnull(v.PsnName,'') when '' then v.PsnFirstEName+' '+ v.PsnLastEName else v.PsnName end) as PersonName ");
+            sbSql.Append(" from LinkRecord l left join Person v on v.PsnID=l.PsnID");
+            sbSql.Append(" where isnull(LrdReply,'')<>'' ");
 
-            sbHql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
-            return SqlHelper.ExecuteDataset(sbHql.ToString());
+            sbSql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
+            return SqlHelper.ExecuteDataset(sbSql.ToString());
         }
 
         public static string GetLinkResult(string PersonID, string TaskIDList)
@@ -341,11 +341,11 @@ namespace RenroRen.Business.Person
         /// </summary>
         public  Boolean CheckVisiotrInTask(string LrdTarget, string TaskID)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" select count(*) from LinkRecord ");
-            sbHql.Append(" where upper(LrdTarget)='" + EscapeSql(LrdTarget.Trim().ToUpper()) + "' ");
-            sbHql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
-            String strCount = SqlHelper.ExecuteScalar(sbHql.ToString());
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" select count(*) from LinkRecord ");
+            sbSql.Append(" where upper(LrdTarget)='" + EscapeSql(LrdTarget.Trim().ToUpper()) + "' ");
+            sbSql.Append(" and TskID='" + EscapeSql(TaskID) + "'");
+            String strCount = SqlHelper.ExecuteScalar(sbSql.ToString());
             if (strCount == "0")
             {
                 return false;
@@ -368,16 +368,16 @@ namespace RenroRen.Business.Person
 
         public TLinkRecord GetOneActorLinkRecordObj(TLinkRecord ObjVisLink)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("select  ");
-            sbHql.Append(" LrdID,PsnID,TskType,LrdCreator,LrdResult,LrdLinkState,LrdPlanTime,");
-            sbHql.Append("LrdNextTime,LrdSysState,LrdRemark,LrdName");
-            sbHql.Append(" from LinkRecord");
-            sbHql.Append(" where  1=1 ");
-            if (ObjVisLink.LrdID != null) { sbHql.Append(" and LrdID = '" + EscapeSql(ObjVisLink.LrdID) + "' "); }
-            sbHql.Append(" order by LrdPlanTime desc");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("select  ");
+            sbSql.Append(" LrdID,PsnID,TskType,LrdCreator,LrdResult,LrdLinkState,LrdPlanTime,");
+            sbSql.Append("LrdNextTime,LrdSysState,LrdRemark,LrdName");
+            sbSql.Append(" from LinkRecord");
+            sbSql.Append(" where  1=1 ");
+            if (ObjVisLink.LrdID != null) { sbSql.Append(" and LrdID = '" + EscapeSql(ObjVisLink.LrdID) + "' "); }
+            sbSql.Append(" order by LrdPlanTime desc");
 
-            DataSet DsOne = SqlHelper.ExecuteDataset(sbHql.ToString());
+            DataSet DsOne = SqlHelper.ExecuteDataset(sbSql.ToString());
             if (DsOne == null || DsOne.Tables[0].Rows.Count < 1) return new TLinkRecord();
 
             DataRow row;
@@ -398,45 +398,45 @@ namespace RenroRen.Business.Person
 
         public bool AddOneRecord(TLinkRecord ObjRecord)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append("insert LinkRecord  ");
-            sbHql.Append("	(PsnID,LrdName,LrdPlanTime,LrdNextTime,TskType,LrdCreator,AtrID,LrdRemark,LrdSysState,LrdLinkState,PlkID)");
-            sbHql.Append(" select ");
-            sbHql.Append(" PsnID='" + EscapeSql(ObjRecord.PsnID) + "' ");
-            sbHql.Append(",LrdName='" + EscapeSql(ObjRecord.LrdName) + "' ");
-            sbHql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime) + "' ");
-            sbHql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime) + "' ");
-            sbHql.Append(",TskType='" + EscapeSql(ObjRecord.TskType) + "' ");
-            sbHql.Append(",LrdCreator='" + EscapeSql(ObjRecord.LrdCreator) + "' ");
-            sbHql.Append(",AtrID='" + EscapeSql(ObjRecord.AtrID) + "' ");
-            sbHql.Append(",LrdRemark='" + EscapeSql(ObjRecord.LrdRemark) + "' ");
-            sbHql.Append(",LrdSysState='正常' ");
-            sbHql.Append(",LrdLinkState='已联络' ");
-            sbHql.Append(",PlkID='" + EscapeSql(ObjRecord.PlkID) + "'");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append("insert LinkRecord  ");
+            sbSql.Append("	(PsnID,LrdName,LrdPlanTime,LrdNextTime,TskType,LrdCreator,AtrID,LrdRemark,LrdSysState,LrdLinkState,PlkID)");
+            sbSql.Append(" select ");
+            sbSql.Append(" PsnID='" + EscapeSql(ObjRecord.PsnID) + "' ");
+            sbSql.Append(",LrdName='" + EscapeSql(ObjRecord.LrdName) + "' ");
+            sbSql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime) + "' ");
+            sbSql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime) + "' ");
+            sbSql.Append(",TskType='" + EscapeSql(ObjRecord.TskType) + "' ");
+            sbSql.Append(",LrdCreator='" + EscapeSql(ObjRecord.LrdCreator) + "' ");
+            sbSql.Append(",AtrID='" + EscapeSql(ObjRecord.AtrID) + "' ");
+            sbSql.Append(",LrdRemark='" + EscapeSql(ObjRecord.LrdRemark) + "' ");
+            sbSql.Append(",LrdSysState='正常' ");
+            sbSql.Append(",LrdLinkState='已联络' ");
+            sbSql.Append(",PlkID='" + EscapeSql(ObjRecord.PlkID) + "'");
 
-            int i = SqlHelper.ExecuteSQL(sbHql.ToString());
+            int i = SqlHelper.ExecuteSQL(sbSql.ToString());
 
             if (i == 1) return true; else return false;
         }
 
         public bool ModifyOneRecord(TLinkRecord ObjRecord)
         {
-            StringBuilder sbHql = new StringBuilder();
-            sbHql.Append(" Update LinkRecord ");
-            sbHql.Append(" set ");
-            sbHql.Append(" PsnID='" + EscapeSql(ObjRecord.PsnID) + "' ");
-            sbHql.Append(",LrdName='" + EscapeSql(ObjRecord.LrdName) + "' ");
-            sbHql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime) + "' ");
-            sbHql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime) + "' ");
-            sbHql.Append(",TskType='" + EscapeSql(ObjRecord.TskType) + "' ");
-            sbHql.Append(",LrdCreator='" + EscapeSql(ObjRecord.LrdCreator) + "' ");
-            sbHql.Append(",AtrID='" + EscapeSql(ObjRecord.AtrID) + "' ");
-            sbHql.Append(",LrdRemark='" + EscapeSql(ObjRecord.LrdRemark) + "' ");
-            sbHql.Append(",LrdSysState='正常' ");
-            sbHql.Append(" where 1=1 ");
-            sbHql.Append(" and LrdID='" + EscapeSql(ObjRecord.LrdID) + "' ");
+            StringBuilder sbSql = new StringBuilder();
+            sbSql.Append(" Update LinkRecord ");
+            sbSql.Append(" set ");
+            sbSql.Append(" PsnID='" + EscapeSql(ObjRecord.PsnID) + "' ");
+            sbSql.Append(",LrdName='" + EscapeSql(ObjRecord.LrdName) + "' ");
+            sbSql.Append(",LrdPlanTime='" + EscapeSql(ObjRecord.LrdPlanTime) + "' ");
+            sbSql.Append(",LrdNextTime='" + EscapeSql(ObjRecord.LrdNextTime) + "' ");
+            sbSql.Append(",TskType='" + EscapeSql(ObjRecord.TskType) + "' ");
+            sbSql.Append(",LrdCreator='" + EscapeSql(ObjRecord.LrdCreator) + "' ");
+            sbSql.Append(",AtrID='" + EscapeSql(ObjRecord.AtrID) + "' ");
+            sbSql.Append(",LrdRemark='" + EscapeSql(ObjRecord.LrdRemark) + "' ");
+            sbSql.Append(",LrdSysState='正常' ");
+            sbSql.Append(" where 1=1 ");
+            sbSql.Append(" and LrdID='" + EscapeSql(ObjRecord.LrdID) + "' ");
 
-            int i = SqlHelper.ExecuteSQL(sbHql.ToString());
+            int i = SqlHelper.ExecuteSQL(sbSql.ToString());
 
             if (i == 1) return true; else return false;
         }

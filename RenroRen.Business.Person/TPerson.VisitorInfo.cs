@@ -202,11 +202,11 @@ namespace RenroRen.Business.Person
 			if (Value == "" || Value == "''")
 				return " 1=1 ";
 
-			string[] array = Value.Split(',');
+			string[] strValues = Value.Split(',');
 			string sql = "";
-			for(int i=0;i<array.Length;i++)
+			for(int i=0;i<strValues.Length;i++)
 			{
-				if(array[i] != "''")
+				if(strValues[i] != "''")
 				{
 					if(sql != "")
 					{
@@ -216,22 +216,22 @@ namespace RenroRen.Business.Person
 					{
 						if(Reverse)
 						{
-							sql = sql + " "+Field+"<>'" + array[i].Replace("'","") + "' ";
+							sql = sql + " "+Field+"<>'" + strValues[i].Replace("'","") + "' ";
 						}
 						else
 						{
-							sql = sql + " "+Field+"='" + array[i].Replace("'","") + "' ";
+							sql = sql + " "+Field+"='" + strValues[i].Replace("'","") + "' ";
 						}
 					}
 					else
 					{
 						if(Reverse)
 						{
-							sql = sql + " ','+ "+Field+"+',' not like '%," + array[i].Replace("'","") + ",%' ";
+							sql = sql + " ','+ "+Field+"+',' not like '%," + strValues[i].Replace("'","") + ",%' ";
 						}
 						else
 						{
-							sql = sql + " ','+ "+Field+"+',' like '%," + array[i].Replace("'","") + ",%' ";
+							sql = sql + " ','+ "+Field+"+',' like '%," + strValues[i].Replace("'","") + ",%' ";
 						}
 					}
 				}
@@ -751,22 +751,22 @@ namespace RenroRen.Business.Person
             sb.Append(" insert into SearchTable(SrtSource,SrtUserType,SrtUserID,SrtSourceID ) ");
             sb.Append(" select distinct 'v','" + UserType + "'," + UserID + ",PsnID ");
             sb.Append(" from Person where PsnSysState!='删除' ");
-			string[] array = QueryVal.Split(',');
+			string[] strValues = QueryVal.Split(',');
 			sb.Append(" and (");
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < strValues.Length; i++)
             {
 		        if (i > 0)
 		        {
 			        sb.Append(" or ");
                     sbWhere.Append(" or ");
 		        }
-			    if(array[i] == "空白")
+			    if(strValues[i] == "空白")
 			    {
 				    sb.Append(" (case isnull("+QueryField+",'') when '' then '空白' else "+QueryField+" end) = '空白' ");
 			    }
 			    else
 			    {
-                    sb.Append(QueryField + " = " + DbAutoUtil.Param(values, array[i]) + " ");
+                    sb.Append(QueryField + " = " + DbAutoUtil.Param(values, strValues[i]) + " ");
 		        }
             }
             sb.Append(") ");

@@ -555,7 +555,7 @@ namespace RenroRen.Business.Person
 					isSkip=true;
 				}
 			}
-			int num=0;
+			int iAddCount=0;
 			//发送EMAIL任务
 			string strFolder="";
 			if(strTaskType=="EMAIL")
@@ -596,7 +596,7 @@ namespace RenroRen.Business.Person
 				}
 				strSql=strSql+" from PersonLink l left join person p on p.psnid=l.psnid where l.ComID in (" + strComIDList + ") ";
 				strSql=strSql+" and OjaID= " + myTask.OjaID;
-				 num=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
+				 iAddCount=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
                 DeleteRepeateRecordFromTask(strTaskID,strDatabase,strTaskType,strCon);
 
 				sbSql=new StringBuilder();
@@ -677,7 +677,7 @@ namespace RenroRen.Business.Person
 				FileLog.WriteLog("AddPersonToTask","加入任务出错，错误信息：" +err.Message);
 				return 0;
 			}	
-			return num;
+			return iAddCount;
 		}
 
 		/// <summary>
@@ -751,7 +751,7 @@ namespace RenroRen.Business.Person
 				}
 			}
 			writeContent("2");
-			int num=0;
+			int iAddCount=0;
 			//post mail
 			string strFolder="";
 			if(strTaskType=="EMAIL")
@@ -793,12 +793,12 @@ namespace RenroRen.Business.Person
 							if(y>0 && y%1000==0)
 							{
 								//每1000人生成一次插入语句
-								num=num+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+								iAddCount=iAddCount+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 								sbSql=new StringBuilder();
 							}
 						}
 						//执行剩余的插入语句
-						num=num+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+						iAddCount=iAddCount+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 					}
 				}
 				else
@@ -852,9 +852,9 @@ namespace RenroRen.Business.Person
 					strSql+=strWhereSql;
 					strSql+=")";
 					writeContent(strSql);
-					num=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
+					iAddCount=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
 					int deleteCount=DeleteRepeateRecordFromTask(strTaskID,strDatabase,strTaskType,strCon);
-					num=num-deleteCount;
+					iAddCount=iAddCount-deleteCount;
 				}
 				strSql=" select a.PsnID as ID,PsnName as 姓名,isnull(PsnFirstEName,'')+' '+isnull(PsnLastEName,'') as Name,PsnGender as 称呼,PsnGender as 性别,PsnComName as 公司,PsnComEName as Company,PsnAddress as 地址,PsnEAddress as Address,";
 				strSql=strSql+ " (case isnull(PsnMobile,'') when '' then isnull(PsnMobile1,'') else PsnMobile end) as 手机,PsnWebUrl as 网址,(case isnull(PsnEmail,'') when '' then isnull(PsnEmail1,'') else PsnEmail end) as Email,isnull(PsnTel1,'')+' '+isnull(PsnTel2,'') as 电话,isnull(PsnFax1,'')+' '+isnull(PsnFax2,'') as 传真,PsnZipCode as 邮编,PsnRank as 职务,PsnERank as Rank,";
@@ -936,7 +936,7 @@ namespace RenroRen.Business.Person
 				writeContent("加入任务出错，错误信息：" +err.Message);
 				return 0;
 			}	
-			return num;
+			return iAddCount;
 		}
 		
 		/// <summary>
@@ -952,7 +952,7 @@ namespace RenroRen.Business.Person
 		/// <returns>成功则返回大于0值,不成功返回0值</returns>
 		public static int AddPersonToTask2( string strTaskID,string strPersonIDList,double total,int x,
 			string strCon,string strRootFolder,string strLinkServer, string strSenderName,string strSenderID,string WorkManList ,string strSenderIP,
-			bool notSendEmailToUnSubscribe,int DegreeCount,int num)
+			bool notSendEmailToUnSubscribe,int DegreeCount,int iPageSize)
 		{
 			string strSql="";
 			string strDatabase=RenroRen.Business.Common.CommonFunction.GetDbNameFromConnection(strCon);
@@ -1006,7 +1006,7 @@ namespace RenroRen.Business.Person
 					isSkip=true;
 				}
 			}
-			int num1=0;
+			int iAddCount=0;
 			//Post Mail
 			string strFolder="";
 			if(strTaskType=="EMAIL")
@@ -1025,8 +1025,8 @@ namespace RenroRen.Business.Person
 					string[] strWorkManRow=WorkManList.Split(",".ToCharArray());
 					StringBuilder sbSql=new StringBuilder();
 					//获得此次要加入的客户ID字符串PsnIDList
-					strSql="select PsnID from Person where PsnSysState='正常' and PsnID in (select top "+num+ " PsnID from Person where PsnID in ( ";
-					strSql+=strPersonIDList + ") and PsnID not in (select top ("+num+"*"+(x-1)+") PsnID from Person where PsnID in ( ";
+					strSql="select PsnID from Person where PsnSysState='正常' and PsnID in (select top "+iPageSize+ " PsnID from Person where PsnID in ( ";
+					strSql+=strPersonIDList + ") and PsnID not in (select top ("+iPageSize+"*"+(x-1)+") PsnID from Person where PsnID in ( ";
 					strSql+=strPersonIDList + ")order by PsnID) order by PsnID)";
 					strSql+="and PsnID not in (select PsnID from LinkRecord where TskID=" + strTaskID + ")"+strWhereSql;
 
@@ -1040,7 +1040,7 @@ namespace RenroRen.Business.Person
 						sbSql=new StringBuilder();
 						int iEnd=(i==strWorkManRow.Length-1)?ds.Tables[0].Rows.Count:(i+1)*iVisitorCount;
 						for(int y=i*iVisitorCount;y<iEnd;y++) sbSql.Append("," + ds.Tables[0].Rows[y]["PsnID"].ToString());
-						num1=num1+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[i],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+						iAddCount=iAddCount+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[i],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 					}
 				}
 				else
@@ -1048,14 +1048,14 @@ namespace RenroRen.Business.Person
 					//先把人员加入到公司联系目标
 					int iStart=0;
 					int iEnd=0;
-					iStart=num*(x-1);
-					iEnd=(num*x)+1;
+					iStart=iPageSize*(x-1);
+					iEnd=(iPageSize*x)+1;
 					
 					StringBuilder sbSql=new StringBuilder();
 					sbSql.Append("insert into PersonLink(PsnID,ComID,OjaID,PlkCreator,PlkCreateTime)");
 					sbSql.Append(" select psnid,ComID," + myTask.OjaID + ",'" + SqlSafe(strSenderName) + "',getdate()");
-					sbSql.Append(" from Person p where PsnSysState='正常' and PsnID in (select top "+num+" PsnID from Person where PsnID in ( ");
-					sbSql.Append(strPersonIDList + ")  and PsnID not in (select top ("+num+"*"+(x-1)+") PsnID from Person where PsnID in ( ");
+					sbSql.Append(" from Person p where PsnSysState='正常' and PsnID in (select top "+iPageSize+" PsnID from Person where PsnID in ( ");
+					sbSql.Append(strPersonIDList + ")  and PsnID not in (select top ("+iPageSize+"*"+(x-1)+") PsnID from Person where PsnID in ( ");
 					sbSql.Append(strPersonIDList + ")order by PsnID)order by PsnID)");
 					sbSql.Append(strWhereSql);
 					sbSql.Append(" and not exists (select PsnID from PersonLink s");
@@ -1093,9 +1093,9 @@ namespace RenroRen.Business.Person
 					strSql+=" )x";
 					strSql+=" where RowID>"+iStart +" and RowID<" + iEnd +")";
 				
-					num1=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
+					iAddCount=RenroRen.Business.Common.CommonFunction.ExecuteSql(strSql,strCon);
 					int deleteCount=DeleteRepeateRecordFromTask(strTaskID,strDatabase,strTaskType,strCon);
-					num1=num1-deleteCount;
+					iAddCount=iAddCount-deleteCount;
 				}
 				strSql=" select a.PsnID as ID,PsnName as 姓名,isnull(PsnFirstEName,'')+' '+isnull(PsnLastEName,'') as Name,PsnGender as 称呼,PsnGender as 性别,PsnComName as 公司,PsnComEName as Company,PsnAddress as 地址,PsnEAddress as Address,";
 				strSql=strSql+ " (case isnull(PsnMobile,'') when '' then isnull(PsnMobile1,'') else PsnMobile end) as 手机,PsnWebUrl as 网址,(case isnull(PsnEmail,'') when '' then isnull(PsnEmail1,'') else PsnEmail end) as Email,isnull(PsnTel1,'')+' '+isnull(PsnTel2,'') as 电话,isnull(PsnFax1,'')+' '+isnull(PsnFax2,'') as 传真,PsnZipCode as 邮编,PsnRank as 职务,PsnERank as Rank,";
@@ -1173,7 +1173,7 @@ namespace RenroRen.Business.Person
 				FileLog.WriteLog("AddPersonToTask","加入任务出错，错误信息：" +err.Message);
 				return 0;
 			}	
-			return num1;
+			return iAddCount;
 		}
 
 		/// <summary>
@@ -1256,7 +1256,7 @@ namespace RenroRen.Business.Person
 					isSkip=true;
 				}
 			}
-			int num=0;
+			int iAddCount=0;
 			//发送EMAIL任务
 			string strFolder="";
 			if(strTaskType=="EMAIL")
@@ -1290,12 +1290,12 @@ namespace RenroRen.Business.Person
 							if(y>0 && y%1000==0)
 							{
 								//每1000人生成一次插入语句
-								num=num+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+								iAddCount=iAddCount+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 								sbSql=new StringBuilder();
 							}
 						}
 						//执行剩余的插入语句
-						num=num+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
+						iAddCount=iAddCount+AddTask(myTask.OjaID,strTaskID,sbSql.ToString(),strGrade,strTaskType,strWorkManRow[x],strWhereSql,strSenderName,strSenderID,strCon,myTask.ExhID);
 					}
 				}
 
@@ -1345,7 +1345,7 @@ namespace RenroRen.Business.Person
 						DataSet dsGeted=RenroRen.Business.Common.CommonFunction.GetSqlDataSet(strSql,strCon);
 						string strLrdID=dsGeted.Tables[0].Rows[0][0].ToString();
 						if(strLrdID=="") continue;
-						num++;
+						iAddCount++;
 
 						if(strTaskType=="短信")
 						{
@@ -1378,7 +1378,7 @@ namespace RenroRen.Business.Person
 				FileLog.WriteLog("生动生成任务",err.Message);
 				return -1;
 			}	
-			return num;
+			return iAddCount;
 		}
 		/// <summary>
 		/// 向回写文本文件中写入文字内容
