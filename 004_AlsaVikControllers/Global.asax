@@ -1,1 +1,1 @@
-../003_AlleVioControllers/Global.asax
+../AlleVio/Global.asax

@@ -14,7 +14,7 @@ namespace ExhibitionTests
     public class InvitationSiteTests
     {
         /// <summary>The AlleVio site's folder, where its data folder lies.</summary>
-        static readonly string SiteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_AlleVioControllers"));
+        static readonly string SiteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../AlleVio"));
 
         static void AddInvitee(Browser b, string name, string email, string gender = "Mr.")
         {
