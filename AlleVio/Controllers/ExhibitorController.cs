@@ -33,7 +33,7 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string orderStr = ((string)fc.Get("OrderStr")).StringFilterSql();
+                string orderStr = fc.Get("OrderStr").StringFilterSql();
                 saveServiceOrder(exhID, comID, serverType, orderStr);
                 msg = "保存成功！";
             }
@@ -83,7 +83,7 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string orderStr = ((string)fc.Get("OrderStr")).StringFilterSql();
+                string orderStr = fc.Get("OrderStr").StringFilterSql();
                 saveServiceOrder(exhID, comID, serverType, orderStr);
                 msg = "保存成功！";
             }
@@ -124,7 +124,7 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string orderStr = ((string)fc.Get("OrderStr")).StringFilterSql();
+                string orderStr = fc.Get("OrderStr").StringFilterSql();
                 saveServiceOrder(exhID, comID, serverType, orderStr);
                 msg = "保存成功！";
             }
@@ -160,12 +160,12 @@ namespace AlleVio.Controllers
             {
                 string strMsg = "预定了 ";
 
-                string[] ss = orderStr.Split(new char[] { ';' });
-                string[] sqls = new string[ss.Length];
+                string[] orderItems = orderStr.Split(new char[] { ';' });
+                string[] sqls = new string[orderItems.Length];
                 #region sqls
-                for (int i = 0; i < ss.Length; i++)
+                for (int i = 0; i < orderItems.Length; i++)
                 {
-                    string item = ss[i];
+                    string item = orderItems[i];
                     if (item.Trim() != "")
                     {
                         string[] itemInfo = item.Split(new char[] { ':' });
@@ -194,8 +194,8 @@ namespace AlleVio.Controllers
                             strSql.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, serviceID);
                             sql = strSql.ToString();
                             #endregion
-                            string odd = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, odd);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
+                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, serviceName);
                         }
                         else
                         {
@@ -207,14 +207,14 @@ namespace AlleVio.Controllers
                             strSql.AppendFormat(" where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2} ", serviceID, exhID, comID);
                             sql = strSql.ToString();
                             #endregion
-                            string odd = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, odd);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
+                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, serviceName);
                         }
 
                         sqls[i] = sql;
                     }
                 }
-                bool intB = SqlHelper.ExecuteTransaction(sqls);
+                SqlHelper.ExecuteTransaction(sqls);
                 #endregion
                 string note = strMsg.TrimEnd(new char[] { '，' }) + "。";
                 Message.AddMessage(exhID, note, atrID, "服务");
@@ -230,7 +230,7 @@ namespace AlleVio.Controllers
                     newSqls[j] = string.Format("delete from OrderDetail where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2}", id, exhID, comID);
                 }
             }
-            bool deleteB = SqlHelper.ExecuteTransaction(newSqls);
+            SqlHelper.ExecuteTransaction(newSqls);
             #endregion
         }
 
@@ -291,14 +291,14 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string type = (string)fc.Get("Type");
+                string type = fc.Get("Type");
                 if (type == "Add")
                 {
                     return RedirectToAction("ServiceBookTechnology");
                 }
                 else if (type == "Del")
                 {
-                    int oddID = Convert.ToInt32((string)fc.Get("ID"));
+                    int oddID = Convert.ToInt32(fc.Get("ID"));
                     string sql = string.Format("delete from OrderDetail where OddID={0} and ExhID={1} and ComID={2}", oddID, exhID, comID);
                     SqlHelper.ExecuteSQL(sql);
                     msg = "删除成功！";
@@ -344,7 +344,7 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string orderStr = ((string)fc.Get("OrderStr")).StringFilterSql();
+                string orderStr = fc.Get("OrderStr").StringFilterSql();
                 saveServiceOrderHaveTimeOnlySave(exhID, comID, serverType, orderStr);
                 return RedirectToAction("ServiceBookTechnologyList");
             }
@@ -395,14 +395,14 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string type = (string)fc.Get("Type");
+                string type = fc.Get("Type");
                 if (type == "Add")
                 {
                     return RedirectToAction("ServiceBookInterpreter");
                 }
                 else if (type == "Del")
                 {
-                    int oddID = Convert.ToInt32((string)fc.Get("ID"));
+                    int oddID = Convert.ToInt32(fc.Get("ID"));
                     string sql = string.Format("delete from OrderDetail where OddID={0} and ExhID={1} and ComID={2}", oddID, exhID, comID);
                     SqlHelper.ExecuteSQL(sql);
                     msg = "删除成功！";
@@ -447,7 +447,7 @@ namespace AlleVio.Controllers
             }
             else
             {
-                string orderStr = ((string)fc.Get("OrderStr")).StringFilterSql();
+                string orderStr = fc.Get("OrderStr").StringFilterSql();
                 saveServiceOrderHaveTimeOnlySave(exhID, comID, serverType, orderStr);
                 return RedirectToAction("ServiceBookInterpreterList");
             }
@@ -516,13 +516,13 @@ namespace AlleVio.Controllers
                     strSql.AppendFormat(",OddWorkEDate='{0}'", serviceEDate);
                     strSql.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, serviceID);
                     sql = strSql.ToString();
-                    string odd = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                    strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, odd);
+                    string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
+                    strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, serviceName);
 
                     sqls[i] = sql;
                 }
             }
-            bool intB = SqlHelper.ExecuteTransaction(sqls);
+            SqlHelper.ExecuteTransaction(sqls);
             string note = strMsg.TrimEnd(new char[] { '，' }) + "。";
             Message.AddMessage(exhID, note, atrID, "服务");
         }
@@ -567,12 +567,12 @@ namespace AlleVio.Controllers
             if (orderStr.Trim() != "")
             {
                 string strMsg = "预定了 ";
-                string[] ss = orderStr.Split(new char[] { ';' });
-                string[] sqls = new string[ss.Length];
+                string[] orderItems = orderStr.Split(new char[] { ';' });
+                string[] sqls = new string[orderItems.Length];
                 #region sqls
-                for (int i = 0; i < ss.Length; i++)
+                for (int i = 0; i < orderItems.Length; i++)
                 {
-                    string item = ss[i];
+                    string item = orderItems[i];
                     if (item.Trim() != "")
                     {
                         string[] itemInfo = item.Split(new char[] { ':' });
@@ -607,8 +607,8 @@ namespace AlleVio.Controllers
                             strSql.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, serviceID);
                             sql = strSql.ToString();
                             #endregion
-                            string odd = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, odd);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
+                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, serviceName);
                         }
                         else
                         {
@@ -622,14 +622,14 @@ namespace AlleVio.Controllers
                             strSql.AppendFormat(" where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2} ", serviceID, exhID, comID);
                             sql = strSql.ToString();
                             #endregion
-                            string odd = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
-                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, odd);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + serviceID);
+                            strMsg += string.Format("{0} 个 {1}，", serviceOrderNum, serviceName);
                         }
 
                         sqls[i] = sql;
                     }
                 }
-                bool intB = SqlHelper.ExecuteTransaction(sqls);
+                SqlHelper.ExecuteTransaction(sqls);
                 #endregion
                 string note = strMsg.TrimEnd(new char[] { '，' }) + "。";
                 Message.AddMessage(exhID, note, atrID, "服务");
@@ -645,7 +645,7 @@ namespace AlleVio.Controllers
                     newSqls[j] = string.Format("delete from OrderDetail where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2}", id, exhID, comID);
                 }
             }
-            bool deleteB = SqlHelper.ExecuteTransaction(newSqls);
+            SqlHelper.ExecuteTransaction(newSqls);
             #endregion
         }
 

@@ -296,10 +296,10 @@ namespace AlleVio.Controllers
             else
             {
                 DataSet ds;
-                string flag = GetDataSourseDataSet(out ds, fileNamePath);
-                if (flag != "")
+                string readError = GetDataSourseDataSet(out ds, fileNamePath);
+                if (readError != "")
                 {
-                    message = flag;
+                    message = readError;
                 }
                 else
                 {
