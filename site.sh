@@ -9,7 +9,7 @@ stop_only=""; [ "$1" = stop ] && { stop_only=1; shift; }
 site=$1
 case "$site" in
   AlleVio) dir=AlleVio; port=${2:-8081}; start=/ ;;
-  AlsaVik) dir=004_AlsaVikControllers; port=${2:-8082}; start=/Login/Login ;;
+  AlsaVik) dir=AlsaVik; port=${2:-8082}; start=/Login/Login ;;
   *) echo "usage: bash site.sh [stop] AlleVio|AlsaVik [port]"; exit 2 ;;
 esac
 run=$top/.run/$site
