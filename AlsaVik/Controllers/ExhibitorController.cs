@@ -121,7 +121,7 @@ namespace AlsaVik.Controllers
 
             if (orderStr.Trim() != "")
             {
-                string serverNum = "预定了 ";
+                string orderMessage = "预定了 ";
                 //预定的服务内容
                 string[] orderFullStr = orderStr.Split(';');
                 string[] arrSql = new string[orderFullStr.Length];
@@ -133,8 +133,8 @@ namespace AlsaVik.Controllers
                     {
                         string[] detailArr = serverStr.Split(':');
                         int srjID = Convert.ToInt32(detailArr[0]);
-                        int num = Convert.ToInt32(detailArr[1]);
-                        int totalPrice = getServiceTotalPrice(exhID, srjID, num);
+                        int orderNum = Convert.ToInt32(detailArr[1]);
+                        int totalPrice = getServiceTotalPrice(exhID, srjID, orderNum);
                         pageSrjIDs.Add(srjID);
 
                         string sql = "";
@@ -147,7 +147,7 @@ namespace AlsaVik.Controllers
                             insertOrder.AppendFormat(",ComID={0}", comID);
                             insertOrder.Append(",OddSource='ServiceJoin'");
                             insertOrder.Append(",OddSourceID=s.SrjID");
-                            insertOrder.AppendFormat(",OddNum={0}", num);
+                            insertOrder.AppendFormat(",OddNum={0}", orderNum);
                             insertOrder.Append(",OddName=s.SrjName");
                             insertOrder.Append(",OddSalePrice=s.SrjSalePrice");
                             insertOrder.Append(",OddTypName=(select TypName from TypeInfo where TypID=s.TypID)");
@@ -157,8 +157,8 @@ namespace AlsaVik.Controllers
                             insertOrder.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, srjID);
                             sql = insertOrder.ToString();
 
-                            string oName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                            serverNum += string.Format("{0} 个 {1}，", num, oName);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+                            orderMessage += string.Format("{0} 个 {1}，", orderNum, serviceName);
 
                         }
                         else
@@ -166,21 +166,21 @@ namespace AlsaVik.Controllers
                             //更新订单
                             StringBuilder updateOrder = new StringBuilder();
                             updateOrder.Append(" update OrderDetail set ");
-                            updateOrder.AppendFormat(" OddNum={0} ", num);
+                            updateOrder.AppendFormat(" OddNum={0} ", orderNum);
                             updateOrder.AppendFormat(",OddTotalPrice='{0}' ", totalPrice);
                             updateOrder.AppendFormat(" where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2} ", srjID, exhID, comID);
                             sql = updateOrder.ToString();
 
-                            string oName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                            serverNum += string.Format("{0} 个 {1}，", num, oName);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+                            orderMessage += string.Format("{0} 个 {1}，", orderNum, serviceName);
                         }
                         arrSql[i] = sql;
                     }
                 }
-                bool saveResult = SqlHelper.ExecuteTransaction(arrSql);
+                SqlHelper.ExecuteTransaction(arrSql);
 
                 //生成消息
-                Message.AddMessage(exhID, serverNum.TrimEnd('，') + "。", atrID, "服务");
+                Message.AddMessage(exhID, orderMessage.TrimEnd('，') + "。", atrID, "服务");
             }
 
             //下单后取消原先存在的订单
@@ -193,7 +193,7 @@ namespace AlsaVik.Controllers
                     arrDelSql[i] = string.Format("delete from OrderDetail where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2}", serverID, exhID, comID);
                 }
             }
-            bool delresult = SqlHelper.ExecuteTransaction(arrDelSql);
+            SqlHelper.ExecuteTransaction(arrDelSql);
         }
 
         /// <summary>
@@ -480,7 +480,7 @@ namespace AlsaVik.Controllers
         {
             int atrID = Convert.ToInt32(Session["AtrID"]);
 
-            string serverNum = "预定了 ";
+            string orderMessage = "预定了 ";
             //预定的服务内容
             string[] orderFullStr = orderStr.Split(';');
             string[] arrSql = new string[orderFullStr.Length];
@@ -492,8 +492,8 @@ namespace AlsaVik.Controllers
                 {
                     string[] detailArr = serverStr.Split(':');
                     int srjID = Convert.ToInt32(detailArr[0]);
-                    int num = Convert.ToInt32(detailArr[1]);
-                    int totalPrice = getServiceTotalPrice(exhID, srjID, num);//实际价格
+                    int orderNum = Convert.ToInt32(detailArr[1]);
+                    int totalPrice = getServiceTotalPrice(exhID, srjID, orderNum);//实际价格
                     DateTime workBDate = Convert.ToDateTime(detailArr[3] + ":" + detailArr[4] + ":" + detailArr[5]);
                     DateTime workEDate = Convert.ToDateTime(detailArr[6] + ":" + detailArr[7] + ":" + detailArr[8]);
 
@@ -505,7 +505,7 @@ namespace AlsaVik.Controllers
                     insertOrder.AppendFormat(",ComID={0}", comID);
                     insertOrder.Append(",OddSource='ServiceJoin'");
                     insertOrder.Append(",OddSourceID=s.SrjID");
-                    insertOrder.AppendFormat(",OddNum={0}", num);
+                    insertOrder.AppendFormat(",OddNum={0}", orderNum);
                     insertOrder.Append(",OddName=s.SrjName");
                     insertOrder.Append(",OddSalePrice=s.SrjSalePrice");
                     insertOrder.Append(",OddTypName=(select TypName from TypeInfo where TypID=s.TypID)");
@@ -517,16 +517,16 @@ namespace AlsaVik.Controllers
                     insertOrder.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, srjID);
                     sql = insertOrder.ToString();
 
-                    string oName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                    serverNum += string.Format("{0} 个 {1}，", num, oName);
+                    string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+                    orderMessage += string.Format("{0} 个 {1}，", orderNum, serviceName);
 
                     arrSql[i] = sql;
                 }
             }
-            bool saveResult = SqlHelper.ExecuteTransaction(arrSql);
+            SqlHelper.ExecuteTransaction(arrSql);
 
             //生成消息
-            Message.AddMessage(exhID, serverNum.TrimEnd('，') + "。", atrID, "服务");
+            Message.AddMessage(exhID, orderMessage.TrimEnd('，') + "。", atrID, "服务");
         }
 
         /// <summary>
@@ -567,7 +567,7 @@ namespace AlsaVik.Controllers
 
             if (orderStr.Trim() != "")
             {
-                string serverNum = "预定了 ";
+                string orderMessage = "预定了 ";
                 //预定的服务内容
                 string[] orderFullStr = orderStr.Split(';');
                 string[] arrSql = new string[orderFullStr.Length];
@@ -579,8 +579,8 @@ namespace AlsaVik.Controllers
                     {
                         string[] detailArr = serverStr.Split(':');
                         int srjID = Convert.ToInt32(detailArr[0]);
-                        int num = Convert.ToInt32(detailArr[1]);
-                        int totalPrice = getServiceTotalPrice(exhID, srjID, num);
+                        int orderNum = Convert.ToInt32(detailArr[1]);
+                        int totalPrice = getServiceTotalPrice(exhID, srjID, orderNum);
                         DateTime workBDate = Convert.ToDateTime(detailArr[3] + ":" + detailArr[4] + ":" + detailArr[5]);
                         DateTime workEDate = Convert.ToDateTime(detailArr[6] + ":" + detailArr[7] + ":" + detailArr[8]);
                         pageSrjIDs.Add(srjID);
@@ -595,7 +595,7 @@ namespace AlsaVik.Controllers
                             insertOrder.AppendFormat(",ComID={0}", comID);
                             insertOrder.Append(",OddSource='ServiceJoin'");
                             insertOrder.Append(",OddSourceID=s.SrjID");
-                            insertOrder.AppendFormat(",OddNum={0}", num);
+                            insertOrder.AppendFormat(",OddNum={0}", orderNum);
                             insertOrder.Append(",OddName=s.SrjName");
                             insertOrder.Append(",OddSalePrice=s.SrjSalePrice");
                             insertOrder.Append(",OddTypName=(select TypName from TypeInfo where TypID=s.TypID)");
@@ -607,8 +607,8 @@ namespace AlsaVik.Controllers
                             insertOrder.AppendFormat(" from ServiceJoin s where ExhID={0} and SrjID={1}", exhID, srjID);
                             sql = insertOrder.ToString();
 
-                            string oName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                            serverNum += string.Format("{0} 个 {1}，", num, oName);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+                            orderMessage += string.Format("{0} 个 {1}，", orderNum, serviceName);
 
                         }
                         else
@@ -616,23 +616,23 @@ namespace AlsaVik.Controllers
                             //更新订单
                             StringBuilder updateOrder = new StringBuilder();
                             updateOrder.Append(" update OrderDetail set ");
-                            updateOrder.AppendFormat(" OddNum={0} ", num);
+                            updateOrder.AppendFormat(" OddNum={0} ", orderNum);
                             updateOrder.AppendFormat(",OddTotalPrice='{0}' ", totalPrice);
                             updateOrder.AppendFormat(",OddWorkBDate='{0}' ", workBDate);
                             updateOrder.AppendFormat(",OddWorkEDate='{0}' ", workEDate);
                             updateOrder.AppendFormat(" where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2} ", srjID, exhID, comID);
                             sql = updateOrder.ToString();
 
-                            string oName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-                            serverNum += string.Format("{0} 个 {1}，", num, oName);
+                            string serviceName = SqlHelper.ExecuteScalar("select SrjName from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
+                            orderMessage += string.Format("{0} 个 {1}，", orderNum, serviceName);
                         }
                         arrSql[i] = sql;
                     }
                 }
-                bool saveResult = SqlHelper.ExecuteTransaction(arrSql);
+                SqlHelper.ExecuteTransaction(arrSql);
 
                 //生成消息
-                Message.AddMessage(exhID, serverNum.TrimEnd('，') + "。", atrID, "服务");
+                Message.AddMessage(exhID, orderMessage.TrimEnd('，') + "。", atrID, "服务");
             }
 
             //下单后取消原先存在的订单
@@ -645,7 +645,7 @@ namespace AlsaVik.Controllers
                     arrDelSql[i] = string.Format("delete from OrderDetail where OddSource='ServiceJoin' and OddSourceID={0} and ExhID={1} and ComID={2}", serverID, exhID, comID);
                 }
             }
-            bool delresult = SqlHelper.ExecuteTransaction(arrDelSql);
+            SqlHelper.ExecuteTransaction(arrDelSql);
         }
 
         /// <summary>
