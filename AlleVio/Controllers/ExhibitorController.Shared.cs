@@ -70,10 +70,10 @@ namespace AlleVio.Controllers
         /// <summary>
         /// 服务订单的总价：服务的单价（为空时为0）乘以数量，不取页面提交的总价
         /// </summary>
-        private int getServiceTotalPrice(int exhID, int srjID, int num)
+        private int getServiceTotalPrice(int exhID, int srjID, int orderNum)
         {
             string salePrice = SqlHelper.ExecuteScalar("select SrjSalePrice from ServiceJoin where ExhID=" + exhID + " and SrjID=" + srjID);
-            return num * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
+            return orderNum * (salePrice == "" ? 0 : Convert.ToInt32(salePrice));
         }
         #endregion
 
@@ -84,10 +84,8 @@ namespace AlleVio.Controllers
         private void SetExhiActorCard(int atrID)
         {
             ViewData["Data"] = Ticket.GetTicketList(atrID, "参展证");
-            double boothArea = Actor.GetActorBoothArea(atrID);
-            ViewData["Area"] = boothArea;
-            int num = Actor.GetActorCardNumTotal(atrID);
-            ViewData["ActorCardNum"] = num;
+            ViewData["Area"] = Actor.GetActorBoothArea(atrID);
+            ViewData["ActorCardNum"] = Actor.GetActorCardNumTotal(atrID);
         }
 
         /// <summary>
